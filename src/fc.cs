@@ -5,7 +5,7 @@ using UnityEngine;
 
 [System.Serializable]
 [AddComponentMenu("Shooter Engine/GUI/Pause Menu")]
-public partial class fc : MonoBehaviour
+public partial class PauseMenu : MonoBehaviour
 {
     public bool isMainMenu = false;
     [HideInInspector]
@@ -250,7 +250,7 @@ public partial class fc : MonoBehaviour
                     case Pages.Main:
                         if (isMainMenu && !GameStatus.isTablet && !IsBrowser() && Screen.fullScreen && GUI.Button(new Rect(Screen.width / GameStatus.guiMult - (GUI.skin.customStyles[gameStatus.mainMenu.quitButtonStyleIndex].fixedWidth + 10 / GameStatus.guiMult), 10 / GameStatus.guiMult, GUI.skin.customStyles[gameStatus.mainMenu.quitButtonStyleIndex].fixedWidth, GUI.skin.customStyles[gameStatus.mainMenu.quitButtonStyleIndex].fixedHeight), string.Empty, GUI.skin.customStyles[gameStatus.mainMenu.quitButtonStyleIndex]))
                             Application.Quit();
-                        PauseMenu();
+                        ShowMainPage();
                         break;
                     case Pages.LoadLevels:
                         ShowLevels();
@@ -322,7 +322,7 @@ public partial class fc : MonoBehaviour
         }
     }
 
-    public virtual void PauseMenu()
+    public virtual void ShowMainPage()
 	{
         BeginPage(gameStatus.mainMenu.menuWidth * 0.75f, gameStatus.mainMenu.menuHeight);
         GUILayout.BeginVertical();
@@ -814,6 +814,16 @@ public partial class fc : MonoBehaviour
 		}
         EndPage();
 	}
+
+    public virtual void ShowCredits()
+    {
+        BeginPage(gameStatus.mainMenu.menuWidth, gameStatus.mainMenu.menuHeight);
+        for (int i = 0; i < gameStatus.mainMenu.credits.Length; i++)
+            GUILayout.Label(gameStatus.mainMenu.credits[i]);
+        if (gameStatus.mainMenu.creditsButtonText != string.Empty && GUILayout.Button(gameStatus.mainMenu.creditsButtonText))
+            Application.OpenURL(gameStatus.mainMenu.creditsUrl);
+        EndPage();
+    }
 		
 	public virtual void VolumeControl() 
 	{

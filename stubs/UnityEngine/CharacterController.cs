@@ -1,0 +1,85 @@
+// Stand-in for the Unity engine (UnityEngine): CharacterController (an upright capsule moved by Move, sliding along and stopped by solid colliders) and ControllerColliderHit. Not the real engine.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class ControllerColliderHit
+	{
+		public CharacterController controller { get; internal set; }
+		public Collider collider { get; internal set; }
+		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
+		public GameObject gameObject { get { return collider.gameObject; } }
+		public Transform transform { get { return collider.transform; } }
+		public Vector3 point { get; internal set; }
+		public Vector3 normal { get; internal set; }
+		public Vector3 moveDirection { get; internal set; }
+		public float moveLength { get; internal set; }
+	}
+
+	public class CharacterController : Collider
+	{
+		public float height = 2f, radius = 0.5f, slopeLimit = 45f, stepOffset = 0.3f;
+		public Vector3 center = Vector3.zero;
+		/// <summary>Whether rigidbodies and other controllers collide with this one; its own moves always collide.</summary>
+		public bool detectCollisions = true;
+		public CollisionFlags collisionFlags { get; private set; }
+		public bool isGrounded { get { return (collisionFlags & CollisionFlags.Below) != 0; } }
+		public Vector3 velocity { get; private set; }
+		float fall;
+
+		internal override bool DetectsCollisions() { return detectCollisions; }
+		internal override void Key(out Vector3 a, out Vector3 b) { a = center; b = new Vector3(radius, height, 0); }
+		internal override Shape Make(Transform t)
+		{
+			Vector3 s = t.lossyScale, c = t.TransformPoint(center);
+			float r = radius * MaxAbs(s.x, s.z);
+			Vector3 half = Vector3.up * Math.Max(0, height * Math.Abs(s.y) * 0.5f - r);
+			return Shape.Capsule(c - half, c + half, r);
+		}
+
+		/// <summary>Moves by motion in steps of at most half the radius, pushing out of what it runs into; the
+		/// flags tell where it touched, and the object's scripts get OnControllerColliderHit for each collider.</summary>
+		public CollisionFlags Move(Vector3 motion)
+		{
+			if (!enabled || !gameObject.activeInHierarchy) return CollisionFlags.None;
+			Transform t = transform; Vector3 start = t.position;
+			collisionFlags = CollisionFlags.None;
+			var solids = Physics.Solids(new List<Collider> { this }, motion.magnitude + 0.1f);
+			var hits = new List<ControllerColliderHit>();
+			int n = Mathf.Clamp(Mathf.CeilToInt(motion.magnitude / Math.Max(0.01f, GetShape().r * 0.5f)), 1, 500);
+			for (int i = 0; i < n; i++) {
+				t.position += motion / n;
+				for (int iter = 0; iter < 4 && Resolve(solids, motion, hits); iter++) { }
+			}
+			velocity = Time.deltaTime > 0 ? (t.position - start) / Time.deltaTime : Vector3.zero;
+			foreach (ControllerColliderHit h in hits) if (h.collider != null) SendMessage("OnControllerColliderHit", h, SendMessageOptions.DontRequireReceiver);
+			return collisionFlags;
+		}
+
+		bool Resolve(List<KeyValuePair<Collider, Shape>> solids, Vector3 motion, List<ControllerColliderHit> hits)
+		{
+			bool moved = false; Shape me = GetShape();
+			foreach (var o in solids) {
+				Vector3 n, p;
+				if (!me.Near(o.Value, 0.002f)) continue;
+				float depth = Shape.Contact(me, o.Value, out n, out p);
+				if (depth < -0.001f || depth <= 0 && Vector3.Dot(motion, n) >= 0) continue;
+				collisionFlags |= n.y > 0.1f ? CollisionFlags.Below : n.y < -0.1f ? CollisionFlags.Above : CollisionFlags.Sides;
+				if (!hits.Exists(h => ReferenceEquals(h.collider, o.Key)))
+					hits.Add(new ControllerColliderHit { controller = this, collider = o.Key, point = p, normal = n, moveDirection = motion.normalized, moveLength = motion.magnitude });
+				if (depth <= 0) continue;
+				transform.position += n * depth; me = GetShape(); moved = true;
+			}
+			return moved;
+		}
+
+		/// <summary>Moves at speed across the ground, falling by gravity; answers isGrounded.</summary>
+		public bool SimpleMove(Vector3 speed)
+		{
+			fall = (isGrounded ? 0 : fall) + Physics.gravity.y * Time.deltaTime;
+			Move(new Vector3(speed.x, fall, speed.z) * Time.deltaTime);
+			return isGrounded;
+		}
+	}
+}
