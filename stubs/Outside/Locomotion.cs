@@ -18,27 +18,6 @@ public class LegController : MonoBehaviour
 {
 	public LegInfo[] legs = new LegInfo[0];
 	public float strideLength = 1.2f;	// horizontal travel between two steps of the same leg
-
-	void Awake()
-	{
-		// A copy made by Instantiate shares the original's legs: it takes its own, with each
-		// ankle found again in this hierarchy by its path from the root.
-		LegInfo[] own = new LegInfo[legs.Length];
-		for (int i = 0; i < legs.Length; i++)
-		{
-			own[i] = new LegInfo();
-			own[i].ankle = Mine(legs[i].ankle);
-		}
-		legs = own;
-	}
-
-	Transform Mine(Transform t)
-	{
-		if (t == null || t.root == transform.root) return t;
-		string path = null;
-		for (; t.parent != null; t = t.parent) path = path == null ? t.name : t.name + "/" + path;
-		return path == null ? transform.root : transform.root.Find(path);
-	}
 }
 
 [AddComponentMenu("Locomotion/Leg Animator")]
@@ -69,11 +48,7 @@ public class LegAnimator : MonoBehaviour
 
 	void Awake()
 	{
-		// Fields copied by Instantiate from the original are started afresh.
 		legC = GetComponent<LegController>();
-		states = new LegState[0];
-		started = false;
-		travelled = 0;
 	}
 
 	void LateUpdate()

@@ -38,28 +38,42 @@ namespace UnityEngine
 			return Shape.Capsule(c - half, c + half, r);
 		}
 
-		/// <summary>Moves by motion in steps of at most half the radius, pushing out of what it runs into; the
-		/// flags tell where it touched, and the object's scripts get OnControllerColliderHit for each collider.</summary>
+		/// <summary>Moves by motion, pushing out of what it runs into; the flags tell where it touched, and the
+		/// object's scripts get OnControllerColliderHit for each collider. On the ground it goes up by stepOffset,
+		/// across, then down again, so it climbs steps up to that height.</summary>
 		public CollisionFlags Move(Vector3 motion)
 		{
 			if (!enabled || !gameObject.activeInHierarchy) return CollisionFlags.None;
-			Transform t = transform; Vector3 start = t.position;
+			Transform t = transform; Vector3 start = t.position, side = new Vector3(motion.x, 0, motion.z);
+			float lift = isGrounded && motion.y <= 0 && side.sqrMagnitude > 1e-10f ? stepOffset : 0;
 			collisionFlags = CollisionFlags.None;
-			var solids = Physics.Solids(new List<Collider> { this }, motion.magnitude + 0.1f);
+			var solids = Physics.Solids(new List<Collider> { this }, motion.magnitude + lift + 0.1f);
 			var hits = new List<ControllerColliderHit>();
-			int n = Mathf.Clamp(Mathf.CeilToInt(motion.magnitude / Math.Max(0.01f, GetShape().r * 0.5f)), 1, 500);
-			for (int i = 0; i < n; i++) {
-				t.position += motion / n;
-				for (int iter = 0; iter < 4 && Resolve(solids, motion, hits); iter++) { }
+			if (lift > 0) {
+				Sweep(solids, Vector3.up * lift, hits);
+				Sweep(solids, side, hits);
+				Sweep(solids, Vector3.up * (motion.y - lift), hits);
 			}
+			else Sweep(solids, motion, hits);
 			velocity = Time.deltaTime > 0 ? (t.position - start) / Time.deltaTime : Vector3.zero;
 			foreach (ControllerColliderHit h in hits) if (h.collider != null) SendMessage("OnControllerColliderHit", h, SendMessageOptions.DontRequireReceiver);
 			return collisionFlags;
 		}
 
+		// Moves in steps of at most half the radius, resolving after each. Going straight down it is pushed
+		// straight up out of what it stands on, so it does not slide off slopes and edges by itself.
+		void Sweep(List<KeyValuePair<Collider, Shape>> solids, Vector3 motion, List<ControllerColliderHit> hits)
+		{
+			int n = Mathf.Clamp(Mathf.CeilToInt(motion.magnitude / Math.Max(0.01f, GetShape().r * 0.5f)), 1, 500);
+			for (int i = 0; i < n; i++) {
+				transform.position += motion / n;
+				for (int iter = 0; iter < 4 && Resolve(solids, motion, hits); iter++) { }
+			}
+		}
+
 		bool Resolve(List<KeyValuePair<Collider, Shape>> solids, Vector3 motion, List<ControllerColliderHit> hits)
 		{
-			bool moved = false; Shape me = GetShape();
+			bool moved = false, down = motion.y < 0 && motion.x == 0 && motion.z == 0; Shape me = GetShape();
 			foreach (var o in solids) {
 				Vector3 n, p;
 				if (!me.Near(o.Value, 0.002f)) continue;
@@ -69,7 +83,8 @@ namespace UnityEngine
 				if (!hits.Exists(h => ReferenceEquals(h.collider, o.Key)))
 					hits.Add(new ControllerColliderHit { controller = this, collider = o.Key, point = p, normal = n, moveDirection = motion.normalized, moveLength = motion.magnitude });
 				if (depth <= 0) continue;
-				transform.position += n * depth; me = GetShape(); moved = true;
+				transform.position += down && n.y > 0.1f ? Vector3.up * (depth / n.y) : n * depth;
+				me = GetShape(); moved = true;
 			}
 			return moved;
 		}

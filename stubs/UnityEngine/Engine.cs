@@ -48,6 +48,7 @@ namespace UnityEngine
 			Time.Reset();
 			Application.platform = RuntimePlatform.WindowsPlayer; Application.absoluteURL = "";
 			Input.Reset(); GUI.Reset(); Physics.Reset(); PlayerPrefs.Drop(); Random.InitState(0);
+			AudioListener.volume = 1f; AudioListener.pause = false; AudioSource.played.Clear();
 		}
 
 		/// <summary>Registers a scene; its index is the order of registration.</summary>
@@ -515,7 +516,7 @@ namespace UnityEngine
 			return g;
 		}
 
-		static bool StandIn(Type t) { return t.Assembly == typeof(Object).Assembly || t.Assembly.GetName().Name == "Outside"; }
+		static bool StandIn(Type t) { return t.Assembly == typeof(Object).Assembly; }
 
 		static void CopyFields(Component from, Component to, Dictionary<object, object> map)
 		{
