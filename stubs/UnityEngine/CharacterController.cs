@@ -27,6 +27,7 @@ namespace UnityEngine
 		public bool isGrounded { get { return (collisionFlags & CollisionFlags.Below) != 0; } }
 		public Vector3 velocity { get; private set; }
 		float fall;
+		bool stood;
 
 		internal override bool DetectsCollisions() { return detectCollisions; }
 		internal override void Key(out Vector3 a, out Vector3 b) { a = center; b = new Vector3(radius, height, 0); }
@@ -52,16 +53,20 @@ namespace UnityEngine
 			if (lift > 0) {
 				Sweep(solids, Vector3.up * lift, hits);
 				Sweep(solids, side, hits);
+				stood = false;
 				Sweep(solids, Vector3.up * (motion.y - lift), hits);
+				// Not landed on ground it can stand on (too steep, or nothing): the plain move instead.
+				if (!stood) { t.position = start; collisionFlags = CollisionFlags.None; hits.Clear(); lift = 0; }
 			}
-			else Sweep(solids, motion, hits);
+			if (lift == 0) Sweep(solids, motion, hits);
 			velocity = Time.deltaTime > 0 ? (t.position - start) / Time.deltaTime : Vector3.zero;
 			foreach (ControllerColliderHit h in hits) if (h.collider != null) SendMessage("OnControllerColliderHit", h, SendMessageOptions.DontRequireReceiver);
 			return collisionFlags;
 		}
 
 		// Moves in steps of at most half the radius, resolving after each. Going straight down it is pushed
-		// straight up out of what it stands on, so it does not slide off slopes and edges by itself.
+		// straight up out of ground it can stand on, so it does not slide off slopes and edges by itself;
+		// otherwise a slope steeper than slopeLimit stops it like a wall.
 		void Sweep(List<KeyValuePair<Collider, Shape>> solids, Vector3 motion, List<ControllerColliderHit> hits)
 		{
 			int n = Mathf.Clamp(Mathf.CeilToInt(motion.magnitude / Math.Max(0.01f, GetShape().r * 0.5f)), 1, 500);
@@ -74,16 +79,21 @@ namespace UnityEngine
 		bool Resolve(List<KeyValuePair<Collider, Shape>> solids, Vector3 motion, List<ControllerColliderHit> hits)
 		{
 			bool moved = false, down = motion.y < 0 && motion.x == 0 && motion.z == 0; Shape me = GetShape();
+			float walkable = Mathf.Cos(slopeLimit * Mathf.Deg2Rad);
 			foreach (var o in solids) {
 				Vector3 n, p;
 				if (!me.Near(o.Value, 0.002f)) continue;
 				float depth = Shape.Contact(me, o.Value, out n, out p);
 				if (depth < -0.001f || depth <= 0 && Vector3.Dot(motion, n) >= 0) continue;
 				collisionFlags |= n.y > 0.1f ? CollisionFlags.Below : n.y < -0.1f ? CollisionFlags.Above : CollisionFlags.Sides;
+				stood |= down && n.y >= walkable;
 				if (!hits.Exists(h => ReferenceEquals(h.collider, o.Key)))
 					hits.Add(new ControllerColliderHit { controller = this, collider = o.Key, point = p, normal = n, moveDirection = motion.normalized, moveLength = motion.magnitude });
 				if (depth <= 0) continue;
-				transform.position += down && n.y > 0.1f ? Vector3.up * (depth / n.y) : n * depth;
+				Vector3 flat = new Vector3(n.x, 0, n.z);
+				if (down && n.y >= walkable) transform.position += Vector3.up * (depth / n.y);
+				else if (!down && n.y > 0 && n.y < walkable && flat.sqrMagnitude > 1e-6f) transform.position += flat * (depth / flat.sqrMagnitude);
+				else transform.position += n * depth;
 				me = GetShape(); moved = true;
 			}
 			return moved;

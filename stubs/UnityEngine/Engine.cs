@@ -119,7 +119,7 @@ namespace UnityEngine
 						foreach (var c in g.components.ToArray()) if (!c.destroyed && !(c is Behaviour bh && !bh.on)) c.EngineUpdate();
 				foreach (var b in scripts.ToArray()) if (Ready(b)) Call(b, "LateUpdate");
 				GUI.BeginFrame();
-				try { foreach (var b in scripts.ToArray()) if (Ready(b)) Call(b, "OnGUI"); }
+				try { foreach (var b in scripts.ToArray()) if (Ready(b)) { GUI.BeginOnGUI(); Call(b, "OnGUI"); } }
 				finally { GUI.EndFrame(); }
 				RunCoroutines(3);
 				for (int pass = 0; pass < 10; pass++)
@@ -560,7 +560,7 @@ namespace UnityEngine
 		}
 		static bool SerialClass(Type t)
 		{
-			return t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly
+			return t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly && !typeof(Object).IsAssignableFrom(t)
 				&& !typeof(IEnumerable).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && !typeof(YieldInstruction).IsAssignableFrom(t);
 		}
 
