@@ -106,8 +106,9 @@ public class CharacterMotor : MonoBehaviour {
 		Vector3 start = tr.position;
 		flags |= controller.Move(v * dt);
 		bool below = (flags & CollisionFlags.Below) != 0;
-		if (dt > 0) {
-			// Walls take their share of the horizontal velocity
+		if (dt > 0 && controller.enabled) {
+			// Walls take their share of the horizontal velocity (a script that switched the
+			// controller off in OnControllerColliderHit has teleported it: no walk to measure)
 			Vector3 moved = (tr.position - start) / dt;
 			v.x = moved.x;
 			v.z = moved.z;

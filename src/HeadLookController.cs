@@ -87,6 +87,8 @@ public class HeadLookController : MonoBehaviour {
 		}
 		
 		for (int i = 0; i < bones.Length; i++) bent[i] = bones[i].localRotation;
+		// The weapons (AimWeapons) aim after the bend; a first-person game's CameraAimTargets sends this itself
+		if (GameStatus.gameType == GameType.ThirdPerson || GetComponent<Player>() == null) transform.root.BroadcastMessage("LateUpdate4", SendMessageOptions.DontRequireReceiver);
 	}
 	
 	Quaternion ParentRotation (BendingSegment s) {

@@ -240,9 +240,8 @@ public class HostagesHuntersZombies : MonoBehaviour
 				int r1 = Random.Range (0, respawnsToReuse.Length);
 				for(i=0; i<hostages.Count; ++i)
 				{
-					// Spawned clones may carry a suffix on their names, so this compare may never
-					// match the source name; duplicates then depend on Spawner's naming.
-					if(hostages[i].gameObject.name == respawnsToReuse[r1].gameObject.name)
+					// Spawned clones carry the "(Clone)" suffix on their names.
+					if(hostages[i].gameObject.name == respawnsToReuse[r1].gameObject.name + "(Clone)")
 						found = true;
 				}
 				if(!found)
@@ -264,7 +263,7 @@ public class HostagesHuntersZombies : MonoBehaviour
 				int r1 = Random.Range (0, respawnsToReuse.Length);
 				for(i=0; i<hostages.Count; ++i)
 				{
-					if(hostages[i].gameObject.name == respawnsToReuse[r1].gameObject.name)
+					if(hostages[i].gameObject.name == respawnsToReuse[r1].gameObject.name + "(Clone)")
 						found = true;
 				}
 				if(!found)
@@ -280,7 +279,7 @@ public class HostagesHuntersZombies : MonoBehaviour
 				int r1 = Random.Range (0, respawnsToReuse.Length);
 				for(i=0; i<hostages.Count; ++i)
 				{
-					if(hostages[i].gameObject.name == respawnsToReuse[r1].gameObject.name)
+					if(hostages[i].gameObject.name == respawnsToReuse[r1].gameObject.name + "(Clone)")
 					found = true;
 				}
 				
@@ -289,7 +288,7 @@ public class HostagesHuntersZombies : MonoBehaviour
 					// Later hunters must avoid both hostage names and hunter names.
 					for(i=0; i<hunters.Count; ++i)
 					{
-						if(hunters[i].gameObject.name == respawnsToReuse[r1].gameObject.name)
+						if(hunters[i].gameObject.name == respawnsToReuse[r1].gameObject.name + "(Clone)")
 							found = true;
 					}	
 					if(!found)

@@ -1,7 +1,7 @@
 /*
  * A point where the player comes back to life, with a trigger around it. currentRespawn is the
  * point in use: the level's first respawn point at start (when no point of this level is current
- * yet), then each point whose trigger the player (tag "Player") enters. Player and CharacterDamage
+ * yet), then each point whose trigger the player (its Player) enters. Player and CharacterDamage
  * move a dead character here, take the point's settings and start FireEffect, which plays
  * fireSound and shows fireEffect at the point for effectTime seconds.
  */
@@ -32,7 +32,7 @@ public class Respawn : MonoBehaviour
 
 	public void OnTriggerEnter(Collider col)
 	{
-		if (col.CompareTag("Player"))
+		if (col.GetComponent<Player>() != null)
 			currentRespawn = this;
 	}
 

@@ -4,7 +4,7 @@
  * and the vertical pivot around its right axis toward that target at fixed speeds, clamping the
  * tilt. While the barrel points within shootAngleDistance degrees and busy is false, it alternates
  * bursts and pauses timed against Time.time, jitters the aim and broadcasts "Fire" during a burst.
- * Reloading, GunEmpty, Disable and DelayedDetonate set busy or startDetonate to pause firing or
+ * Reloading, GunIsEmpty, Disable and DelayedDetonate set busy or startDetonate to pause firing or
  * stop tracking.
  */
 using System;
@@ -171,7 +171,7 @@ public class SentryGun : MonoBehaviour
     /// <summary>
     /// Nothing but the end of Reloading clears busy in this class.
     /// </summary>
-    public virtual void GunEmpty()
+    public virtual void GunIsEmpty()
     {
         busy = true;
     }

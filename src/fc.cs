@@ -534,6 +534,8 @@ public partial class PauseMenu : MonoBehaviour
         if (!isMainMenu)
         {
             HideGUI(true);
+            foreach (EnableWhenPaused e in FindObjectsOfType(typeof(EnableWhenPaused)))
+                e.DidPause(true);
 			// A dead player turns the pause into the game-over page at once, with no delay, as
 			// opposed to the 3-second path through GameOver(true).
 			if (LevelStatus.player != null && LevelStatus.player.isDead)            
@@ -565,6 +567,8 @@ public partial class PauseMenu : MonoBehaviour
                 if (LevelStatus.player == null || !LevelStatus.player.isDead)
                     HideGUI(false);
 			Time.timeScale = savedTimeScale;
+            foreach (EnableWhenPaused e in FindObjectsOfType(typeof(EnableWhenPaused)))
+                e.DidPause(false);
 			levelStateMachine.ChangeCamera(LevelStatus.currCamera);
         }
         if (au != null)

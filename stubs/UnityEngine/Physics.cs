@@ -167,9 +167,10 @@ namespace UnityEngine
 					if (t0 > t1) return false;
 				}
 				t = t0;
-				return t0 >= 0;
+				return t0 > 1e-4f;
 			}
-			if ((o - OnSegment(o)).sqrMagnitude < r * r) return false;
+			// An origin on the surface (a controller's own feet) counts as inside, as Unity reports no hit there (boxes alike).
+			if ((o - OnSegment(o)).sqrMagnitude < (r + 1e-4f) * (r + 1e-4f)) return false;
 			bool hit = false; t = float.PositiveInfinity;
 			foreach (Vector3 s in a == b ? new[] { a } : new[] { a, b }) {
 				Vector3 m = o - s; float bb = Vector3.Dot(m, d), disc = bb * bb - (m.sqrMagnitude - r * r);

@@ -20,6 +20,8 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, object> globals = new Dictionary<string, object>();
 		public static void SetGlobalColor(string propertyName, Color color) { globals[propertyName] = color; }
 		public static void SetGlobalFloat(string propertyName, float value) { globals[propertyName] = value; }
+		public static Color GetGlobalColor(string propertyName) { object v; return globals.TryGetValue(propertyName, out v) && v is Color c ? c : Color.clear; }
+		public static float GetGlobalFloat(string propertyName) { object v; return globals.TryGetValue(propertyName, out v) && v is float f ? f : 0f; }
 	}
 
 	public class Material : Object
@@ -106,7 +108,22 @@ namespace UnityEngine
 			}
 			set { mats = new[] { value }; instanced = true; }
 		}
-		internal override void AfterClone() { mats = (Material[])mats.Clone(); instanced = false; }
+		internal override void AfterClone() { mats = (Material[])mats.Clone(); instanced = false; visible = false; }
+		bool visible;
+		/// <summary>Sends OnBecameVisible/OnBecameInvisible when an enabled camera starts or stops seeing the renderer's position.</summary>
+		internal override void EngineUpdate()
+		{
+			bool now = false;
+			if (enabled)
+				foreach (Camera c in FindObjectsOfType(typeof(Camera)))
+				{
+					var v = c.enabled ? c.WorldToViewportPoint(transform.position) : Vector3.zero;
+					if (v.z > c.nearClipPlane && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f) { now = true; break; }
+				}
+			if (now == visible) return;
+			visible = now;
+			gameObject.SendEngineMessage(now ? "OnBecameVisible" : "OnBecameInvisible", null);
+		}
 	}
 
 	public class MeshRenderer : Renderer { }

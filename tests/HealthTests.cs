@@ -1,0 +1,123 @@
+using UnityEngine;
+using Xunit;
+
+// Job 16 (health, damage and death, with Respawn of issue 12) and job 20 (inventory) in the
+// third-person level.
+public class HealthTests : EngineTest
+{
+	static void Hit(Player p, float damage, DamageType type = DamageType.Bullet) => p.SendMessage("ApplyDamage", new DamageInfo(damage, Vector3.forward, type, false));
+	static void Press(string button) { Input.SetButton(button, true); Engine.Step(); Input.SetButton(button, false); Engine.Step(); }
+
+	[Fact]
+	public void ArmorTakesItsShareOfAHitUntilItBreaksThenHitPointsTakeAll()
+	{
+		var p = LevelKit.ThirdPersonLevel();
+		p.playerHealth.regenerateHealth = false;
+		p.playerHealth.hasArmor = true;
+		Hit(p, 40);
+		Assert.Equal(68, p.playerHealth.armor, 3);			// 80% of a bullet
+		Assert.Equal(92, p.playerHealth.hitPoints, 3);		// 20%
+		p.playerHealth.armor = 10;
+		Hit(p, 40);
+		Assert.False(p.playerHealth.hasArmor);
+		Assert.Equal(0, p.playerHealth.armor);
+		Assert.Equal(52, p.playerHealth.hitPoints, 3);
+	}
+
+	[Fact]
+	public void HitPointsRegenerateAtTheirSpeed()
+	{
+		var p = LevelKit.ThirdPersonLevel();
+		Hit(p, 50);
+		Engine.Run(5f);
+		Assert.InRange(p.playerHealth.hitPoints, 59.5f, 60.5f);	// regeneratingSpeed 2
+	}
+
+	[Fact]
+	public void UnderwaterOxygenRunsOutThenHitPointsFallAndHungerDrainsFood()
+	{
+		var p = LevelKit.ThirdPersonLevel(() => Object.FindObjectOfType<UnderwaterEffects>().waterLevel = 5);
+		p.playerHealth.oxigenAmount = 5;
+		Engine.Run(2f);
+		Assert.Equal(0, p.playerHealth.oxigenAmount);
+		Assert.InRange(p.playerHealth.hitPoints, 94f, 96f);		// oxygenSpeed 5 a second once it is out
+		p.playerHealth.hungerDamage = true;
+		p.playerHealth.foodSpeed = 10;
+		p.playerHealth.foodAmount = 10;
+		Object.FindObjectOfType<UnderwaterEffects>().waterLevel = -10;
+		Engine.Run(2f);
+		Assert.Equal(0, p.playerHealth.foodAmount);
+		Assert.True(p.playerHealth.hitPoints < 90);					// starving costs twice foodSpeed
+	}
+
+	[Fact]
+	public void ADeadPlayerWithLivesLeftComesBackAtTheLastRespawnPointHePassed()
+	{
+		Transform second = null;
+		var p = LevelKit.ThirdPersonLevel(() => {
+			var r = LevelKit.Go("Respawn2", null, new Vector3(10, 0, 0)).AddComponent<BoxCollider>();
+			r.isTrigger = true;
+			r.size = new Vector3(2, 2, 2);
+			r.center = new Vector3(0, 1, 0);
+			second = r.gameObject.AddComponent<Respawn>().transform;
+		});
+		p.transform.position = new Vector3(10, 0, 0);
+		Engine.Step(3);
+		p.transform.position = new Vector3(-5, 0, 0);
+		Engine.Step(3);
+		Hit(p, 300);
+		Assert.True(p.isDead);
+		Assert.Equal(4, p.playerHealth.lives);
+		Engine.Run(13f);												// deadTime 3 at a quarter of the time scale
+		Assert.False(p.isDead);
+		Assert.True(Vector3.Distance(second.position, p.transform.position) < 0.01f);
+		Assert.Equal(100, p.playerHealth.hitPoints);
+		Assert.Equal("One life used", p.playerGUI.infoTextGUI.text);
+		Assert.False(LevelStatus.pauseMenu.gameOver);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void DeathOnTheLastLifeEndsTheGame()
+	{
+		var p = LevelKit.ThirdPersonLevel();
+		p.playerHealth.lives = 1;
+		Hit(p, 300);
+		Engine.Run(13f);												// 3 s at a quarter of the time scale
+		Assert.True(LevelStatus.pauseMenu.gameOver);
+		Assert.True(p.isDead);
+	}
+
+	[Fact]
+	public void WalkingIntoAnInstantDeathColliderKills()
+	{
+		var p = LevelKit.ThirdPersonLevel(() => {
+			var pit = LevelKit.Go("Pit", null, new Vector3(0, 1, 3)).AddComponent<BoxCollider>();
+			pit.size = new Vector3(4, 2, 1);
+			pit.gameObject.AddComponent<InstantDeathCollider>().Reset();
+		});
+		Input.SetKey(KeyCode.W, true);
+		Engine.Run(1f);
+		Assert.True(p.isDead);
+		Assert.Equal(4, p.playerHealth.lives);
+	}
+
+	[Fact]
+	public void UsingAMedkitHealsByTheMissingPointsAndShowsIt()
+	{
+		var p = LevelKit.ThirdPersonLevel();
+		p.playerHealth.regenerateHealth = false;
+		p.inventory[0].amount = 1;
+		Hit(p, 30);
+		Press("UseInventory");
+		Assert.Equal(100, p.playerHealth.hitPoints);
+		Assert.Equal(20, p.inventory[0].points);						// 50 less the 30 used
+		Assert.Equal(1, p.inventory[0].amount);
+		Assert.Equal("Health + 30", p.playerGUI.infoTextGUI.text);
+		Hit(p, 30);
+		Press("UseInventory");
+		Assert.Equal(90, p.playerHealth.hitPoints);
+		Assert.Equal(0, p.inventory[0].amount);						// the kit used up
+		Assert.Equal(50, p.inventory[0].points);
+	}
+}

@@ -1,0 +1,281 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// Jobs 14 and 15 (first- and third-person play, the view switch) with the CharacterMotor (issue 7)
+// and the head and arm followers (issue 8).
+public class PlayerTests : EngineTest
+{
+	static GameObject Go(string name, Transform parent = null, Vector3 pos = default)
+	{
+		var go = new GameObject(name);
+		if (parent != null) go.transform.parent = parent;
+		go.transform.localPosition = pos;
+		return go;
+	}
+
+	// A first-person level: the start menu's GameStatus, then a floor, a wall 6 m ahead and a player
+	// with FPSCamera, FPSAnimation (clips on the arms' Animation), ArmIK and a gun with a left-arm point.
+	static Player FirstPersonLevel(Action extras = null)
+	{
+		Engine.RegisterScene("StartMenu", Scenes.StartMenu);
+		Engine.RegisterScene("Level", () => {
+			Go("LevelStatus").AddComponent<LevelStatus>();
+			Go("PauseMenu").AddComponent<AudioSource>().gameObject.AddComponent<PauseMenu>();
+			Go("Floor", null, new Vector3(0, -0.5f, 0)).AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+			var cross = Go("Crosshair");
+			cross.AddComponent<GUITexture>();
+			cross.AddComponent<CrosshairAnimator>();
+			Go("Wall", null, new Vector3(0, 1, 8)).AddComponent<BoxCollider>().size = new Vector3(10, 2, 1);
+			var root = Go("Player");
+			var cc = root.AddComponent<CharacterController>();
+			cc.height = 1.8f; cc.radius = 0.35f; cc.center = new Vector3(0, 0.9f, 0);
+			root.AddComponent<CharacterMotor>();
+			root.AddComponent<AudioSource>();
+			var body = Go("Body", root.transform, new Vector3(0, 1.6f, 0));
+			body.tag = "Player";
+			var cam = Go("Camera", body.transform);
+			cam.tag = "MainCamera";
+			cam.AddComponent<Camera>();
+			var fpsCam = cam.AddComponent<FPSCamera>();
+			fpsCam.downSightObject = Go("DownSight", cam.transform).transform;
+			var aimTargets = cam.AddComponent<CameraAimTargets>();
+			aimTargets.angleFrom = aimTargets.distanceFrom = cam.transform;
+			var arms = fpsCam.downSightObject.gameObject.AddComponent<Animation>();
+			var upper = Go("UpperArm", fpsCam.downSightObject, new Vector3(-0.3f, -0.2f, 0));
+			var fore = Go("Forearm", upper.transform, new Vector3(0, 0, 0.3f));
+			var hand = Go("Hand", fore.transform, new Vector3(0, 0, 0.3f));
+			var ik = root.AddComponent<ArmIK>();
+			ik.arms[0].upperArm = upper.transform; ik.arms[0].forearm = fore.transform; ik.arms[0].hand = hand.transform;
+			var weapons = Go("Weapons", fpsCam.downSightObject, new Vector3(0.2f, -0.2f, 0.4f));
+			weapons.AddComponent<PlayerWeapons>();
+			var handsSlot = Go("HandsSlot", weapons.transform).AddComponent<SwitchWeapons>();
+			handsSlot.primaryIndex = 0; handsSlot.secondaryIndex = -1; handsSlot.primaryWeapon = Go("Hands", handsSlot.transform);
+			var gunSlot = Go("GunSlot", weapons.transform).AddComponent<SwitchWeapons>();
+			gunSlot.primaryIndex = 1; gunSlot.secondaryIndex = -1; gunSlot.primaryWeapon = Go("Gun", gunSlot.transform);
+			gunSlot.primaryWeapon.AddComponent<AudioSource>();
+			var gun = gunSlot.primaryWeapon.AddComponent<UniversalGun>();
+			gun.bulletsLeft = gun.bulletsPerClip;
+			gun.leftArmPos = Go("LeftArmPos", gun.transform, new Vector3(-0.35f, 0, 0.1f)).transform;
+			gun.sightTarget = Go("Sight", gun.transform, new Vector3(0, 0.1f, 0)).transform;
+			var player = root.AddComponent<Player>();
+			player.weapons = new[] { new Weapons { hasWeapon = true, weaponName = "Hands" }, new Weapons { weapon = gun } };
+			player.inventory = new Inventory[0];
+			root.AddComponent<PlayerSpeech>();
+			var fps = root.AddComponent<FPSAnimation>();
+			fps.playerObject = body.transform;
+			fps.fpsAnims = new FPSAnims[2];
+			var jump = new AnimationClip { name = "jump", length = 1 };
+			for (int i = 0; i < 2; i++)
+			{
+				Func<string, AnimationClip> clip = n => new AnimationClip { name = n, length = 1 };
+				fps.fpsAnims[i] = new FPSAnims { animatedMesh = arms, standAnim = clip("stand"), standAimAnim = clip("standAim"), walkAnim = clip("walk"),
+					walkAimAnim = clip("walkAim"), runAnim = clip("run"), runAimAnim = clip("runAim"), jumpingAnimation = jump, idleAnimations = new AnimationClip[0] };
+			}
+			arms.AddClip(jump, "jump");
+			extras?.Invoke();
+		});
+		Application.LoadLevel("StartMenu");
+		Engine.Step();
+		GameStatus.gameType = GameType.FirstPerson;	// a first-person game (FPSCamera.Start sets it only after LevelStatus.Awake)
+		Application.LoadLevel("Level");
+		Engine.Step(3);
+		return UnityEngine.Object.FindObjectOfType<Player>();
+	}
+
+	[Fact]
+	public void ForwardInFirstPersonRunsAtTopSpeedWithTheRunClipAndStopsAtAWall()
+	{
+		var p = FirstPersonLevel();
+		Input.SetKey(KeyCode.W, true);
+		Engine.Run(0.5f);
+		float z = p.transform.position.z;
+		Engine.Run(0.5f);
+		Assert.InRange(p.transform.position.z - z, 2.9f, 3.1f);	// maxForwardSpeed 6 for 0.5 s
+		Assert.True(p.fpsAnim.fpsAnims[1].animatedMesh.IsPlaying("run1"));
+		Engine.Run(2f);
+		Assert.InRange(p.transform.position.z, 7.1f, 7.2f);			// the wall's face at 7.5, less the radius
+		Assert.InRange(p.transform.position.y, -0.01f, 0.01f);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void ShiftWalksAtTheWalkShareWithTheWalkClipAndMouseTurnsThePlayer()
+	{
+		var p = FirstPersonLevel();
+		Input.SetKey(KeyCode.W, true);
+		Input.SetKey(KeyCode.LeftShift, true);
+		Engine.Run(0.5f);
+		float z = p.transform.position.z;
+		Engine.Run(0.5f);
+		Assert.InRange(p.transform.position.z - z, 1.4f, 1.6f);	// walkMultiplier 0.5 of 6 m/s
+		Assert.True(p.fpsAnim.fpsAnims[1].animatedMesh.IsPlaying("walk1"));
+		Input.SetKey(KeyCode.W, false);
+		Input.SetAxis("Mouse X", 0.1f);	// 3 degrees a frame at sensitivity 30
+		Engine.Run(0.5f);
+		Assert.InRange(p.transform.eulerAngles.y, 30f, 76f);
+	}
+
+	[Fact]
+	public void JumpLiftsThePlayerByTheJumpHeightAndHeLands()
+	{
+		var p = FirstPersonLevel();
+		Input.SetButton("Jump", true);
+		Engine.Step();
+		Input.SetButton("Jump", false);
+		float top = 0;
+		for (int i = 0; i < 60; i++) { Engine.Step(); top = Mathf.Max(top, p.transform.position.y); }
+		Assert.InRange(top, 0.9f, 1.15f);							// baseHeight 1
+		Assert.InRange(p.transform.position.y, -0.01f, 0.01f);
+		Assert.True(p.cm.grounded);
+		Assert.False(p.fpsAnim.fpsAnims[1].animatedMesh.IsPlaying("jump"));
+	}
+
+	[Fact]
+	public void HoldingJumpAddsTheExtraHeight()
+	{
+		var p = FirstPersonLevel();
+		p.cm.jumping.extraHeight = 1;
+		Input.SetButton("Jump", true);
+		float top = 0;
+		for (int i = 0; i < 80; i++) { Engine.Step(); top = Mathf.Max(top, p.transform.position.y); }
+		Assert.InRange(top, 1.8f, 2.2f);
+	}
+
+	[Fact]
+	public void CrouchShrinksTheControllerAndSlowsTheRun()
+	{
+		var p = FirstPersonLevel();
+		Input.SetButton("Crouch", true);
+		Engine.Step();
+		Input.SetButton("Crouch", false);
+		Assert.Equal(0.9f, p.controller.height);
+		Input.SetKey(KeyCode.W, true);
+		Engine.Run(0.5f);
+		float z = p.transform.position.z;
+		Engine.Run(0.5f);
+		Assert.InRange(p.transform.position.z - z, 2.3f, 2.5f);	// crouchMultiplier 0.8 of 6 m/s
+	}
+
+	[Fact]
+	public void OnALadderForwardClimbsWithoutGravity()
+	{
+		var p = FirstPersonLevel(() => {
+			var ladder = Go("Ladder", null, new Vector3(0, 2, 1)).AddComponent<BoxCollider>();
+			ladder.isTrigger = true;
+			ladder.size = new Vector3(2, 4, 2);
+			ladder.tag = "Ladder";
+		});
+		Input.SetKey(KeyCode.W, true);
+		Engine.Run(1f);
+		Assert.True(p.cm.ladderClimbing);
+		Assert.InRange(p.transform.position.y, 2.7f, 3.01f);		// maxClimbingSpeed 3 from inside the ladder's trigger
+		Input.SetKey(KeyCode.W, false);
+		Engine.Run(0.5f);
+		float y = p.transform.position.y;
+		Engine.Run(1f);
+		Assert.Equal(y, p.transform.position.y, 3);				// he holds on: no gravity
+	}
+
+	[Fact]
+	public void AimingPutsTheLeftHandOnTheWeaponsLeftArmPoint()
+	{
+		var p = FirstPersonLevel();
+		Input.SetButton("DownSight", true);
+		Engine.Step(2);
+		var arm = p.GetComponent<ArmIK>().arms[0];
+		Assert.Equal(1, arm.adjustment);
+		Assert.True(Vector3.Distance(arm.hand.position, p.weapons[1].weapon.leftArmPos.position) < 0.01f);
+		Assert.True(Vector3.Distance(arm.forearm.position, arm.upperArm.position) > 0.299f);	// the bones keep their lengths
+	}
+}
+
+// The host's third-person level with what a level's death and aim paths look up besides
+// (DayNightSounds, UnderwaterEffects, SlowMo), and an aimer on the player's weapons.
+static class LevelKit
+{
+	public static GameObject Go(string name, Transform parent = null, Vector3 pos = default)
+	{
+		var go = new GameObject(name);
+		if (parent != null) go.transform.parent = parent;
+		go.transform.localPosition = pos;
+		return go;
+	}
+
+	public static Player ThirdPersonLevel(Action extras = null)
+	{
+		Engine.RegisterScene("StartMenu", Scenes.StartMenu);
+		Engine.RegisterScene("Level01", () => {
+			Scenes.Level(0);
+			var sounds = Go("DayNightSounds");
+			sounds.AddComponent<DayNightSounds>().daySoundsSource = sounds.AddComponent<AudioSource>();
+			Go("SlowMo").AddComponent<SlowMo>();
+			Go("Water").AddComponent<UnderwaterEffects>().waterLevel = -10;
+			GameObject.Find("Weapons").AddComponent<AimWeapons>().targetType = Target.CameraFixedTarget;
+			extras?.Invoke();
+		});
+		Application.LoadLevel("StartMenu");
+		Engine.Step();
+		Application.LoadLevel("Level01");
+		Engine.Step(3);
+		return UnityEngine.Object.FindObjectOfType<Player>();
+	}
+}
+
+public class ThirdPersonTests : EngineTest
+{
+	[Fact]
+	public void TheCameraButtonSwitchesToTheHeadAndBackBehindThePlayer()
+	{
+		var p = LevelKit.ThirdPersonLevel();
+		var cam = p.tpsCam.transform;
+		var head = p.tpsCam.fstTarget;
+		Input.SetButton("Camera", true);
+		Engine.Step(3);
+		Input.SetButton("Camera", false);
+		Assert.False(p.tpsCam.startThirdPerson);
+		Assert.Same(head, cam.parent);
+		Assert.True(Vector3.Distance(cam.position, head.position) < 0.05f);
+		Engine.Step();
+		Input.SetButton("Camera", true);
+		Engine.Run(1f);
+		Assert.True(p.tpsCam.startThirdPerson);
+		Assert.Same(p.transform, cam.parent);
+		Assert.True(p.transform.InverseTransformPoint(cam.position).z < -0.5f);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void ForwardMovesTheThirdPersonPlayerAndTheCameraKeepsBehind()
+	{
+		var p = LevelKit.ThirdPersonLevel();
+		Input.SetKey(KeyCode.W, true);
+		Engine.Run(1f);
+		Assert.InRange(p.transform.position.z, 4.5f, 6f);
+		var local = p.transform.InverseTransformPoint(p.tpsCam.transform.position);
+		Assert.InRange(local.z, -3f, -0.5f);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void HeadLookControllerTurnsTheHeadChainTowardItsTarget()
+	{
+		Transform headBone = null, target = null;
+		var p = LevelKit.ThirdPersonLevel(() => {
+			var body = GameObject.Find("Body").transform;
+			var spine = LevelKit.Go("Spine", body, new Vector3(0, 1, 0));
+			var neck = LevelKit.Go("Neck", spine.transform, new Vector3(0, 0.4f, 0));
+			headBone = LevelKit.Go("HeadBone", neck.transform, new Vector3(0, 0.2f, 0)).transform;
+			target = LevelKit.Go("LookTarget", null, headBone.position + Quaternion.Euler(0, 60, 0) * Vector3.forward * 5).transform;
+			var hlc = GameObject.Find("Player").GetComponent<HeadLookController>();
+			hlc.segments = new[] { new BendingSegment { firstTransform = spine.transform, lastTransform = headBone, thresholdAngleDifference = 0,
+				bendingMultiplier = 1, maxAngleDifference = 90, maxBendingAngle = 80, responsiveness = 5 } };
+			hlc.targetTransform = target;
+		});
+		Engine.Run(2f);
+		Assert.True(Vector3.Angle(headBone.forward, target.position - headBone.position) < 2f);
+		target.position = headBone.position + Quaternion.Euler(0, 120, 0) * Vector3.forward * 5;
+		Engine.Run(2f);
+		Assert.InRange(Vector3.Angle(p.transform.forward, headBone.forward), 78f, 82f);	// maxBendingAngle
+	}
+}
