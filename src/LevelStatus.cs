@@ -628,6 +628,8 @@ public class LevelStatus : MonoBehaviour
 					
 				if(intro.hidePlayer)
 					player.HidePlayer(false);
+				// QuestStatus keeps the moved player inactive while a hiding quest intro plays.
+				player.gameObject.SetActive(true);
 			}
 			
 			//Change camera only if the game hasn't changed cameras at the end of the intro camera

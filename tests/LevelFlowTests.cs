@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -9,33 +8,22 @@ using Xunit.Abstractions;
 public class LevelFlowTests : EngineTest
 {
 	readonly ITestOutputHelper o;
-	public LevelFlowTests(ITestOutputHelper o) { this.o = o; Engine.log = s => o.WriteLine("log: " + s); Fresh(); }
-
-	// The game's statics outlive a scene (an earlier test may stop in mid-fade or with a level added).
-	internal static void Fresh()
-	{
-		GameStatus.addLevel = GameStatus.currAddLevel = "";
-		GameStatus.fade = GameStatus.isLoading = false;
-		LevelStatus.introDuration = 0;
-		LevelStatus.questStatus = null;
-	}
+	public LevelFlowTests(ITestOutputHelper o) { this.o = o; Engine.log = s => o.WriteLine("log: " + s); }
 
 	// Registers the menu, Level01 (Scenes.Level tuned by setup before it wakes), Level02 and the
 	// score and game-over scenes; plays from the menu into Level01.
-	static LevelStatus Play(Action<LevelStatus> setup = null, Action menu = null)
+	static void Play(Action<LevelStatus> setup = null)
 	{
 		Engine.RegisterScene("StartMenu", Scenes.StartMenu);
 		Engine.RegisterScene("Level01", () => { Scenes.Level(0); setup?.Invoke(UnityEngine.Object.FindObjectOfType<LevelStatus>()); });
 		Engine.RegisterScene("Level02", () => Scenes.Level(1));
-		Engine.RegisterScene("Extra", () => new GameObject("ExtraRoom").AddComponent<AdditionalLevelStatus>().levelNameToShow = "Extra room");
+		Engine.RegisterScene("Extra", () => { var room = new GameObject("ExtraRoom").AddComponent<AdditionalLevelStatus>(); room.levelNameToShow = "Extra room"; room.levelToDestroy = room.gameObject; });
 		Engine.RegisterScene("Score", () => new GameObject("Score"));
 		Engine.RegisterScene("GameOver", () => new GameObject("GameOver"));
 		Application.LoadLevel("StartMenu");
 		Engine.Step(2);
-		menu?.Invoke();
 		Application.LoadLevel("Level01");
 		Engine.Step(3);
-		return UnityEngine.Object.FindObjectOfType<LevelStatus>();
 	}
 
 	static void Kill(GameObject target) => target.SendMessage("ApplyDamage", new DamageInfo(1000, Vector3.zero, DamageType.Bullet, true));
@@ -61,7 +49,7 @@ public class LevelFlowTests : EngineTest
 	public void KillingTheLevelsEnemiesUnlocksTheExitAndGoesOnToTheScore()
 	{
 		CharacterDamage a = null, b = null;
-		var level = Play(l =>
+		Play(l =>
 		{
 			l.needToKillAllEnemies = true;
 			l.enemiesOnLevel = 2;
@@ -87,6 +75,30 @@ public class LevelFlowTests : EngineTest
 
 	static Transform Cam(string name) { var c = new GameObject(name); c.AddComponent<Camera>(); return c.transform; }
 	static Transform PlayerCam() => LevelStatus.player.tpsCam.rotateTransform;
+
+	[Fact]
+	public void ReachingTheScoreNeededUnlocksTheExitWhateverElseIsLeft()
+	{
+		Play(l =>
+		{
+			l.needToKillAllEnemies = true;
+			l.enemiesOnLevel = 5;
+			l.scoreNeeded = 100;
+			l.useLevelGoal = false;
+			var box = new GameObject("Money").AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.transform.position = new Vector3(3, 1, 0);
+			var money = box.gameObject.AddComponent<Pickup>();
+			money.pickupType = PickupType.Score;
+			money.score = 100;
+		});
+		Walk(new Vector3(3, 0, 0));
+		Assert.Equal(100, GameStatus.levelScore);
+		Assert.Equal("Level Completed", Info());
+		Engine.Run(4f);
+		Assert.Equal("Score", Application.loadedLevelName);
+		Assert.Equal(100, GameStatus.totalScore);
+	}
 
 	[Fact]
 	public void IntroCameraPlaysOnLevelStartAndReturnSkipsIt()
@@ -117,6 +129,32 @@ public class LevelFlowTests : EngineTest
 		Assert.False(intro.gameObject.activeSelf);
 		Engine.Run(3f);
 		Assert.Equal("Level02", Application.loadedLevelName);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void IntroLevelStartedWithoutTheMenuShowsItsCameraThenLoadsItsNextLevel()
+	{
+		Engine.RegisterScene("Intro", () =>
+		{
+			var main = new GameObject("Main Camera");
+			main.tag = "MainCamera";
+			main.AddComponent<Camera>();
+			var l = new GameObject("LevelStatus").AddComponent<LevelStatus>();
+			l.intro.introType = IntroType.IntroCamera;
+			l.intro.introCamera = Cam("IntroCam");
+			l.intro.introTime = 1;
+			l.intro.isIntroLevel = true;
+			l.intro.introFadeTime = 0.2f;
+		});
+		Engine.RegisterScene("StartMenu", Scenes.StartMenu);
+		Application.LoadLevel("Intro");
+		Engine.Step(3);
+		Assert.Equal("IntroCam", LevelStatus.currCamera.name);
+		Engine.Run(0.9f);
+		Assert.Equal("Intro", Application.loadedLevelName);
+		Engine.Run(1f);
+		Assert.Equal("StartMenu", Application.loadedLevelName);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -274,8 +312,7 @@ public class LevelFlowTests : EngineTest
 		});
 		Walk(new Vector3(3, 0, 0));
 		var room = UnityEngine.Object.FindObjectOfType<AdditionalLevelStatus>();
-		room.levelToDestroy = room.gameObject;
-		room.Awake();
+		Assert.Same(room.gameObject, LevelStatus.addLevelToDestroy);
 		Walk(new Vector3(-3, 0, 0));
 		Assert.Equal("Extra2", GameStatus.addLevel);
 		Assert.NotNull(GameObject.Find("ExtraRoom2"));

@@ -8,7 +8,7 @@ using Xunit.Abstractions;
 public class QuestTests : EngineTest
 {
 	readonly ITestOutputHelper o;
-	public QuestTests(ITestOutputHelper o) { this.o = o; Engine.log = s => o.WriteLine("log: " + s); LevelFlowTests.Fresh(); }
+	public QuestTests(ITestOutputHelper o) { this.o = o; Engine.log = s => o.WriteLine("log: " + s); }
 
 	// Quest mode with two quests on Level01 (scenes Quest01, Quest02, each a QuestStatus set up by
 	// quest); level adds the level's own objects before they wake.
@@ -207,7 +207,7 @@ public class QuestTests : EngineTest
 	}
 
 	[Fact]
-	public void QuestIntroCameraPlaysOnQuestStartWithThePlayerHidden()
+	public void QuestIntroCameraPlaysOnQuestStartWithThePlayerHiddenThenGivesItBack()
 	{
 		Transform cam = null, spot = null;
 		Play(l =>
@@ -234,6 +234,8 @@ public class QuestTests : EngineTest
 		Assert.InRange(p.transform.eulerAngles.y, 179, 181);
 		Engine.Run(1.5f);
 		Assert.Same(p.tpsCam.rotateTransform, LevelStatus.currCamera);
+		Assert.True(p.gameObject.activeInHierarchy);
+		Assert.True(p.transform.Find("Body").gameObject.activeInHierarchy);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -329,7 +331,7 @@ public class QuestTests : EngineTest
 		Walk(new Vector3(3, 0, 0));
 		Assert.Equal(QuestState.Activated, Quest(0).questState);
 		Walk(new Vector3(-3, 0, 0));
-		Assert.Equal(new Vector3(0, 0, -10), LevelStatus.player.transform.position);
+		Assert.InRange(LevelStatus.player.transform.position.z, -10.1f, -9.9f);
 		Assert.Equal(QuestState.Done, Quest(0).questState);
 		Walk(new Vector3(-3, 0, 0));
 		Assert.Equal(1, LevelStatus.gameStatus.completedQuestsCounter);

@@ -52,7 +52,7 @@ public class RadarTests : LevelTest
 			target = Go("Target", new Vector3(0, 0, 30)).transform;
 			radar.target = target;
 			// A wall across the way, with waypoints round its end.
-			Box("Wall", new Vector3(-2, 1.5f, 15), new Vector3(16, 3, 1), false);
+			Box("Wall", new Vector3(-2, 1.5f, 15), new Vector3(16, 4, 1), false);
 			Go("WP1", new Vector3(8, 1, 12)).AddComponent<AutoWayPoint>();
 			Go("WP2", new Vector3(8, 1, 18)).AddComponent<AutoWayPoint>();
 			Go("Ally", new Vector3(3, 1, 3)).tag = "Friend";
@@ -65,6 +65,7 @@ public class RadarTests : LevelTest
 	public void AStarRouteGoesRoundTheWallToTheTarget()
 	{
 		RadarLevel(PathType.AStar);
+		Assert.True(Engine.exceptions.Count == 0, "agent=" + player.agent + " " + player.GetComponent<UnityEngine.AI.NavMeshAgent>() + " lp=" + LevelStatus.player);
 		Engine.Run(1.5f);
 		Vector3[] path = player.path;
 		Assert.NotNull(path);
@@ -75,7 +76,7 @@ public class RadarTests : LevelTest
 		Assert.True(line.enabled);
 		Assert.Equal(path.Length, line.positions.Length);
 		Assert.Equal(new Vector3(target.position.x, line.transform.position.y, target.position.z), line.positions[path.Length - 1]);
-		Assert.Empty(Engine.exceptions);
+		Assert.True(Engine.exceptions.Count == 0, string.Join("\n", Engine.exceptions.Take(2)));
 	}
 
 	[Fact]
@@ -88,6 +89,6 @@ public class RadarTests : LevelTest
 		Assert.Equal(6, radar.transform.position.z, 3);
 		Assert.Equal(50, radar.transform.position.y, 3);
 		// One friend and one enemy lie inside 0.75 of the 20 m view; the far enemy does not.
-		Assert.Equal(2, GUI.drawn.Count(r => r.kind == "DrawTexture"));
+		Assert.True(2 == GUI.drawn.Count(r => r.kind == "DrawTexture"), string.Join(" | ", GUI.drawn.Select(r => r.kind + ":" + r.text)));
 	}
 }
