@@ -461,35 +461,74 @@ public class AnimalTests : EngineTest
 // Job 37: an enemy car, VehicleAI driving SimpleCar, in a level with the third-person player.
 public class VehicleTests : EngineTest
 {
-	[Fact]
-	public void VehicleAIDrivesItsCarTowardThePlayer()
+	// A jeep as a designer sets it up: body box and rigidbody, four wheel models, the eyes on the
+	// roof (tagged Enemy) and where they ride; SimpleCar adds the WheelColliders itself.
+	static VehicleAI Jeep(Vector3 pos)
 	{
-		EnemyTests.Level();
+		EnemyTests.BodyCollider();
+		var car = new GameObject("Jeep");
+		car.layer = 9;	// the vehicles' layer, left out of what the eyes look at
+		car.transform.position = pos;
+		car.transform.rotation = Quaternion.Euler(0, 180, 0);
+		var box = car.AddComponent<BoxCollider>(); box.size = new Vector3(2, 1, 4); box.center = new Vector3(0, 0.3f, 0);
+		car.AddComponent<Rigidbody>().mass = 50;
+		car.AddComponent<AudioSource>();
+		var c = car.AddComponent<SimpleCar>();
+		Transform Part(string n, Vector3 local) { var w = new GameObject(n).transform; w.parent = car.transform; w.localPosition = local; w.localRotation = Quaternion.identity; return w; }
+		c.wheelFR = Part("FR", new Vector3(1, -0.3f, 1.5f)); c.wheelFL = Part("FL", new Vector3(-1, -0.3f, 1.5f));
+		c.wheelBR = Part("BR", new Vector3(1, -0.3f, -1.5f)); c.wheelBL = Part("BL", new Vector3(-1, -0.3f, -1.5f));
+		c.lookFrom = Part("Eyes", new Vector3(0, 1.5f, 0)); c.lookFrom.tag = "Enemy";
+		c.lookPosition = Part("LookPosition", new Vector3(0, 1.5f, 0));
+		var ai = car.AddComponent<VehicleAI>();
+		ai.lookFrom = c.lookFrom;
+		ai.lookFromLayerMask = Physics.DefaultRaycastLayers & ~(1 << 9);
+		return ai;
+	}
+
+	[Fact]
+	public void VehicleAIDrivesItsCarTowardThePlayerAndStaysLevel()
+	{
+		var player = EnemyTests.Level();
+		VehicleAI ai = null;
+		Engine.Build(() => ai = Jeep(new Vector3(8, 0.6f, 30)));	// ahead of the player, off to one side
+		float closest = float.MaxValue, tilt = 0;
+		for (int i = 0; i < 300; i++)
+		{
+			Engine.Step();
+			Vector3 d = ai.transform.position - player.playerTransform.position; d.y = 0;
+			closest = Mathf.Min(closest, d.magnitude);
+			Vector3 up = ai.transform.up;
+			tilt = Mathf.Max(tilt, Vector3.Angle(up, Vector3.up));
+		}
+		Assert.True(ai.wasDetected);
+		Assert.True(closest < 6, "closest " + closest);
+		Assert.True(tilt < 10, "tilted " + tilt);
+		Assert.True(ai.speed == 0 && ai.GetComponent<Rigidbody>().velocity.magnitude < 0.5f, "still driving");	// held off near him
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void CarBacksAndTurnsAwayFromWhatItHits()
+	{
+		var player = EnemyTests.Level();
 		VehicleAI ai = null;
 		Engine.Build(() => {
-			EnemyTests.BodyCollider();
-			var car = new GameObject("Jeep");
-			car.transform.position = new Vector3(0, 0.6f, 40);
-			car.transform.rotation = Quaternion.Euler(0, 180, 0);
-			car.AddComponent<BoxCollider>().size = new Vector3(2, 1, 4);
-			car.AddComponent<Rigidbody>().mass = 100;
-			car.AddComponent<AudioSource>();
-			var c = car.AddComponent<SimpleCar>();
-			Transform Wheel(string n, float x, float z) { var w = new GameObject(n).transform; w.parent = car.transform; w.localPosition = new Vector3(x, -0.3f, z); return w; }
-			c.wheelFR = Wheel("FR", 1, 1.5f); c.wheelFL = Wheel("FL", -1, 1.5f); c.wheelBR = Wheel("BR", 1, -1.5f); c.wheelBL = Wheel("BL", -1, -1.5f);
-			var eyes = new GameObject("Eyes"); eyes.tag = "Enemy";
-			eyes.transform.parent = car.transform; eyes.transform.localPosition = new Vector3(0, 1.5f, 0);
-			c.lookFrom = eyes.transform;
-			c.lookPosition = new GameObject("LookPosition").transform;	// where the detached eyes ride
-			c.lookPosition.parent = car.transform; c.lookPosition.localPosition = eyes.transform.localPosition;
-			ai = car.AddComponent<VehicleAI>();
-			ai.lookFrom = eyes.transform;
-			ai.lookFromLayerMask = Physics.DefaultRaycastLayers;
-			ai.walkSpeed = ai.runSpeed = 1;
+			ai = Jeep(new Vector3(0, 0.6f, 30));
+			var crate = new GameObject("Crate").AddComponent<BoxCollider>();	// low: the eyes see over it
+			crate.transform.position = new Vector3(0, 0.4f, 18); crate.size = new Vector3(4, 0.8f, 1);
 		});
-		Engine.Run(2);
-		Assert.True(ai.wasDetected);
-		Assert.True(ai.transform.position.z < 35, "car at " + ai.transform.position);
+		var t = ai.transform;
+		float nearest = float.MaxValue, backed = 0, turned = 0;	// how far it backed and turned since it came nearest
+		for (int i = 0; i < 300; i++)
+		{
+			Engine.Step();
+			if (t.position.z < nearest) { nearest = t.position.z; backed = turned = 0; }
+			backed = Mathf.Max(backed, t.position.z - nearest);
+			turned = Mathf.Max(turned, Mathf.Abs(Mathf.DeltaAngle(t.eulerAngles.y, 180)));
+		}
+		Assert.True(nearest > 20 && nearest < 21, "stopped by the crate (its face at 18.5, the nose 2 m ahead): " + nearest);
+		Assert.True(backed > 1, "did not back away: " + backed);
+		Assert.True(turned > 5, "did not turn: " + turned);
 		Assert.Empty(Engine.exceptions);
 	}
 }

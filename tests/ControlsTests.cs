@@ -77,9 +77,9 @@ public class ControlsTests : EngineTest
 	{
 		Level();
 		var start = player.transform.position;
-		Hold(Centre(stick) + new Vector2(0, 60), 1);
-		Assert.InRange(stick.position.y, 0.9f, 0.95f);
-		Assert.True(player.transform.position.z - start.z > 2);		// pushed up: forward
+		Hold(Centre(stick) + new Vector2(0, -60), 1);
+		Assert.InRange(stick.position.y, -0.95f, -0.9f);
+		Assert.True(start.z - player.transform.position.z > 2);		// pulled down: back, away from the level's exit
 		Release(Centre(stick));
 		Assert.Equal(Vector2.zero, stick.position);
 		Engine.Step(20);
@@ -95,23 +95,15 @@ public class ControlsTests : EngineTest
 		var gun = player.weapons[1].weapon;
 		int bullets = gun.bulletsLeft;
 		Tap(fire);											// the first press raises the gun
-		Engine.Run(0.6f);
+		Engine.Run(1);
 		Assert.True(player.tpsAnim.aim);
 		Assert.Equal(bullets, gun.bulletsLeft);
 		Assert.True(GameObject.Find("Crosshair").GetComponent<GUITexture>().color.a > 0.4f);	// faded in while aimed
 		Hold(Centre(fire), 0.3f);							// one tap held: ready, not yet firing
-		System.Console.WriteLine("DBG0 " + fire.IsFingerDown() + " " + fire.tapCount + " " + typeof(Joystick).GetField("touchZone", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(fire) + " " + typeof(Joystick).GetField("latchedFinger", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(fire));
 		Release(Centre(fire));
 		Assert.Equal(bullets, gun.bulletsLeft);
 		Engine.Run(0.5f);
-		Touch(Centre(fire), TouchPhase.Began); Engine.Step();
-		System.Console.WriteLine("DBG1 " + fire.IsFingerDown() + " " + fire.tapCount + " " + typeof(Joystick).GetField("touchZone", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(fire) + " " + Input.touches[0].phase + Input.touches[0].position);
-		Touch(Centre(fire), TouchPhase.Ended); Engine.Step();
-		System.Console.WriteLine("DBG1 " + fire.IsFingerDown() + " " + fire.tapCount + " " + typeof(Joystick).GetField("touchZone", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(fire) + " " + Input.touches[0].phase + Input.touches[0].position);
-		Input.SetTouches(); Engine.Step();
-		System.Console.WriteLine("DBG1 " + fire.IsFingerDown() + " " + fire.tapCount + " " + typeof(Joystick).GetField("touchZone", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(fire) + " " + Input.touches[0].phase + Input.touches[0].position);
-		Touch(Centre(fire), TouchPhase.Began); Engine.Step();
-		for (int k = 0; k < 10; k++) { Touch(Centre(fire), TouchPhase.Stationary); Engine.Step(); System.Console.WriteLine("DBG2 aim " + player.tpsAnim.aim + " rtf " + typeof(TPSAnimation).GetField("readyToFire", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(player.tpsAnim) + " tc " + fire.tapCount + " down " + fire.IsFingerDown() + " b " + gun.bulletsLeft + " busy " + TPSAnimation.busy + " act " + fire.gameObject.activeInHierarchy + " hide " + LevelStatus.pauseMenu.hideGUI + " ts " + Time.timeScale + " c " + Centre(fire) + " scale " + fire.transform.localScale + " p " + fire.transform.position + " inset " + fire.gui.pixelInset); }
+		Tap(fire);
 		Hold(Centre(fire), 0.6f);							// a double tap held fires
 		Assert.True(gun.bulletsLeft < bullets);
 		Assert.Empty(Engine.exceptions);

@@ -39,7 +39,7 @@ public class RadarTests : LevelTest
 	{
 		Level(() => {
 			var p = GameObject.Find("Player");
-			p.AddComponent<UnityEngine.AI.NavMeshAgent>();
+			p.AddComponent<NavMeshAgent>();
 			p.AddComponent<PathSeeker>();
 			radar = Go("Radar", new Vector3(0, 50, 0)).AddComponent<Radar>();
 			var cam = Go("RadarCamera", Vector3.zero, radar.transform).AddComponent<Camera>();
@@ -65,7 +65,6 @@ public class RadarTests : LevelTest
 	public void AStarRouteGoesRoundTheWallToTheTarget()
 	{
 		RadarLevel(PathType.AStar);
-		Assert.True(Engine.exceptions.Count == 0, "agent=" + player.agent + " " + player.GetComponent<UnityEngine.AI.NavMeshAgent>() + " lp=" + LevelStatus.player);
 		Engine.Run(1.5f);
 		Vector3[] path = player.path;
 		Assert.NotNull(path);

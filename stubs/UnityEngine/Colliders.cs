@@ -152,12 +152,14 @@ namespace UnityEngine
 			turn = vf / (2 * Mathf.PI * radius) * 60f;
 			float share = rb.mass / Math.Max(1, rb.GetComponentsInChildren<WheelCollider>().Length);
 			float load = Math.Max(0, suspensionSpring.spring * (reach - h.distance) - suspensionSpring.damper * Vector3.Dot(v, up));
-			float grip = share * -Physics.gravity.y;
-			float drive = motorTorque / radius * forwardFriction.stiffness;
+			// A tyre grips by the load on it: drive and brake together, and the side force, stay within it.
+			float grip = load;
+			float drive = motorTorque / radius;
 			float brake = -Math.Sign(vf) * Math.Min(brakeTorque / radius, Math.Abs(vf) * share / dt);
+			float along = Mathf.Clamp(drive + brake, -grip, grip) * forwardFriction.stiffness;
 			float lateral = Mathf.Clamp(-vs * share / dt, -grip, grip) * sidewaysFriction.stiffness;
 			ground.force = load;
-			rb.AddForceAtPosition(up * load + fwd * (drive + brake) + side * lateral, o);
+			rb.AddForceAtPosition(up * load + fwd * along + side * lateral, o);
 		}
 	}
 }
