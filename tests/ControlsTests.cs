@@ -174,46 +174,38 @@ public class ControlsTests : EngineTest
 		button.showWhenPaused = true;
 		Engine.Step();
 		Assert.Contains(GUI.drawn, r => r.text == "Menu");
-		Time.timeScale = 1;
 	}
 
 	[Fact]
 	public void GUIScalingScalesTextsTexturesAndSticksByTheScreenWidth()
 	{
-		float mult = GameStatus.guiMult;
-		Screen.width = 2048;
-		GameStatus.guiMult = 0;	// a fresh run: worked out from this screen
-		try
+		Screen.width = 2048;									// guiMult: this width over the menu's 1024
+		Scenes.RegisterAll();
+		Application.LoadLevel("StartMenu");
+		GUIText text = null;
+		GUITexture tex = null;
+		Joystick j = null;
+		Engine.Build(() =>
 		{
-			Scenes.RegisterAll();
-			Application.LoadLevel("StartMenu");
-			GUIText text = null;
-			GUITexture tex = null;
-			Joystick j = null;
-			Engine.Build(() =>
-			{
-				var hud = new GameObject("HUD");
-				text = new GameObject("Ammo").AddComponent<GUIText>();
-				text.transform.parent = hud.transform;
-				text.pixelOffset = new Vector2(10, -20);
-				tex = new GameObject("Health").AddComponent<GUITexture>();
-				tex.transform.parent = hud.transform;
-				tex.pixelInset = new Rect(5, 5, 64, 32);
-				j = Control("Stick", JoystickType.Joystick, new Vector2(0.2f, 0.2f), 50);
-				j.transform.parent = hud.transform;
-				hud.AddComponent<GUIScaling>();
-			});
-			Engine.Step();
-			var gs = Object.FindObjectOfType<GameStatus>();
-			Assert.Equal(2, GameStatus.guiMult);
-			Assert.Equal(new Vector2(20, -40), text.pixelOffset);
-			Assert.Equal(gs.mainMenu.defaultFontSize * 2, text.fontSize);
-			Assert.Equal(new Rect(10, 10, 128, 64), tex.pixelInset);
-			Hold(Centre(j) + new Vector2(40, 0), 0.1f);			// inside the doubled stick only
-
-			Assert.True(j.IsFingerDown());
-		}
-		finally { GameStatus.guiMult = mult; }
+			var hud = new GameObject("HUD");
+			text = new GameObject("Ammo").AddComponent<GUIText>();
+			text.transform.parent = hud.transform;
+			text.pixelOffset = new Vector2(10, -20);
+			tex = new GameObject("Health").AddComponent<GUITexture>();
+			tex.transform.parent = hud.transform;
+			tex.pixelInset = new Rect(5, 5, 64, 32);
+			j = Control("Stick", JoystickType.Joystick, new Vector2(0.2f, 0.2f), 50);
+			j.transform.parent = hud.transform;
+			hud.AddComponent<GUIScaling>();
+		});
+		Engine.Step();
+		var gs = Object.FindObjectOfType<GameStatus>();
+		Assert.Equal(2, GameStatus.guiMult);
+		Assert.Equal(new Vector2(20, -40), text.pixelOffset);
+		Assert.Equal(gs.mainMenu.defaultFontSize * 2, text.fontSize);
+		Assert.Equal(new Rect(10, 10, 128, 64), tex.pixelInset);
+		Hold(Centre(j) + new Vector2(40, 0), 0.1f);			// inside the doubled stick only
+		Assert.True(j.IsFingerDown());
 	}
 
 	[Fact]
