@@ -24,7 +24,8 @@ public static class Scenes
 
 	static void Register(string name, Action build, Action<string> onLoad) => Engine.RegisterScene(name, () => { onLoad?.Invoke(name); build(); });
 
-	// Start scene: GameStatus (kept across loads by its own DontDestroyOnLoad), the main menu, the fade.
+	// Start scene: GameStatus (kept across loads by its own DontDestroyOnLoad), the main menu, the fade,
+	// and the LevelStatus whose level state the menu saves and reads the done levels through.
 	public static void StartMenu()
 	{
 		MainCamera();
@@ -37,10 +38,12 @@ public static class Scenes
 		gs.mainMenu.tabletSkin = Skin();
 		Go("PauseMenu").AddComponent<PauseMenu>().isMainMenu = true;
 		Go("LevelLoadFade").AddComponent<LevelLoadFade>();
+		Go("LevelStatus").AddComponent<LevelStatus>();
 	}
 
 	// Level n: the player at the origin on a floor, the exit trigger 5 m ahead, and what the level's
-	// scripts look up: LevelStatus, PauseMenu, ButtonController, crosshair, sky system, respawn point.
+	// scripts look up: LevelStatus, PauseMenu, ButtonController, crosshair, sky system with its sounds,
+	// water (below the floor), the time scaler, respawn point. The triggers lie on Ignore Raycast (2).
 	public static void Level(int n)
 	{
 		var player = Player();
@@ -57,6 +60,8 @@ public static class Scenes
 		info.AddComponent<HideGuiWhenPaused>();
 		player.playerGUI.infoTextGUI = info.GetComponent<GUIText>();
 		Sky();
+		Go("Water").AddComponent<UnderwaterEffects>().waterLevel = -10;
+		Go("SlowMo").AddComponent<SlowMo>();
 		var floor = Go("Floor", null, new Vector3(0, -0.5f, 0)).AddComponent<BoxCollider>();
 		floor.size = new Vector3(100, 1, 100);
 		var respawn = Go("Respawn").AddComponent<BoxCollider>();
@@ -68,14 +73,16 @@ public static class Scenes
 		exit.isTrigger = true;
 		exit.size = new Vector3(6, 2, 1);
 		exit.gameObject.AddComponent<LevelCompleted>();
+		respawn.gameObject.layer = exit.gameObject.layer = 2;
 	}
 
 	// A quest's additive scene: its QuestStatus.
 	public static void Quest(int n) => Go("Quest").AddComponent<QuestStatus>().questNameToShow = "Quest " + (n + 1);
 
 	// The third-person player (the game's default GameType): controller and motor, TPSAnimation with
-	// the clips it cross-fades, LegAnimator, HeadLookController, PlayerSpeech, the TPSCamera with its
-	// aim targets, and PlayerWeapons with the hands (weapon 0) and one UniversalGun (weapon 1).
+	// the clips it cross-fades, LegAnimator, HeadLookController, PlayerSpeech, the "Player" body with its
+	// hit capsule, the TPSCamera with its aim targets, and PlayerWeapons, aimed at the camera's fixed
+	// target, with the hands (weapon 0) and one UniversalGun (weapon 1).
 	public static Player Player()
 	{
 		var root = Go("Player");
@@ -94,6 +101,11 @@ public static class Scenes
 		root.AddComponent<HeadLookController>();
 		var body = Go("Body", root.transform);
 		body.tag = "Player";
+		var hit = body.AddComponent<CapsuleCollider>();		// a trigger: seen and hit by rays, bumped by nothing
+		hit.radius = 0.4f;
+		hit.height = 1.9f;
+		hit.center = new Vector3(0, 0.9f, 0);
+		hit.isTrigger = true;
 		var mesh = body.AddComponent<MeshRenderer>();
 		var head = Go("Head", body.transform, new Vector3(0, 1.6f, 0.1f));
 		var target = Go("CameraTarget", body.transform, new Vector3(0, 1.5f, 0));
@@ -112,6 +124,7 @@ public static class Scenes
 
 		var weapons = Go("Weapons", root.transform, new Vector3(0.2f, 1.3f, 0.3f));
 		weapons.AddComponent<PlayerWeapons>();
+		weapons.AddComponent<AimWeapons>().targetType = Target.CameraFixedTarget;
 		var hands = Slot(weapons.transform, "Hands", 0);
 		var gunObj = Slot(weapons.transform, "M16A2", 1);
 		gunObj.AddComponent<AudioSource>();
@@ -146,7 +159,7 @@ public static class Scenes
 		return slot.primaryWeapon;
 	}
 
-	// The sky system with the meshes, lights, billboards and gradient textures it drives.
+	// The sky system with the meshes, lights, billboards and gradient textures it drives, and its sounds.
 	static void Sky()
 	{
 		var sky = Go("Sky").AddComponent<MobileSkySystem>();
@@ -164,6 +177,8 @@ public static class Scenes
 		sky.customAmbientLight = Tex();
 		sky.customFogColor = Tex();
 		sky.customCloudsTint = Tex();
+		var sounds = Go("Sounds", t);
+		sounds.AddComponent<DayNightSounds>().daySoundsSource = sounds.AddComponent<AudioSource>();
 	}
 
 	static void MainCamera()

@@ -184,11 +184,13 @@ public class CarringTheBags : MonoBehaviour {
 	} // LateUpdate
 	
 	/// <summary>
-	/// Clears switched at once. After one frame it lowers the item count and writes resume keys for
+	/// Clears switched and the bag slot at once, so Update neither takes the bags up again nor
+	/// saves twice. After one frame it lowers the item count and writes resume keys for
 	/// the previous weapon, no bag weapon and zero bags, then removes the bags.
 	/// </summary>
 	public IEnumerator SaveBagsState () {
 		switched = false;
+		player.inventory[bagsInventoryIndex].amount = 0;
 		yield return null;
 
 		GameStatus.itemsFound--;

@@ -1668,7 +1668,7 @@ public class TPSAnimation : MonoBehaviour
 	/// </summary>
 	public void IsDead()
 	{
-		inputX = t.localRotation.eulerAngles.y;
+		desuredX = inputX = t.localRotation.eulerAngles.y;
 		inputY = t.localRotation.eulerAngles.x;
 		x = 0f;
 		y = 0f;

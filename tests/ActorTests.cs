@@ -1,18 +1,11 @@
 using UnityEngine;
 using Xunit;
+using static LevelKit;
 
 // Jobs 38 and 39: the sentry gun and damage receivers, in a level with the third-person player.
 public class ActorTests : EngineTest
 {
 	internal static Transform[] Named(string name) => System.Array.FindAll(Object.FindObjectsOfType<Transform>(), x => x.name == name);
-
-	static GameObject Child(string name, Transform parent, Vector3 local)
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent;
-		go.transform.localPosition = local;
-		return go;
-	}
 
 	// A turret: a base turning left and right, a barrel tilting, the eye and the gun on the barrel.
 	static SentryGun Sentry(Vector3 pos, int bullets, int clips)
@@ -20,9 +13,9 @@ public class ActorTests : EngineTest
 		var root = new GameObject("Sentry");
 		root.transform.position = pos;
 		root.AddComponent<AudioSource>();
-		var h = Child("Base", root.transform, Vector3.zero);
-		var v = Child("Barrel", h.transform, new Vector3(0, 1.2f, 0));
-		var gun = Child("Gun", v.transform, new Vector3(0, 0, 0.6f));
+		var h = Go("Base", root.transform, Vector3.zero);
+		var v = Go("Barrel", h.transform, new Vector3(0, 1.2f, 0));
+		var gun = Go("Gun", v.transform, new Vector3(0, 0, 0.6f));
 		gun.AddComponent<AudioSource>();
 		var g = gun.AddComponent<UniversalGun>();
 		g.bulletsLeft = bullets; g.bulletsPerClip = bullets; g.clips = clips; g.reloadTime = 1;
@@ -39,9 +32,9 @@ public class ActorTests : EngineTest
 	[Fact]
 	public void SentryTurnsToThePlayerFiresAndStopsWhenItsGunIsEmpty()
 	{
-		EnemyTests.Level();
+		Play();
 		SentryGun s = null;
-		Engine.Build(() => { EnemyTests.BodyCollider(); s = Sentry(new Vector3(10, 0, 10), 6, 0); });
+		Engine.Build(() => { s = Sentry(new Vector3(10, 0, 10), 6, 0); });
 		var gun = s.GetComponentInChildren<UniversalGun>();
 		Engine.Run(2);
 		Assert.True(Vector3.Angle(s.hRotationObject.forward, new Vector3(-10, 0, -10)) < 15, "turned " + s.hRotationObject.eulerAngles);
@@ -55,9 +48,9 @@ public class ActorTests : EngineTest
 	[Fact]
 	public void SentryResumesFiringAfterItsGunReloads()
 	{
-		EnemyTests.Level();
+		Play();
 		SentryGun s = null;
-		Engine.Build(() => { EnemyTests.BodyCollider(); s = Sentry(new Vector3(10, 0, 10), 3, 1); });
+		Engine.Build(() => { s = Sentry(new Vector3(10, 0, 10), 3, 1); });
 		var gun = s.GetComponentInChildren<UniversalGun>();
 		Engine.Run(8);
 		Assert.Equal(0, gun.clips);
@@ -89,7 +82,7 @@ public class ActorTests : EngineTest
 	[Fact]
 	public void DamageReceiverBreaksLetsItsCrewOutAndExplodes()
 	{
-		EnemyTests.Level();
+		Play();
 		DamageReceiver d = null; SentryGun turret = null;
 		Engine.Build(() => d = Vehicle(out turret));
 		Engine.Step();
@@ -116,7 +109,7 @@ public class ActorTests : EngineTest
 	[Fact]
 	public void DamageReceiverDestroyedAtOnceSkipsBreakingAndFreesItsCrewWithTheExplosion()
 	{
-		EnemyTests.Level();
+		Play();
 		DamageReceiver d = null; SentryGun turret = null;
 		Engine.Build(() => d = Vehicle(out turret));
 		Engine.Step();
@@ -133,28 +126,22 @@ public class RespawnTests : EngineTest
 {
 	static GameObject Soldier() => Engine.BuildPrefab(() => {
 		var go = new GameObject("Soldier");
+		go.AddComponent<CharacterController>();
 		go.AddComponent<AudioSource>();
 		go.AddComponent<CharacterDamage>().regenerateHealth = false;
 		return go;
 	});
 
-	static GameObject Point(Vector3 pos)
-	{
-		var go = new GameObject("SpawnPoint");
-		go.transform.position = pos;
-		return go;
-	}
-
 	[Fact]
 	public void EnemyRespawnSpawnsItsGroupRoundThePointAndCountsItsDead()
 	{
-		EnemyTests.Level();
+		Play();
 		var soldier = Soldier();
 		EnemyRespawn r = null;
 		Engine.Build(() => {
 			r = new GameObject("EnemyRespawn").AddComponent<EnemyRespawn>();
 			r.transform.position = new Vector3(0, 0, 20);
-			r.randomEnemy = new[] { new RandomEnemy { enemyPrefab = new[] { soldier, soldier }, respawnPoint = new[] { Point(new Vector3(0, 0, 20)) }, radius = 5 } };
+			r.randomEnemy = new[] { new RandomEnemy { enemyPrefab = new[] { soldier, soldier }, respawnPoint = new[] { Go("SpawnPoint", new Vector3(0, 0, 20)) }, radius = 5 } };
 		});
 		int alive = LevelStatus.enemyAliveCount;
 		Engine.Run(2);
@@ -173,12 +160,12 @@ public class RespawnTests : EngineTest
 	[Fact]
 	public void EnemyRespawnOutOfSpawnRangeWaitsForThePlayer()
 	{
-		EnemyTests.Level();
+		Play();
 		var soldier = Soldier();
 		Engine.Build(() => {
 			var r = new GameObject("EnemyRespawn").AddComponent<EnemyRespawn>();
 			r.transform.position = new Vector3(0, 0, 80);
-			r.randomEnemy = new[] { new RandomEnemy { enemyPrefab = new[] { soldier }, respawnPoint = new[] { Point(new Vector3(0, 0, 80)) } } };
+			r.randomEnemy = new[] { new RandomEnemy { enemyPrefab = new[] { soldier }, respawnPoint = new[] { Go("SpawnPoint", new Vector3(0, 0, 80)) } } };
 		});
 		Engine.Run(3);
 		Assert.Empty(ActorTests.Named("Soldier(Clone)"));
@@ -187,12 +174,12 @@ public class RespawnTests : EngineTest
 	[Fact]
 	public void EnemyMassRespawnSendsItsWaveOneByOneAtItsRate()
 	{
-		EnemyTests.Level();
+		Play();
 		var soldier = Soldier();
 		Engine.Build(() => {
 			var r = new GameObject("EnemyMassRespawn").AddComponent<EnemyMassRespawn>();
 			r.transform.position = new Vector3(0, 0, 20);
-			r.randomEnemy = new[] { new RandomMassEnemy { enemyPrefab = new[] { soldier }, respawnPoint = new[] { Point(new Vector3(0, 0, 20)) },
+			r.randomEnemy = new[] { new RandomMassEnemy { enemyPrefab = new[] { soldier }, respawnPoint = new[] { Go("SpawnPoint", new Vector3(0, 0, 20)) },
 				minNumberOfEnemies = 3, maxNumberOfEnemies = 3, startRateEnemies = 0, respawnRate = 2 } };
 		});
 		Engine.Run(2);
@@ -209,7 +196,7 @@ public class SequenceTests : EngineTest
 	[Fact]
 	public void HostagesHuntersZombiesReusesDistinctRespawnsAndTurnsTheRestToZombies()
 	{
-		EnemyTests.Level();
+		Play();
 		var soldier = Engine.BuildPrefab(() => { var g = new GameObject("Soldier"); g.AddComponent<AudioSource>(); g.AddComponent<CharacterDamage>(); return g; });
 		var hunter = Engine.BuildPrefab(() => new GameObject("Hunter"));
 		var zombie = Engine.BuildPrefab(() => new GameObject("Zombie"));
@@ -228,27 +215,22 @@ public class SequenceTests : EngineTest
 			h.respawnsRoot = root; h.respawnsToReuse = spawns;
 			h.hunterPrefabs = new[] { hunter }; h.zombiesPrefabs = new[] { zombie };
 		});
-		int quest = GameStatus.currQuestIndex;
-		try
-		{
-			GameStatus.currQuestIndex = 2;
-			Engine.Run(1);
-			var reused = GameObject.Find("HostagesHuntersRespawns").GetComponentsInChildren<EnemyMassRespawn>();
-			Assert.Equal(4, reused.Length);
-			Assert.Equal(4, new System.Collections.Generic.HashSet<string>(System.Array.ConvertAll(reused, r => r.name)).Count);
-			Assert.Equal(2, System.Array.FindAll(reused, r => r.randomEnemy[0].enemyPrefab[0] == hunter).Length);
-			GameStatus.currQuestIndex = 3;
-			Engine.Step(2);
-			Assert.All(h.respawnsToReuse, r => Assert.Same(zombie, r.randomEnemy[0].enemyPrefab[0]));
-			Assert.Empty(Engine.exceptions);
-		}
-		finally { GameStatus.currQuestIndex = quest; }
+		GameStatus.currQuestIndex = 2;
+		Engine.Run(1);
+		var reused = GameObject.Find("HostagesHuntersRespawns").GetComponentsInChildren<EnemyMassRespawn>();
+		Assert.Equal(4, reused.Length);
+		Assert.Equal(4, new System.Collections.Generic.HashSet<string>(System.Array.ConvertAll(reused, r => r.name)).Count);
+		Assert.Equal(2, System.Array.FindAll(reused, r => r.randomEnemy[0].enemyPrefab[0] == hunter).Length);
+		GameStatus.currQuestIndex = 3;
+		Engine.Step(2);
+		Assert.All(h.respawnsToReuse, r => Assert.Same(zombie, r.randomEnemy[0].enemyPrefab[0]));
+		Assert.Empty(Engine.exceptions);
 	}
 
 	[Fact]
 	public void BaseSeigeStartsWhenThePlayerComesNearAndHandsBackTheZoneWhenHeLeaves()
 	{
-		var player = EnemyTests.Level();
+		var player = Play();
 		BaseSeige b = null;
 		Engine.Build(() => {
 			b = new GameObject("Base").AddComponent<BaseSeige>();
@@ -280,10 +262,9 @@ public class HostageAndHelperTests : EngineTest
 	[Fact]
 	public void SaveCitizenLiftsAFollowingHostageOverTheBarrierAndPaysTheReward()
 	{
-		EnemyTests.Level();
+		Play();
 		FriendlyAI f = null;
 		Engine.Build(() => {
-			EnemyTests.BodyCollider();
 			Transform eyes;
 			f = EnemyTests.Character("Hostage", new Vector3(3, 0, 3), 0, false, out eyes).AddComponent<FriendlyAI>();
 			f.lookFrom = eyes; f.lookFromLayerMask = Physics.DefaultRaycastLayers;
@@ -310,7 +291,7 @@ public class HostageAndHelperTests : EngineTest
 	[Fact]
 	public void NavmeshColliderTriggerHoldsTheGroundColliderWhileThePlayerIsInside()
 	{
-		var player = EnemyTests.Level();
+		var player = Play();
 		GameObject ground = null;
 		Engine.Build(() => {
 			ground = new GameObject("NavmeshCollider");
@@ -342,7 +323,7 @@ public class HostageAndHelperTests : EngineTest
 	[Fact]
 	public void AimOffscreenAimsAtTheTargetOnlyWhileUnseen()
 	{
-		EnemyTests.Level();
+		Play();
 		AimOffscreen aim = null;
 		Engine.Build(() => {
 			var enemy = new GameObject("Enemy");
@@ -372,12 +353,9 @@ public class FinalSceneTests : EngineTest
 	[Fact]
 	public void FinalSceneSlowsTimePlaysItsMusicAndCompletesTheQuestNearItsEnd()
 	{
-		var player = EnemyTests.Level();
+		var player = Play();
 		FinalSceneScript f = null;
 		Engine.Build(() => {
-			player.timeScaler = new GameObject("SlowMo").AddComponent<SlowMo>();
-			var sounds = new GameObject("Sounds");
-			LevelStatus.skySystem.soundsScript = sounds.AddComponent<DayNightSounds>();
 			var go = new GameObject("FinalScene");
 			go.transform.position = new Vector3(0, 1, 20);
 			var c = go.AddComponent<BoxCollider>(); c.isTrigger = true; c.size = new Vector3(4, 2, 4);
@@ -392,13 +370,7 @@ public class FinalSceneTests : EngineTest
 			f.detachObjs = new GameObject("Detach").transform; f.detachObjs.parent = go.transform;
 			f.introObjs = new GameObject("Intro"); f.afterfadeObjs = new GameObject("Afterfade");
 		});
-		int quest = GameStatus.currQuestIndex;
 		GameStatus.currQuestIndex = 0;	// the final scene plays in the level's quest
-		try { Play(player, f); } finally { GameStatus.currQuestIndex = quest; }
-	}
-
-	static void Play(Player player, FinalSceneScript f)
-	{
 		player.transform.position = new Vector3(0, 0, 20);
 		Engine.Step(2);
 		Assert.Equal(0.5f, player.timeScaler.timeMultiplier);
@@ -444,9 +416,9 @@ public class AnimalTests : EngineTest
 	[Fact]
 	public void AnimalSpotsThePlayerRunsAtHimAndDiesWhenShot()
 	{
-		EnemyTests.Level();
+		Play();
 		AnimalAI ai = null;
-		Engine.Build(() => { EnemyTests.BodyCollider(); ai = Animal(new Vector3(0, 0, 25)); });
+		Engine.Build(() => { ai = Animal(new Vector3(0, 0, 25)); });
 		Engine.Run(3);
 		Assert.True(ai.transform.position.z < 20, "at " + ai.transform.position);
 		int score = GameStatus.levelScore;
@@ -465,7 +437,6 @@ public class VehicleTests : EngineTest
 	// roof (tagged Enemy) and where they ride; SimpleCar adds the WheelColliders itself.
 	static VehicleAI Jeep(Vector3 pos)
 	{
-		EnemyTests.BodyCollider();
 		var car = new GameObject("Jeep");
 		car.layer = 9;	// the vehicles' layer, left out of what the eyes look at
 		car.transform.position = pos;
@@ -488,7 +459,7 @@ public class VehicleTests : EngineTest
 	[Fact]
 	public void VehicleAIDrivesItsCarTowardThePlayerAndStaysLevel()
 	{
-		var player = EnemyTests.Level();
+		var player = Play();
 		VehicleAI ai = null;
 		Engine.Build(() => ai = Jeep(new Vector3(8, 0.6f, 30)));	// ahead of the player, off to one side
 		float closest = float.MaxValue, tilt = 0;
@@ -510,7 +481,7 @@ public class VehicleTests : EngineTest
 	[Fact]
 	public void CarBacksAndTurnsAwayFromWhatItHits()
 	{
-		var player = EnemyTests.Level();
+		var player = Play();
 		VehicleAI ai = null;
 		Engine.Build(() => {
 			ai = Jeep(new Vector3(0, 0.6f, 30));

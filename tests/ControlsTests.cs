@@ -29,13 +29,9 @@ public class ControlsTests : EngineTest
 	// player's movement and the ButtonController; the gun (weapon 1) in hand.
 	void Level()
 	{
-		Scenes.RegisterAll();
-		Application.LoadLevel("StartMenu");
-		Engine.Step(2);
-		Application.LoadLevel("Level01");
+		player = LevelKit.Play(frames: 0);
 		Engine.Build(() =>
 		{
-			player = LevelStatus.player;
 			player.currentWeapon = 1;
 			stick = Control("MoveStick", JoystickType.Joystick, new Vector2(0.15f, 0.2f), 128);
 			jump = Control("JumpButton", JoystickType.Button, new Vector2(0.9f, 0.2f), 64, "Jump");

@@ -1,30 +1,11 @@
 using UnityEngine;
 using Xunit;
+using static LevelKit;
 
 // Jobs 35 and 13 (AStar): an enemy in a level with the third-person player.
 public class EnemyTests : EngineTest
 {
 	static AnimationClip Clip(string name, float length = 1) => new AnimationClip { name = name, length = length };
-
-	// A level with the player at the origin (its body given a hit collider, as the game's bodies have).
-	internal static Player Level()
-	{
-		Scenes.RegisterAll();
-		Application.LoadLevel("StartMenu");
-		Engine.Step();
-		Application.LoadLevel("Level01");
-		Engine.Step();
-		// The level's triggers lie on the Ignore Raycast layer, so eyes look through them.
-		GameObject.Find("Respawn").layer = GameObject.Find("LevelCompleted").layer = 2;
-		return LevelStatus.player;
-	}
-
-	internal static void BodyCollider()
-	{
-		var body = GameObject.FindWithTag("Player");
-		var c = body.AddComponent<CapsuleCollider>();
-		c.height = 1.8f; c.radius = 0.4f; c.center = new Vector3(0, 0.9f, 0);
-	}
 
 	// An AI body as placed in a level: controller, motor, clips without locomotion, damage, and a gun
 	// when armed.
@@ -89,9 +70,9 @@ public class EnemyTests : EngineTest
 	[Fact]
 	public void EnemyPatrolsToItsWaypointWhileThePlayerIsOutOfRange()
 	{
-		Level();
+		Play();
 		EnemyAI ai = null;
-		Engine.Build(() => { BodyCollider(); ai = Enemy(new Vector3(0, 0, 20), 180); ai.attackRange = 10; Waypoint(new Vector3(8, 0, 20)); });
+		Engine.Build(() => { ai = Enemy(new Vector3(0, 0, 20), 180); ai.attackRange = 10; Waypoint(new Vector3(8, 0, 20)); });
 		Engine.Run(4);
 		Assert.False(ai.wasDetected);
 		Assert.InRange(ai.transform.position.x, 5f, 9f);
@@ -101,9 +82,9 @@ public class EnemyTests : EngineTest
 	[Fact]
 	public void EnemySeesThePlayerTurnsAndShoots()
 	{
-		Level();
+		Play();
 		EnemyAI ai = null;
-		Engine.Build(() => { BodyCollider(); ai = Enemy(new Vector3(10, 0, 10), 0); });
+		Engine.Build(() => { ai = Enemy(new Vector3(10, 0, 10), 0); });
 		Engine.Run(4);
 		Assert.True(ai.wasDetected);
 		Assert.True(ai.GetComponentInChildren<UniversalGun>().bulletsLeft < 30);
@@ -114,9 +95,9 @@ public class EnemyTests : EngineTest
 	[Fact]
 	public void EnemyBehindAWallDoesNotSeeThePlayer()
 	{
-		Level();
+		Play();
 		EnemyAI ai = null;
-		Engine.Build(() => { BodyCollider(); Wall(new Vector3(0, 1, 10), new Vector3(6, 2, 0.5f)); ai = Enemy(new Vector3(0, 0, 20), 180); });
+		Engine.Build(() => { Wall(new Vector3(0, 1, 10), new Vector3(6, 2, 0.5f)); ai = Enemy(new Vector3(0, 0, 20), 180); });
 		Engine.Run(2);
 		Assert.False(ai.wasDetected);
 		Assert.Equal(30, ai.GetComponentInChildren<UniversalGun>().bulletsLeft);
@@ -125,7 +106,7 @@ public class EnemyTests : EngineTest
 	[Fact]
 	public void KilledEnemyCountsScoreLeavesItsDeadReplacementAndIsGone()
 	{
-		Level();
+		Play();
 		var corpse = Engine.BuildPrefab(() => new GameObject("Corpse"));
 		EnemyAI ai = null;
 		Engine.Build(() => { ai = Enemy(new Vector3(0, 0, 20), 180); ai.attackRange = 5; ai.GetComponent<CharacterDamage>().deadReplacement = corpse.transform; });
@@ -146,7 +127,7 @@ public class EnemyTests : EngineTest
 	[Fact]
 	public void WoundedEnemyPlaysItsImpactClipFromTheHitSide()
 	{
-		Level();
+		Play();
 		EnemyAI ai = null;
 		Engine.Build(() => {
 			ai = Enemy(new Vector3(0, 0, 20), 180); ai.attackRange = 5;
@@ -171,10 +152,9 @@ public class EnemyTests : EngineTest
 	[Fact]
 	public void AStarEnemyWalksRoundTheWallToThePlayer()
 	{
-		var player = Level();
+		var player = Play();
 		EnemyAI ai = null;
 		Engine.Build(() => {
-			BodyCollider();
 			Wall(new Vector3(0, 1, 10), new Vector3(8, 2, 0.5f));
 			Waypoint(new Vector3(6, 1, 14)); Waypoint(new Vector3(6, 1, 6));
 			ai = Enemy(new Vector3(0, 0, 20), 180);

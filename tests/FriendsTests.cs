@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static LevelKit;
 
 // Job 25: friends. A third-person level (host Scenes), a friend built as a designer would: controller,
 // motor, AI animation, a rifle, eyes tagged Friend, FriendlyAI; RecruitFriend on the player.
@@ -10,20 +11,10 @@ public class FriendsTests : EngineTest
 	RecruitFriend recruit;
 	Player player;
 
-	static GameObject Go(string name, Transform parent, Vector3 pos) { var g = new GameObject(name); g.transform.parent = parent; g.transform.localPosition = pos; return g; }
-
 	void Level(Vector3 friendAt)
 	{
-		Scenes.RegisterAll();
-		Application.LoadLevel("StartMenu");
-		Engine.Step();
-		Application.LoadLevel("Level01");
-		Engine.Step();
-		player = LevelStatus.player;
+		player = Play();
 		Engine.Build(() => {
-			// The player's body gets a hit capsule, so sight lines end on it.
-			var body = player.playerTransform.gameObject.AddComponent<CapsuleCollider>();
-			body.radius = 0.4f; body.height = 1.9f; body.center = new Vector3(0, 0.9f, 0); body.isTrigger = true;
 			recruit = player.recruitFriend = player.gameObject.AddComponent<RecruitFriend>();
 			recruit.dialogText = new[] { "Join me?" };
 			friend = Friend(friendAt);

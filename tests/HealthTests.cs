@@ -1,17 +1,17 @@
 using UnityEngine;
 using Xunit;
+using static LevelKit;
 
 // Job 16 (health, damage and death, with Respawn of issue 12) and job 20 (inventory) in the
 // third-person level.
 public class HealthTests : EngineTest
 {
 	static void Hit(Player p, float damage, DamageType type = DamageType.Bullet) => p.SendMessage("ApplyDamage", new DamageInfo(damage, Vector3.forward, type, false));
-	static void Press(string button) { Input.SetButton(button, true); Engine.Step(); Input.SetButton(button, false); Engine.Step(); }
 
 	[Fact]
 	public void ArmorTakesItsShareOfAHitUntilItBreaksThenHitPointsTakeAll()
 	{
-		var p = LevelKit.ThirdPersonLevel();
+		var p = Play(frames: 3);
 		p.playerHealth.regenerateHealth = false;
 		p.playerHealth.hasArmor = true;
 		Hit(p, 40);
@@ -27,7 +27,7 @@ public class HealthTests : EngineTest
 	[Fact]
 	public void HitPointsRegenerateAtTheirSpeed()
 	{
-		var p = LevelKit.ThirdPersonLevel();
+		var p = Play(frames: 3);
 		Hit(p, 50);
 		Engine.Run(5f);
 		Assert.InRange(p.playerHealth.hitPoints, 59.5f, 60.5f);	// regeneratingSpeed 2
@@ -36,7 +36,7 @@ public class HealthTests : EngineTest
 	[Fact]
 	public void UnderwaterOxygenRunsOutThenHitPointsFallAndHungerDrainsFood()
 	{
-		var p = LevelKit.ThirdPersonLevel(() => Object.FindObjectOfType<UnderwaterEffects>().waterLevel = 5);
+		var p = Play(() => Object.FindObjectOfType<UnderwaterEffects>().waterLevel = 5, 3);
 		p.playerHealth.oxigenAmount = 5;
 		Engine.Run(2f);
 		Assert.Equal(0, p.playerHealth.oxigenAmount);
@@ -54,13 +54,13 @@ public class HealthTests : EngineTest
 	public void ADeadPlayerWithLivesLeftComesBackAtTheLastRespawnPointHePassed()
 	{
 		Transform second = null;
-		var p = LevelKit.ThirdPersonLevel(() => {
-			var r = LevelKit.Go("Respawn2", null, new Vector3(10, 0, 0)).AddComponent<BoxCollider>();
+		var p = Play(() => {
+			var r = Go("Respawn2", null, new Vector3(10, 0, 0)).AddComponent<BoxCollider>();
 			r.isTrigger = true;
 			r.size = new Vector3(2, 2, 2);
 			r.center = new Vector3(0, 1, 0);
 			second = r.gameObject.AddComponent<Respawn>().transform;
-		});
+		}, 3);
 		p.transform.position = new Vector3(10, 0, 0);
 		Engine.Step(3);
 		p.transform.position = new Vector3(-5, 0, 0);
@@ -80,7 +80,7 @@ public class HealthTests : EngineTest
 	[Fact]
 	public void DeathOnTheLastLifeEndsTheGame()
 	{
-		var p = LevelKit.ThirdPersonLevel();
+		var p = Play(frames: 3);
 		p.playerHealth.lives = 1;
 		Hit(p, 300);
 		Engine.Run(13f);												// 3 s at a quarter of the time scale
@@ -91,11 +91,11 @@ public class HealthTests : EngineTest
 	[Fact]
 	public void WalkingIntoAnInstantDeathColliderKills()
 	{
-		var p = LevelKit.ThirdPersonLevel(() => {
-			var pit = LevelKit.Go("Pit", null, new Vector3(0, 1, 3)).AddComponent<BoxCollider>();
+		var p = Play(() => {
+			var pit = Go("Pit", null, new Vector3(0, 1, 3)).AddComponent<BoxCollider>();
 			pit.size = new Vector3(4, 2, 1);
 			pit.gameObject.AddComponent<InstantDeathCollider>().Reset();
-		});
+		}, 3);
 		Input.SetKey(KeyCode.W, true);
 		Engine.Run(1f);
 		Assert.True(p.isDead);
@@ -105,17 +105,17 @@ public class HealthTests : EngineTest
 	[Fact]
 	public void UsingAMedkitHealsByTheMissingPointsAndShowsIt()
 	{
-		var p = LevelKit.ThirdPersonLevel();
+		var p = Play(frames: 3);
 		p.playerHealth.regenerateHealth = false;
 		p.inventory[0].amount = 1;
 		Hit(p, 30);
-		Press("UseInventory");
+		Button("UseInventory");
 		Assert.Equal(100, p.playerHealth.hitPoints);
 		Assert.Equal(20, p.inventory[0].points);						// 50 less the 30 used
 		Assert.Equal(1, p.inventory[0].amount);
 		Assert.Equal("Health + 30", p.playerGUI.infoTextGUI.text);
 		Hit(p, 30);
-		Press("UseInventory");
+		Button("UseInventory");
 		Assert.Equal(90, p.playerHealth.hitPoints);
 		Assert.Equal(0, p.inventory[0].amount);						// the kit used up
 		Assert.Equal(50, p.inventory[0].points);

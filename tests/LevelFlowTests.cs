@@ -10,20 +10,14 @@ public class LevelFlowTests : EngineTest
 	readonly ITestOutputHelper o;
 	public LevelFlowTests(ITestOutputHelper o) { this.o = o; Engine.log = s => o.WriteLine("log: " + s); }
 
-	// Registers the menu, Level01 (Scenes.Level tuned by setup before it wakes), Level02 and the
-	// score and game-over scenes; plays from the menu into Level01.
+	// The host's scenes with an Extra room and bare score and game-over scenes; plays from the menu
+	// into Level01, tuned by setup before it wakes.
 	static void Play(Action<LevelStatus> setup = null)
 	{
-		Engine.RegisterScene("StartMenu", Scenes.StartMenu);
-		Engine.RegisterScene("Level01", () => { Scenes.Level(0); setup?.Invoke(UnityEngine.Object.FindObjectOfType<LevelStatus>()); });
-		Engine.RegisterScene("Level02", () => Scenes.Level(1));
 		Engine.RegisterScene("Extra", () => { var room = new GameObject("ExtraRoom").AddComponent<AdditionalLevelStatus>(); room.levelNameToShow = "Extra room"; room.levelToDestroy = room.gameObject; });
 		Engine.RegisterScene("Score", () => new GameObject("Score"));
 		Engine.RegisterScene("GameOver", () => new GameObject("GameOver"));
-		Application.LoadLevel("StartMenu");
-		Engine.Step(2);
-		Application.LoadLevel("Level01");
-		Engine.Step(3);
+		LevelKit.Play(() => setup?.Invoke(UnityEngine.Object.FindObjectOfType<LevelStatus>()), 3);
 	}
 
 	static void Kill(GameObject target) => target.SendMessage("ApplyDamage", new DamageInfo(1000, Vector3.zero, DamageType.Bullet, true));
@@ -34,7 +28,7 @@ public class LevelFlowTests : EngineTest
 		var go = new GameObject(name);
 		go.transform.position = at;
 		go.AddComponent<AudioSource>();
-		go.AddComponent<CapsuleCollider>();
+		go.AddComponent<CharacterController>();
 		var d = go.AddComponent<CharacterDamage>();
 		d.isEnemy = enemy;
 		d.score = score;
@@ -327,7 +321,6 @@ public class LevelFlowTests : EngineTest
 		Play(l =>
 		{
 			UnityEngine.Object.FindObjectOfType<Player>().gameObject.AddComponent<RecruitFriend>();
-			UnityEngine.Object.FindObjectOfType<MobileSkySystem>().gameObject.AddComponent<DayNightSounds>();
 			target = new GameObject("PortalExit").transform;
 			target.position = new Vector3(20, 0, 20);
 			target.rotation = Quaternion.Euler(0, 90, 0);

@@ -1,37 +1,23 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static LevelKit;
 
 // Jobs 1-7: start and main menu, new game and level list, settings, pause, in-game menu and
 // dialogs, game over, score screen; run through the host's scenes, driven by GUI presses and keys.
 public class MenuTests : EngineTest
 {
-	public MenuTests() { Fresh(); }
-
-	// Game statics outlive a scene, as in the game; each test starts them as a fresh run would.
-	static void Fresh()
-	{
-		GameStatus.fade = GameStatus.isLoading = GameStatus.isAdShown = false;
-		GameStatus.listenerVolume = GameStatus.musicVolume = 1;
-		GameStatus.showRadar = true;
-		GameStatus.currQuestIndex = -1;
-		GameStatus.currLevelTask = "";
-		LevelStatus.introIsPlaying = false;
-	}
-
-	// The start menu holds a LevelStatus as the game's menu scene does (it reads the done levels and
-	// owns the camera that "Save/Back" switches); a level adds the SlowMo that a death slows time
-	// with, and a pause-screen behaviour switched by EnableWhenPaused.
+	// The host's scenes, setup tuning the start scene's GameStatus before it wakes; each level adds a
+	// pause-screen behaviour switched by EnableWhenPaused.
 	internal static void Register(System.Action<GameStatus> setup = null)
 	{
-		Engine.RegisterScene("StartMenu", () => { Scenes.StartMenu(); setup?.Invoke(Object.FindObjectOfType<GameStatus>()); new GameObject("LevelStatus").AddComponent<LevelStatus>(); });
+		Engine.RegisterScene("StartMenu", () => { Scenes.StartMenu(); setup?.Invoke(Object.FindObjectOfType<GameStatus>()); });
 		for (int i = 0; i < Scenes.levels.Length; i++)
 		{
 			int n = i;
 			Engine.RegisterScene(Scenes.levels[n], () =>
 			{
 				Scenes.Level(n);
-				new GameObject("SlowMo").AddComponent<SlowMo>();
 				var shown = new GameObject("PauseHint").AddComponent<rotateThis>();
 				shown.enabled = false;
 				shown.gameObject.AddComponent<EnableWhenPaused>().target = shown;
@@ -41,10 +27,6 @@ public class MenuTests : EngineTest
 	}
 
 	internal static void Start(System.Action<GameStatus> setup = null) { Register(setup); Application.LoadLevel("StartMenu"); Engine.Step(); }
-	internal static bool Shown(string text) => GUI.drawn.Any(r => r.text == text);
-	internal static void Press(string text) { GUI.Press(text); Engine.Step(2); }
-	internal static void Key(string key) { Input.SetKey(key, true); Engine.Step(); Input.SetKey(key, false); Engine.Step(); }
-	static void Button(string name) { Input.SetButton(name, true); Engine.Step(); Input.SetButton(name, false); Engine.Step(); }
 	internal static void NewGame() { Press("New Game"); Engine.Run(3); }
 	static PauseMenu Menu => Object.FindObjectOfType<PauseMenu>();
 
@@ -114,7 +96,7 @@ public class MenuTests : EngineTest
 
 		Application.Quit();
 		Engine.Reset();
-		Fresh();
+		RestoreStatics();
 		Start();
 		Assert.Equal(0.4f, GameStatus.listenerVolume, 3);
 		Assert.False(GameStatus.showRadar);

@@ -1,16 +1,10 @@
 using UnityEngine;
 using Xunit;
+using static LevelKit;
 
 // Jobs 50 and 51: movers and timers, stepped through the engine loop.
 public class MoversAndTimersTests : EngineTest
 {
-	static T Make<T>(string name, Vector3 position = default) where T : Component
-	{
-		var go = new GameObject(name);
-		go.transform.position = position;
-		return go.AddComponent<T>();
-	}
-
 	[Fact]
 	public void RotateThisSpinsByItsSpeedPerSecond()
 	{

@@ -10,13 +10,7 @@ public class PickupTests : EngineTest
 	// The host's start scene, then its first level: the player stands at the origin on a floor.
 	void Level(bool arcade = false)
 	{
-		Scenes.RegisterAll();
-		Application.LoadLevel("StartMenu");
-		Engine.Step(2);
-		if (arcade) Object.FindObjectOfType<GameStatus>().arcadeMode = true;
-		Application.LoadLevel("Level01");
-		Engine.Step(5);
-		player = LevelStatus.player;
+		player = LevelKit.Play(null, 5, gs => gs.arcadeMode |= arcade);
 		player.playerHealth.regenerateHealth = false;
 	}
 

@@ -1,19 +1,12 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static LevelKit;
 
 // Jobs 14 and 15 (first- and third-person play, the view switch) with the CharacterMotor (issue 7)
 // and the head and arm followers (issue 8).
 public class PlayerTests : EngineTest
 {
-	static GameObject Go(string name, Transform parent = null, Vector3 pos = default)
-	{
-		var go = new GameObject(name);
-		if (parent != null) go.transform.parent = parent;
-		go.transform.localPosition = pos;
-		return go;
-	}
-
 	// A first-person level: the start menu's GameStatus, then a floor, a wall 6 m ahead and a player
 	// with FPSCamera, FPSAnimation (clips on the arms' Animation), ArmIK and a gun with a left-arm point.
 	static Player FirstPersonLevel(Action extras = null)
@@ -190,44 +183,12 @@ public class PlayerTests : EngineTest
 	}
 }
 
-// The host's third-person level with what a level's death and aim paths look up besides
-// (DayNightSounds, UnderwaterEffects, SlowMo), and an aimer on the player's weapons.
-static class LevelKit
-{
-	public static GameObject Go(string name, Transform parent = null, Vector3 pos = default)
-	{
-		var go = new GameObject(name);
-		if (parent != null) go.transform.parent = parent;
-		go.transform.localPosition = pos;
-		return go;
-	}
-
-	public static Player ThirdPersonLevel(Action extras = null)
-	{
-		Engine.RegisterScene("StartMenu", Scenes.StartMenu);
-		Engine.RegisterScene("Level01", () => {
-			Scenes.Level(0);
-			var sounds = Go("DayNightSounds");
-			sounds.AddComponent<DayNightSounds>().daySoundsSource = sounds.AddComponent<AudioSource>();
-			Go("SlowMo").AddComponent<SlowMo>();
-			Go("Water").AddComponent<UnderwaterEffects>().waterLevel = -10;
-			GameObject.Find("Weapons").AddComponent<AimWeapons>().targetType = Target.CameraFixedTarget;
-			extras?.Invoke();
-		});
-		Application.LoadLevel("StartMenu");
-		Engine.Step();
-		Application.LoadLevel("Level01");
-		Engine.Step(3);
-		return UnityEngine.Object.FindObjectOfType<Player>();
-	}
-}
-
 public class ThirdPersonTests : EngineTest
 {
 	[Fact]
 	public void TheCameraButtonSwitchesToTheHeadAndBackBehindThePlayer()
 	{
-		var p = LevelKit.ThirdPersonLevel();
+		var p = Play(frames: 3);
 		var cam = p.tpsCam.transform;
 		var head = p.tpsCam.fstTarget;
 		Input.SetButton("Camera", true);
@@ -248,7 +209,7 @@ public class ThirdPersonTests : EngineTest
 	[Fact]
 	public void ForwardMovesTheThirdPersonPlayerAndTheCameraKeepsBehind()
 	{
-		var p = LevelKit.ThirdPersonLevel();
+		var p = Play(frames: 3);
 		Input.SetKey(KeyCode.W, true);
 		Engine.Run(1f);
 		Assert.InRange(p.transform.position.z, 4.5f, 6f);
@@ -261,17 +222,17 @@ public class ThirdPersonTests : EngineTest
 	public void HeadLookControllerTurnsTheHeadChainTowardItsTarget()
 	{
 		Transform headBone = null, target = null;
-		var p = LevelKit.ThirdPersonLevel(() => {
+		var p = Play(() => {
 			var body = GameObject.Find("Body").transform;
-			var spine = LevelKit.Go("Spine", body, new Vector3(0, 1, 0));
-			var neck = LevelKit.Go("Neck", spine.transform, new Vector3(0, 0.4f, 0));
-			headBone = LevelKit.Go("HeadBone", neck.transform, new Vector3(0, 0.2f, 0)).transform;
-			target = LevelKit.Go("LookTarget", null, headBone.position + Quaternion.Euler(0, 60, 0) * Vector3.forward * 5).transform;
+			var spine = Go("Spine", body, new Vector3(0, 1, 0));
+			var neck = Go("Neck", spine.transform, new Vector3(0, 0.4f, 0));
+			headBone = Go("HeadBone", neck.transform, new Vector3(0, 0.2f, 0)).transform;
+			target = Go("LookTarget", null, headBone.position + Quaternion.Euler(0, 60, 0) * Vector3.forward * 5).transform;
 			var hlc = GameObject.Find("Player").GetComponent<HeadLookController>();
 			hlc.segments = new[] { new BendingSegment { firstTransform = spine.transform, lastTransform = headBone, thresholdAngleDifference = 0,
 				bendingMultiplier = 1, maxAngleDifference = 90, maxBendingAngle = 80, responsiveness = 5 } };
 			hlc.targetTransform = target;
-		});
+		}, 3);
 		Engine.Run(2f);
 		Assert.True(Vector3.Angle(headBone.forward, target.position - headBone.position) < 2f);
 		target.position = headBone.position + Quaternion.Euler(0, 120, 0) * Vector3.forward * 5;

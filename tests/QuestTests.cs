@@ -14,22 +14,17 @@ public class QuestTests : EngineTest
 	// quest); level adds the level's own objects before they wake.
 	static void Play(Action<LevelStatus> level, Action<QuestStatus> quest = null, Action<GameStatus> game = null)
 	{
-		Engine.RegisterScene("StartMenu", Scenes.StartMenu);
-		Engine.RegisterScene("Level01", () => { Scenes.Level(0); level?.Invoke(UnityEngine.Object.FindObjectOfType<LevelStatus>()); });
 		for (int i = 1; i <= 2; i++)
 		{
 			string name = "Quest0" + i;
 			Engine.RegisterScene(name, () => { var q = new GameObject(name).AddComponent<QuestStatus>(); q.questNameToShow = name; quest?.Invoke(q); });
 		}
 		Engine.RegisterScene("Score", () => new GameObject("Score"));
-		Application.LoadLevel("StartMenu");
-		Engine.Step(2);
-		var gs = UnityEngine.Object.FindObjectOfType<GameStatus>();
-		gs.arcadeMode = false;
-		gs.levels[0].quests = new[] { Q("Quest01", "Find the way"), Q("Quest02", "Go on") };
-		game?.Invoke(gs);
-		Application.LoadLevel("Level01");
-		Engine.Step(3);
+		LevelKit.Play(() => level?.Invoke(UnityEngine.Object.FindObjectOfType<LevelStatus>()), 3, gs => {
+			gs.arcadeMode = false;
+			gs.levels[0].quests = new[] { Q("Quest01", "Find the way"), Q("Quest02", "Go on") };
+			game?.Invoke(gs);
+		});
 	}
 
 	static Quests Q(string level, string task) => new Quests { level = level, questDescription = level, questTask = task, showTaskDelay = 0 };
@@ -52,7 +47,7 @@ public class QuestTests : EngineTest
 		var go = new GameObject("Enemy");
 		go.transform.position = at;
 		go.AddComponent<AudioSource>();
-		go.AddComponent<CapsuleCollider>();
+		go.AddComponent<CharacterController>();
 		var d = go.AddComponent<CharacterDamage>();
 		d.regenerateHealth = d.underwaterDamage = false;
 		return d;
@@ -318,7 +313,6 @@ public class QuestTests : EngineTest
 		Play(l =>
 		{
 			UnityEngine.Object.FindObjectOfType<Player>().gameObject.AddComponent<RecruitFriend>();
-			UnityEngine.Object.FindObjectOfType<MobileSkySystem>().gameObject.AddComponent<DayNightSounds>();
 			Trigger(0, new Vector3(3, 1, 0));
 			var box = new GameObject("Portal").AddComponent<BoxCollider>();
 			box.isTrigger = true;

@@ -1,19 +1,11 @@
 using UnityEngine;
 using Xunit;
+using static LevelKit;
 
 // Job 8: save and resume in quest mode. Level 1 has two quests; the first runs on level start and
 // the player completes it by walking into its trigger, which stores the resume point.
 public class SaveTests : EngineTest
 {
-	public SaveTests()
-	{
-		GameStatus.fade = GameStatus.isLoading = GameStatus.isAdShown = false;
-		GameStatus.currQuestIndex = -1;
-		GameStatus.currLevelTask = "";
-		GameStatus.addLevel = GameStatus.currAddLevel = "";
-		LevelStatus.introIsPlaying = false;
-	}
-
 	static void QuestMode(GameStatus gs)
 	{
 		gs.arcadeMode = false;
@@ -24,12 +16,7 @@ public class SaveTests : EngineTest
 	// New game in quest mode, with a Medkit (kept by SaveLoadState) placed in level 1.
 	static Player Play()
 	{
-		Engine.RegisterScene("Level01", () =>
-		{
-			Scenes.Level(0);
-			new GameObject("SlowMo").AddComponent<SlowMo>();
-			new GameObject("Medkit", typeof(SaveLoadState));
-		});
+		Engine.RegisterScene("Level01", () => { Scenes.Level(0); new GameObject("Medkit", typeof(SaveLoadState)); });
 		Engine.RegisterScene("Quest01", () =>
 		{
 			var goal = new GameObject("Quest", typeof(QuestStatus)).AddComponent<BoxCollider>();
@@ -45,7 +32,7 @@ public class SaveTests : EngineTest
 		return player;
 	}
 
-	static void ToMainMenu() { MenuTests.Key("escape"); MenuTests.Press("Main Menu"); Engine.Run(3); }
+	static void ToMainMenu() { Key("escape"); Press("Main Menu"); Engine.Run(3); }
 
 	[Fact]
 	public void SavedGameContinuesWithThePlayerStateAndTakenPickupsStayGone()
@@ -57,16 +44,16 @@ public class SaveTests : EngineTest
 		player.inventory[0].amount = 2;
 		player.transform.position = new Vector3(2, 0, 1);
 		Object.Destroy(GameObject.Find("Medkit"));
-		MenuTests.Key("escape");
-		MenuTests.Press("Save Game");
+		Key("escape");
+		Press("Save Game");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.InRange(PlayerPrefs.GetFloat("resumehitPoints"), 60f, 61f);
 		Assert.Equal(1, PlayerPrefs.GetInt("0Medkit"));
 
 		ToMainMenu();
-		MenuTests.Press("Load Game");
-		Assert.True(MenuTests.Shown("Load current"));
-		MenuTests.Press("Load current");
+		Press("Load Game");
+		Assert.True(Shown("Load current"));
+		Press("Load current");
 		Engine.Run(3);
 		Assert.Equal("Level01", Application.loadedLevelName);
 		player = Object.FindObjectOfType<Player>();
@@ -101,14 +88,14 @@ public class SaveTests : EngineTest
 	{
 		var player = Play();
 		Object.FindObjectOfType<GameStatus>().levels[0].quests[0].questState = QuestState.Activated;
-		MenuTests.Key("escape");
-		Assert.True(MenuTests.Shown("Continue"));
-		Assert.False(MenuTests.Shown("Save Game"));
-		MenuTests.Press("Continue");
+		Key("escape");
+		Assert.True(Shown("Continue"));
+		Assert.False(Shown("Save Game"));
+		Press("Continue");
 		Object.FindObjectOfType<GameStatus>().levels[0].quests[0].questState = QuestState.Done;
 		player.playerHealth.hitPoints = 8;
-		MenuTests.Key("escape");
-		Assert.False(MenuTests.Shown("Save Game"));
+		Key("escape");
+		Assert.False(Shown("Save Game"));
 	}
 
 	[Fact]
@@ -116,10 +103,10 @@ public class SaveTests : EngineTest
 	{
 		Play();
 		ToMainMenu();
-		Assert.True(MenuTests.Shown("Load Game"));
+		Assert.True(Shown("Load Game"));
 		Object.FindObjectOfType<GameStatus>().DeleteSaved();
 		Assert.False(PlayerPrefs.HasKey("resumeQuestIndex") || PlayerPrefs.HasKey("resumehitPoints") || PlayerPrefs.HasKey("Quest01") || PlayerPrefs.HasKey("Quest01number"));
 		Engine.Step(2);
-		Assert.False(MenuTests.Shown("Load Game"));
+		Assert.False(Shown("Load Game"));
 	}
 }

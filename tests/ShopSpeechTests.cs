@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static LevelKit;
 
 // Jobs 22 (shop) and 24 (speech), in the host's first level.
 public class ShopSpeechTests : EngineTest
@@ -9,11 +10,8 @@ public class ShopSpeechTests : EngineTest
 
 	void Level(System.Action<Player> setUp = null)
 	{
-		Scenes.RegisterAll();
-		Application.LoadLevel("StartMenu");
-		Engine.Step(2);
-		Application.LoadLevel("Level01");
-		Engine.Build(() => { player = LevelStatus.player; setUp?.Invoke(player); });
+		player = LevelKit.Play(frames: 0);
+		Engine.Build(() => setUp?.Invoke(player));
 		Engine.Step(3);
 		player.playerHealth.regenerateHealth = false;
 	}
@@ -22,10 +20,6 @@ public class ShopSpeechTests : EngineTest
 	{
 		for (int i = 0; i < frames; i++) { player.transform.position = at; Engine.Step(); }
 	}
-
-	static void Press(string text) { GUI.Press(text); Engine.Step(2); }
-
-	static bool Shown(string text) => GUI.drawn.Any(r => r.text == text);
 
 	static Texture Tex(string name) => new Texture2D(64, 64) { name = name };
 

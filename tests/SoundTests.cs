@@ -182,9 +182,7 @@ public class SoundTests : WorldTest
 		DayNightSounds d = null;
 		Level(() =>
 		{
-			new GameObject("Underwater").AddComponent<UnderwaterEffects>();
-			d = new GameObject("DayNight").AddComponent<DayNightSounds>();
-			d.daySoundsSource = new GameObject("Day").AddComponent<AudioSource>();
+			d = Object.FindObjectOfType<DayNightSounds>();
 			d.nightSoundsSource = new GameObject("Night").AddComponent<AudioSource>();
 			d.daySounds = new[] { Clip("birds", 30) };
 			d.nightSounds = new[] { Clip("crickets", 30) };

@@ -1,12 +1,13 @@
 using UnityEngine;
 using Xunit;
+using static LevelKit;
 
 // Jobs 17 (shooting), 18 (weapon switching and aiming) and 19 (melee) in the third-person level.
 public class WeaponTests : EngineTest
 {
 	static DamageReceiver Target(Vector3 at)
 	{
-		var box = LevelKit.Go("Target", null, at).AddComponent<BoxCollider>();
+		var box = Go("Target", null, at).AddComponent<BoxCollider>();
 		box.size = new Vector3(4, 4, 0.5f);
 		return box.gameObject.AddComponent<DamageReceiver>();
 	}
@@ -30,7 +31,7 @@ public class WeaponTests : EngineTest
 	{
 		DamageReceiver target = null;
 		var bullet = BulletPrefab();
-		var p = LevelKit.ThirdPersonLevel(() => target = Target(new Vector3(0, 1.5f, 4)));
+		var p = Play(() => target = Target(new Vector3(0, 1.5f, 4)), 3);
 		var gun = p.weapons[1].weapon;
 		gun.bullet[0] = bullet;
 		Fire(0.5f);
@@ -43,7 +44,7 @@ public class WeaponTests : EngineTest
 	[Fact]
 	public void SingleModeFiresOnceAPressAndBurstModeThrice()
 	{
-		var p = LevelKit.ThirdPersonLevel();
+		var p = Play(frames: 3);
 		var gun = p.weapons[1].weapon;
 		gun.burstMode = BurstMode.Single;
 		Fire(0.5f);
@@ -64,7 +65,7 @@ public class WeaponTests : EngineTest
 			h.AddComponent<EmptyHull>();
 			return h;
 		});
-		var p = LevelKit.ThirdPersonLevel();
+		var p = Play(frames: 3);
 		var gun = p.weapons[1].weapon;
 		gun.emptyHull = hull.GetComponent<Rigidbody>();
 		gun.throwPos = gun.transform;
@@ -82,7 +83,7 @@ public class WeaponTests : EngineTest
 	[Fact]
 	public void NumberKeysSwitchBetweenTheHandsAndTheGun()
 	{
-		var p = LevelKit.ThirdPersonLevel();
+		var p = Play(frames: 3);
 		var gun = p.weapons[1].weapon.gameObject;
 		Input.SetKey("`", true); Engine.Step(); Input.SetKey("`", false);
 		Engine.Run(1f);
@@ -98,7 +99,7 @@ public class WeaponTests : EngineTest
 	[Fact]
 	public void InThirdPersonTheWeaponsTurnTowardTheCameraAimPoint()
 	{
-		var p = LevelKit.ThirdPersonLevel();
+		var p = Play(frames: 3);
 		var weapons = p.playerWeapons.transform;
 		Input.SetButton("Fire2", true); Engine.Step(); Input.SetButton("Fire2", false);	// aim
 		Input.SetAxis("Mouse Y", 0.5f);	// tilts the view 0.7 degrees a frame (multiplier 0.14, sensitivity 10)
@@ -114,8 +115,8 @@ public class WeaponTests : EngineTest
 	public void AStrikePartDamagesWhatItTouchesOnlyWhileFiringThenCoolsDown()
 	{
 		DamageReceiver target = null;
-		var p = LevelKit.ThirdPersonLevel(() => {
-			var fist = LevelKit.Go("Fist", GameObject.Find("Body").transform, new Vector3(0, 1, 0.5f));
+		var p = Play(() => {
+			var fist = Go("Fist", GameObject.Find("Body").transform, new Vector3(0, 1, 0.5f));
 			var trigger = fist.AddComponent<SphereCollider>();
 			trigger.isTrigger = true;
 			trigger.radius = 0.3f;
@@ -124,7 +125,7 @@ public class WeaponTests : EngineTest
 			strike.damageLayers = -1;
 			target = Target(new Vector3(0, 1, 0.9f));
 			target.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-		});
+		}, 3);
 		Engine.Run(1f);
 		Assert.Equal(100, target.hitPoints);
 		Input.SetButton("Fire1", true);

@@ -1,13 +1,12 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static LevelKit;
 
 // Jobs 26-34 in a third-person level from host/Scenes.cs, each scene extended as a designer would.
 public abstract class ActorsLevelTest : EngineTest
 {
 	protected Player player;
-
-	protected static GameObject Go(string name, Vector3 pos, Transform parent = null) { var g = new GameObject(name); g.transform.parent = parent; g.transform.localPosition = pos; return g; }
 
 	protected static BoxCollider Box(string name, Vector3 pos, Vector3 size, bool trigger)
 	{
@@ -15,24 +14,7 @@ public abstract class ActorsLevelTest : EngineTest
 	}
 
 	// Level 1 with the designer's additions built into the same scene, then a frame for Start.
-	protected void Level(System.Action extra = null)
-	{
-		Scenes.RegisterAll();
-		Engine.RegisterScene("Test", () => {
-			Scenes.Level(0);
-			// The player's body gets a hit capsule, so sight lines to the player end on it.
-			var body = GameObject.FindWithTag("Player").AddComponent<CapsuleCollider>();
-			body.radius = 0.4f; body.height = 1.9f; body.center = new Vector3(0, 0.9f, 0); body.isTrigger = true;
-			extra?.Invoke();
-		});
-		Application.LoadLevel("StartMenu");
-		Engine.Step();
-		Application.LoadLevel("Test");
-		Engine.Step();
-		player = LevelStatus.player;
-	}
-
-	protected static void Press(string button) { Input.SetButton(button, true); Engine.Step(); Input.SetButton(button, false); Engine.Step(); }
+	protected void Level(System.Action extra = null) => player = LevelKit.Play(extra);
 }
 
 // Job 32 and the AStar route of issue 13.
@@ -104,8 +86,8 @@ public class SlowMoTests : ActorsLevelTest
 	[Fact]
 	public void KeypadEasesTimeAndPitchDownAndBack()
 	{
-		SlowMo slow = null;
-		Level(() => slow = Go("SlowMo", Vector3.zero).AddComponent<SlowMo>());
+		Level();
+		var slow = Object.FindObjectOfType<SlowMo>();
 		var music = Go("Music", Vector3.zero).AddComponent<AudioSource>();
 		var ui = Go("UiSound", Vector3.zero).AddComponent<AudioSource>(); ui.tag = "InCamera";
 		Input.SetKey("[-]", true); Engine.Step(); Input.SetKey("[-]", false);
@@ -200,12 +182,12 @@ public class DoorsTests : ActorsLevelTest
 		});
 		player.transform.position = new Vector3(5, 0, -3);
 		Engine.Step();
-		Press("Action");
+		Button("Action");
 		Engine.Run(2);
 		Assert.Equal(0f, door.doorL.localEulerAngles.z, 1);
 		player.transform.position = new Vector3(5, 0, 0);
 		Engine.Step();
-		Press("Action");
+		Button("Action");
 		Engine.Run(0.4f);
 		Assert.Equal(0f, door.doorL.localEulerAngles.z, 1);
 		Engine.Run(1.5f);
@@ -323,7 +305,7 @@ public class BombTests : ActorsLevelTest
 		Level(() => { BombAt(new Vector3(10, 0.25f, 2)); bomb.isTimedBomb = false; bomb.detonatorLength = 0; });
 		player.transform.position = new Vector3(10, 0, 0);
 		Engine.Step();
-		Press("Action");
+		Button("Action");
 		Engine.Run(0.5f);
 		Assert.Equal("Deactivating bomb...", player.playerGUI.infoTextGUI.text);
 		Engine.Run(3);
@@ -359,7 +341,6 @@ public class GoSleepTests : ActorsLevelTest
 	void SleepLevel(bool questActive)
 	{
 		Level(() => {
-			Go("SlowMo", Vector3.zero).AddComponent<SlowMo>();
 			var bed = Box("Bed", new Vector3(10, 1, 0), new Vector3(2, 2, 2), true);
 			sleep = bed.gameObject.AddComponent<GoSleep>();
 			sleep.enemyText = new[] { "Enemies are near!" };
@@ -422,14 +403,12 @@ public class WaterTests : ActorsLevelTest
 	void WaterLevelScene(System.Action extra = null)
 	{
 		Level(() => {
-			under = Go("Underwater", Vector3.zero).AddComponent<UnderwaterEffects>();
-			under.waterLevel = -10;
+			under = Object.FindObjectOfType<UnderwaterEffects>();
 			under.waterSurface = Go("Surface", new Vector3(0, -10, 0)).AddComponent<MeshRenderer>();
 			under.underwaterSurface = Go("UnderSurface", new Vector3(0, -10, 0)).AddComponent<MeshRenderer>();
 			under.uDensity = 0.2f;
 			// The ambience the sky system switches to the underwater reverb.
-			var amb = Go("Ambience", Vector3.zero).AddComponent<DayNightSounds>();
-			amb.daySoundsSource = amb.gameObject.AddComponent<AudioSource>();
+			var amb = Object.FindObjectOfType<DayNightSounds>();
 			amb.nightSoundsSource = Go("Night", Vector3.zero, amb.transform).AddComponent<AudioSource>();
 			amb.daySounds = amb.nightSounds = new[] { new AudioClip() };
 			GameObject.Find("Camera").AddComponent<AudioReverbZone>();

@@ -1,33 +1,15 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static LevelKit;
 
-// Shared by the world tests: the static level state they touch starts clean, and a level scene is at hand.
-public abstract class WorldTest : EngineTest, IDisposable
+// Shared by the world tests: lights, water effects and projectors on, and a level scene at hand.
+public abstract class WorldTest : EngineTest
 {
-	protected WorldTest() { Statics(true); Engine.log = null; /* another test class may have left its logger here */ }
-
-	void IDisposable.Dispose() { Statics(false); Dispose(); }
-
-	// Lights, water effects and projectors on while a world test runs; the game's defaults after it.
-	static void Statics(bool on)
-	{
-		LevelStatus.skySystem = null; LevelStatus.underwaterScript = null; LevelStatus.currCamera = null; LevelStatus.player = null;
-		LevelStatus.gameStatus = null; LevelStatus.fight = false; LevelStatus.introIsPlaying = false;
-		GameStatus.musicVolume = 1; GameStatus.enableLights = on; GameStatus.enableWaterEffects = on; GameStatus.projectorsAllowed = on;
-		GameStatus.useGyro = false; GameStatus.gyroSupported = false; GameStatus.fullVR = true;
-	}
+	protected WorldTest() { GameStatus.enableLights = GameStatus.enableWaterEffects = GameStatus.projectorsAllowed = true; }
 
 	// The StartMenu, then the first level of host/Scenes.cs with extras placed in it.
-	protected static void Level(Action extras)
-	{
-		Scenes.RegisterAll();
-		Engine.RegisterScene("WorldTest", () => { Scenes.Level(0); extras(); });
-		Application.LoadLevel("StartMenu");
-		Engine.Step();
-		Application.LoadLevel("WorldTest");
-		Engine.Step();
-	}
+	protected static void Level(Action extras) => LevelKit.Play(extras);
 
 	protected static AudioClip Clip(string name, float length) => new AudioClip { name = name, length = length };
 
@@ -46,13 +28,6 @@ public abstract class WorldTest : EngineTest, IDisposable
 // randomizers, collision helpers, other cameras, frame counters, the placing tool, particle scale.
 public class WorldTests : WorldTest
 {
-	static T Make<T>(string name, Vector3 at = default) where T : Component
-	{
-		var go = new GameObject(name);
-		go.transform.position = at;
-		return go.AddComponent<T>();
-	}
-
 	static Texture2D Gradient(Color from, Color to)
 	{
 		var t = new Texture2D(2, 1) { wrapMode = TextureWrapMode.Clamp };
