@@ -4,8 +4,8 @@
  * then applies head bob to headBobObject, builds the camera rotation and moves the crosshair.
  * LateUpdate5 does the down-sight step: it slides downSightObject so the weapon's sightTarget
  * lines up with the camera, and it drives the field of view and the optics messages. currentFOV,
- * taken at Start, is the base the zoom returns to, and Start also sets the game type to first
- * person.
+ * taken at Start, is the base the zoom returns to, and Awake sets the game type to first person
+ * (before LevelStatus picks the player's camera by it).
  */
 using UnityEngine;
 
@@ -70,6 +70,12 @@ public class FPSCamera : MonoBehaviour {
 	Vector3  camToParentDiff;
 	Vector3  downSightDump = Vector3.zero;
 
+	public virtual void  Awake (){
+		if (GameStatus.gameType != GameType.FirstPerson) {
+			GameStatus.gameType = GameType.FirstPerson;
+		}
+	}
+
 	public virtual void  Start (){
 		c = GetComponent<Camera>();
 		t = transform;
@@ -89,9 +95,6 @@ public class FPSCamera : MonoBehaviour {
 		// The parent's position in camera space, used to offset the camera onto the sight while
 		// shooting through a scope.
 		camToParentDiff = t.InverseTransformPoint(t.parent.position);
-		if (GameStatus.gameType != GameType.FirstPerson) {
-			GameStatus.gameType = GameType.FirstPerson;
-		}
 	}
 
 	public virtual void  Update (){

@@ -13,7 +13,6 @@ public class PlayerTests : EngineTest
 	{
 		Engine.RegisterScene("StartMenu", Scenes.StartMenu);
 		Engine.RegisterScene("Level", () => {
-			Go("LevelStatus").AddComponent<LevelStatus>();
 			Go("PauseMenu").AddComponent<AudioSource>().gameObject.AddComponent<PauseMenu>();
 			Go("Floor", null, new Vector3(0, -0.5f, 0)).AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
 			var cross = Go("Crosshair");
@@ -66,11 +65,11 @@ public class PlayerTests : EngineTest
 					walkAimAnim = clip("walkAim"), runAnim = clip("run"), runAimAnim = clip("runAim"), jumpingAnimation = jump, idleAnimations = new AnimationClip[0] };
 			}
 			arms.AddClip(jump, "jump");
+			Go("LevelStatus").AddComponent<LevelStatus>();
 			extras?.Invoke();
 		});
 		Application.LoadLevel("StartMenu");
 		Engine.Step();
-		GameStatus.gameType = GameType.FirstPerson;	// a first-person game (FPSCamera.Start sets it only after LevelStatus.Awake)
 		Application.LoadLevel("Level");
 		Engine.Step(3);
 		return UnityEngine.Object.FindObjectOfType<Player>();
