@@ -104,7 +104,7 @@ public class CharacterMotor : MonoBehaviour {
 			else if (hitNormal.y > 0) tr.position = new Vector3(before.x, tr.position.y + (hitNormal.x * d.x + hitNormal.z * d.z) / hitNormal.y, before.z);
 		}
 		Vector3 start = tr.position;
-		flags |= controller.Move(v * dt);
+		if (v != Vector3.zero) flags |= controller.Move(v * dt);	// a still move would leave the controller ungrounded
 		bool below = (flags & CollisionFlags.Below) != 0;
 		if (dt > 0 && controller.enabled) {
 			// Walls take their share of the horizontal velocity (a script that switched the
