@@ -14,7 +14,6 @@ namespace UnityEngine
 		internal bool additive;
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public sealed class Application
@@ -22,30 +21,21 @@ namespace UnityEngine
 		/// <summary>The platform the scripts see; a desktop player unless the host says otherwise.</summary>
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static string absoluteURL { get; set; } = "";
 		public static bool HasProLicense() { return false; }
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 
-		public static int loadedLevel { get { return Engine.loadedLevel; } }
 		public static string loadedLevelName { get { return Engine.loadedLevelName; } }
-		public static int levelCount { get { return Engine.sceneCount; } }
 		public static bool isLoadingLevel { get { return Engine.isLoading; } }
 
 		// A whole load destroys every object not kept by DontDestroyOnLoad; additive loads keep them.
 		public static void LoadLevel(string name) { Engine.Load(name, -1, false); }
-		public static void LoadLevel(int index) { Engine.Load(null, index, false); }
 		public static void LoadLevelAdditive(string name) { Engine.Load(name, -1, true); }
-		public static void LoadLevelAdditive(int index) { Engine.Load(null, index, true); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.Load(name, -1, false); }
-		public static AsyncOperation LoadLevelAsync(int index) { return Engine.Load(null, index, false); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Engine.Load(name, -1, true); }
-		public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Engine.Load(null, index, true); }
 
 		public static bool CanStreamedLevelBeLoaded(string name) { return Engine.SceneIndex(name) >= 0; }
-		public static bool CanStreamedLevelBeLoaded(int index) { return Engine.SceneName(index) != null; }
 		public static float GetStreamProgressForLevel(string name) { return CanStreamedLevelBeLoaded(name) ? 1 : 0; }
-		public static float GetStreamProgressForLevel(int index) { return CanStreamedLevelBeLoaded(index) ? 1 : 0; }
 
 		/// <summary>Ends the loop: sets Engine.quit, sends OnApplicationQuit and saves PlayerPrefs.</summary>
 		public static void Quit()

@@ -9,7 +9,7 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public int samples, channels = 1, frequency = 44100;
+		public int samples, frequency = 44100;
 		/// <summary>Seconds: samples over frequency (hosts and tests set it).</summary>
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } set { samples = (int)System.Math.Round(value * frequency); } }
 	}

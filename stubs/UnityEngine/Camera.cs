@@ -65,7 +65,6 @@ namespace UnityEngine
 			return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
 		}
 		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 		/// <summary>From the near plane through the viewport point, away from the camera.</summary>
 		public Ray ViewportPointToRay(Vector3 position)
 		{

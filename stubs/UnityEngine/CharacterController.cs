@@ -10,7 +10,6 @@ namespace UnityEngine
 		public Collider collider { get; internal set; }
 		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
 		public Vector3 moveDirection { get; internal set; }
@@ -26,7 +25,6 @@ namespace UnityEngine
 		public CollisionFlags collisionFlags { get; private set; }
 		public bool isGrounded { get { return (collisionFlags & CollisionFlags.Below) != 0; } }
 		public Vector3 velocity { get; private set; }
-		float fall;
 		bool stood;
 
 		internal override bool DetectsCollisions() { return detectCollisions; }
@@ -97,14 +95,6 @@ namespace UnityEngine
 				me = GetShape(); moved = true;
 			}
 			return moved;
-		}
-
-		/// <summary>Moves at speed across the ground, falling by gravity; answers isGrounded.</summary>
-		public bool SimpleMove(Vector3 speed)
-		{
-			fall = (isGrounded ? 0 : fall) + Physics.gravity.y * Time.deltaTime;
-			Move(new Vector3(speed.x, fall, speed.z) * Time.deltaTime);
-			return isGrounded;
 		}
 	}
 }

@@ -50,14 +50,6 @@ namespace UnityEngine
 
 		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
 
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			hitInfo = new RaycastHit(); Shape s = GetShape(); float t; Vector3 n;
-			if (s == null || !enabled || !gameObject.activeInHierarchy || !s.Ray(ray.origin, ray.direction, out t, out n) || t > maxDistance) return false;
-			hitInfo = new RaycastHit { col = this, point = ray.origin + ray.direction * t, normal = n, distance = t };
-			return true;
-		}
-
 		internal static float MaxAbs(float a, float b) { return Math.Max(Math.Abs(a), Math.Abs(b)); }
 	}
 
@@ -134,7 +126,6 @@ namespace UnityEngine
 		WheelHit ground;
 
 		public float rpm { get { return turn; } }
-		public bool isGrounded { get { return grounded; } }
 		public bool GetGroundHit(out WheelHit hit) { hit = ground; return grounded; }
 
 		internal void Step(float dt)

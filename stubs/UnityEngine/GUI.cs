@@ -18,15 +18,12 @@ namespace UnityEngine
 
 	public class GUIContent
 	{
-		public string text = "", tooltip = "";
+		public string text = "";
 		public Texture image;
 		public static GUIContent none = new GUIContent("");
 		public GUIContent() {}
 		public GUIContent(string text) { this.text = text ?? ""; }
 		public GUIContent(Texture image) { this.image = image; }
-		public GUIContent(string text, Texture image) { this.text = text ?? ""; this.image = image; }
-		public GUIContent(string text, string tooltip) { this.text = text ?? ""; this.tooltip = tooltip ?? ""; }
-		public GUIContent(GUIContent src) { text = src.text; image = src.image; tooltip = src.tooltip; }
 		// What the GUI shows: the text, else the image's name.
 		internal string Shown { get { return text != "" ? text : image != null ? image.name : ""; } }
 	}
@@ -42,11 +39,9 @@ namespace UnityEngine
 		static Vector2 origin;
 		static Stack<Vector2> groups = new Stack<Vector2>();
 
-		public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
+		public static Color color = Color.white;
 		public static bool enabled = true, changed;
 		public static Matrix4x4 matrix = Matrix4x4.identity;
-		public static int depth;
-		public static string tooltip = "";
 		public static GUISkin skin { get { return current != null ? current : builtin ?? (builtin = new GUISkin()); } set { current = value; } }
 
 		// Host/test side: the first clickable control showing text (its text, image name, or the style name of an
@@ -58,7 +53,7 @@ namespace UnityEngine
 		{
 			drawn = new List<GUIRecord>(); frame = new List<GUIRecord>();
 			pressNext.Clear(); pressNow.Clear(); valueNext.Clear(); valueNow.Clear();
-			current = null; builtin = null; depth = 0; tooltip = "";
+			current = null; builtin = null;
 			Screen.Reset();
 			BeginOnGUI();
 		}
@@ -76,7 +71,7 @@ namespace UnityEngine
 		internal static void BeginOnGUI()
 		{
 			current = null; matrix = Matrix4x4.identity; enabled = true; changed = false;
-			color = backgroundColor = contentColor = Color.white;
+			color = Color.white;
 			origin = Vector2.zero; groups.Clear(); GUILayout.Clear();
 		}
 
@@ -129,40 +124,24 @@ namespace UnityEngine
 		}
 
 		public static void Label(Rect position, string text) { Label(position, new GUIContent(text), skin.label); }
-		public static void Label(Rect position, Texture image) { Label(position, new GUIContent(image), skin.label); }
-		public static void Label(Rect position, GUIContent content) { Label(position, content, skin.label); }
 		public static void Label(Rect position, string text, GUIStyle style) { Label(position, new GUIContent(text), style); }
-		public static void Label(Rect position, Texture image, GUIStyle style) { Label(position, new GUIContent(image), style); }
 		public static void Label(Rect position, GUIContent content, GUIStyle style) { Record("Label", content.Shown, position); }
 
-		public static void Box(Rect position, string text) { Box(position, new GUIContent(text), skin.box); }
-		public static void Box(Rect position, GUIContent content) { Box(position, content, skin.box); }
-		public static void Box(Rect position, string text, GUIStyle style) { Box(position, new GUIContent(text), style); }
 		public static void Box(Rect position, GUIContent content, GUIStyle style) { Record("Box", content.Shown, position); }
 
 		public static void DrawTexture(Rect position, Texture image) { DrawTexture(position, image, ScaleMode.StretchToFill, true, 0); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { DrawTexture(position, image, scaleMode, true, 0); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { DrawTexture(position, image, scaleMode, alphaBlend, 0); }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect)
 		{
 			Record("DrawTexture", image != null ? image.name : "", position);
 		}
 
-		public static bool Button(Rect position, string text) { return Button(position, new GUIContent(text), skin.button); }
-		public static bool Button(Rect position, Texture image) { return Button(position, new GUIContent(image), skin.button); }
-		public static bool Button(Rect position, GUIContent content) { return Button(position, content, skin.button); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, new GUIContent(text), style); }
-		public static bool Button(Rect position, Texture image, GUIStyle style) { return Button(position, new GUIContent(image), style); }
 		public static bool Button(Rect position, GUIContent content, GUIStyle style)
 		{
 			Record("Button", content.Shown, position);
 			return Clicked(content, style, position);
 		}
 
-		public static bool Toggle(Rect position, bool value, string text) { return Toggle(position, value, new GUIContent(text), skin.toggle); }
-		public static bool Toggle(Rect position, bool value, Texture image) { return Toggle(position, value, new GUIContent(image), skin.toggle); }
-		public static bool Toggle(Rect position, bool value, GUIContent content) { return Toggle(position, value, content, skin.toggle); }
-		public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return Toggle(position, value, new GUIContent(text), style); }
 		public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style)
 		{
 			if (Clicked(content, style, position)) value = !value;
@@ -170,10 +149,6 @@ namespace UnityEngine
 			return value;
 		}
 
-		public static int Toolbar(Rect position, int selected, string[] texts) { return Toolbar(position, selected, Contents(texts), skin.button); }
-		public static int Toolbar(Rect position, int selected, Texture[] images) { return Toolbar(position, selected, Contents(images), skin.button); }
-		public static int Toolbar(Rect position, int selected, GUIContent[] contents) { return Toolbar(position, selected, contents, skin.button); }
-		public static int Toolbar(Rect position, int selected, string[] texts, GUIStyle style) { return Toolbar(position, selected, Contents(texts), style); }
 		public static int Toolbar(Rect position, int selected, GUIContent[] contents, GUIStyle style)
 		{
 			float w = contents.Length > 0 ? position.width / contents.Length : 0;
@@ -188,11 +163,8 @@ namespace UnityEngine
 		}
 
 		internal static GUIContent[] Contents(string[] texts) { return System.Array.ConvertAll(texts ?? new string[0], t => new GUIContent(t)); }
-		internal static GUIContent[] Contents(Texture[] images) { return System.Array.ConvertAll(images ?? new Texture[0], t => new GUIContent(t)); }
 
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return Slider("HorizontalSlider", position, value, leftValue, rightValue); }
-		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb) { return Slider("HorizontalSlider", position, value, leftValue, rightValue); }
-		public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) { return Slider("VerticalSlider", position, value, topValue, bottomValue); }
 
 		static float Slider(string kind, Rect position, float value, float a, float b)
 		{

@@ -10,23 +10,17 @@ namespace UnityEngine
 	{
 		public Material material;
 		public int fontSize;
-		public Font() {}
-		public Font(string name) { this.name = name; }
 	}
 
 	public class GUIElement : Behaviour
 	{
 		// The rect on screen in pixels, y up (like Input.mousePosition).
 		public virtual Rect GetScreenRect() { return new Rect(); }
-		public Rect GetScreenRect(Camera camera) { return GetScreenRect(); }
-		public bool HitTest(Vector3 screenPosition) { Rect r = GetScreenRect(); return screenPosition.x >= r.x && screenPosition.x < r.x + r.width && screenPosition.y >= r.y && screenPosition.y < r.y + r.height; }
-		public bool HitTest(Vector3 screenPosition, Camera camera) { return HitTest(screenPosition); }
 	}
 
 	public class GUIText : GUIElement
 	{
 		public string text = "";
-		public Color color = Color.white;
 		public Font font;
 		Material mat;
 		// The assigned material, else the font's, else (as with Unity's built-in font) one of its own.
@@ -36,12 +30,8 @@ namespace UnityEngine
 			set { mat = value; }
 		}
 		public int fontSize;
-		public FontStyle fontStyle;
 		public TextAnchor anchor;
-		public TextAlignment alignment;
 		public Vector2 pixelOffset;
-		public float lineSpacing = 1, tabSize = 4;
-		public bool richText = true;
 
 		// The text's estimated box placed by its anchor at the transform's viewport position plus pixelOffset.
 		public override Rect GetScreenRect()
@@ -59,7 +49,6 @@ namespace UnityEngine
 		public Texture texture;
 		public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 		public Rect pixelInset;
-		public RectOffset border = new RectOffset();
 
 		// The transform's scale (as a fraction of the screen) centred on its viewport position, plus pixelInset.
 		public override Rect GetScreenRect()

@@ -18,9 +18,6 @@ namespace UnityEngine
 		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
 		public int horizontal { get { return left + right; } }
 		public int vertical { get { return top + bottom; } }
-		public Rect Add(Rect rect) { return new Rect(rect.x - left, rect.y - top, rect.width + horizontal, rect.height + vertical); }
-		public Rect Remove(Rect rect) { return new Rect(rect.x + left, rect.y + top, rect.width - horizontal, rect.height - vertical); }
-		internal RectOffset Copy() { return new RectOffset(left, right, top, bottom); }
 	}
 
 	[Serializable]
@@ -28,38 +25,22 @@ namespace UnityEngine
 	{
 		public Texture2D background;
 		public Color textColor = Color.black;
-		internal GUIStyleState Copy() { return new GUIStyleState { background = background, textColor = textColor }; }
 	}
 
 	[Serializable]
 	public class GUIStyle
 	{
 		public string name = "";
-		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState(),
-			onNormal = new GUIStyleState(), onHover = new GUIStyleState(), onActive = new GUIStyleState(), onFocused = new GUIStyleState();
-		public RectOffset border = new RectOffset(), margin = new RectOffset(), padding = new RectOffset(), overflow = new RectOffset();
+		public GUIStyleState normal = new GUIStyleState();
+		public RectOffset margin = new RectOffset(), padding = new RectOffset();
 		public Font font;
 		public int fontSize;
-		public FontStyle fontStyle;
-		public TextAnchor alignment;
-		public bool wordWrap, richText = true, stretchWidth = true, stretchHeight;
-		public TextClipping clipping;
+		public bool wordWrap;
 		public ImagePosition imagePosition;
-		public Vector2 contentOffset;
 		public float fixedWidth, fixedHeight;
 		public static GUIStyle none { get { return new GUIStyle(); } }
 
 		public GUIStyle() {}
-		public GUIStyle(GUIStyle other)
-		{
-			name = other.name; font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment;
-			wordWrap = other.wordWrap; richText = other.richText; stretchWidth = other.stretchWidth; stretchHeight = other.stretchHeight;
-			clipping = other.clipping; imagePosition = other.imagePosition; contentOffset = other.contentOffset;
-			fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
-			normal = other.normal.Copy(); hover = other.hover.Copy(); active = other.active.Copy(); focused = other.focused.Copy();
-			onNormal = other.onNormal.Copy(); onHover = other.onHover.Copy(); onActive = other.onActive.Copy(); onFocused = other.onFocused.Copy();
-			border = other.border.Copy(); margin = other.margin.Copy(); padding = other.padding.Copy(); overflow = other.overflow.Copy();
-		}
 
 		// The style of that name in the current skin.
 		public static implicit operator GUIStyle(string str) { return GUI.skin.GetStyle(str); }
@@ -82,21 +63,11 @@ namespace UnityEngine
 			return new Vector2(fixedWidth > 0 ? fixedWidth : w + padding.horizontal, fixedHeight > 0 ? fixedHeight : h + padding.vertical);
 		}
 
-		// Height with the text wrapped into width when wordWrap is on.
-		public float CalcHeight(GUIContent content, float width)
-		{
-			if (fixedHeight > 0) return fixedHeight;
-			Vector2 s = CalcSize(content);
-			if (!wordWrap || width <= padding.horizontal || s.x <= width) return s.y;
-			return s.y + Mathf.Ceil((s.x - padding.horizontal) / (width - padding.horizontal) - 1) * lineHeight;
-		}
-
 		public override string ToString() { return name; }
 	}
 
 	public class GUISkin : Object
 	{
-		public Font font;
 		public GUIStyle box = Style("box", 6, 6, 6, 6), button = Style("button", 6, 6, 3, 3), toggle = Style("toggle", 14, 0, 3, 3),
 			label = Style("label", 2, 2, 1, 2), textField = Style("textfield", 3, 3, 3, 3), textArea = Style("textarea", 3, 3, 3, 3),
 			window = Style("window", 8, 8, 18, 8), horizontalSlider = Style("horizontalslider", 0, 0, 0, 0), horizontalSliderThumb = Style("horizontalsliderthumb", 0, 0, 0, 0),

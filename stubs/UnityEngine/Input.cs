@@ -49,9 +49,8 @@ namespace UnityEngine
 	public class Gyroscope
 	{
 		public Quaternion attitude = Quaternion.identity;
-		public Vector3 rotationRate, rotationRateUnbiased, gravity = new Vector3(0, -1, 0), userAcceleration;
+		public Vector3 rotationRateUnbiased;
 		public bool enabled;
-		public float updateInterval = 0.0167f;
 	}
 
 	public class Input
@@ -79,7 +78,7 @@ namespace UnityEngine
 		public static Vector3 mousePosition;
 		public static Vector3 acceleration;
 		public static Gyroscope gyro = new Gyroscope();
-		public static bool touchSupported, multiTouchEnabled = true;
+		public static bool touchSupported;
 
 		// Host/test side.
 		public static void SetKey(KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
@@ -182,22 +181,17 @@ namespace UnityEngine
 			return k.ToString().ToLowerInvariant();
 		}
 
-		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 		public static bool GetKey(string name) { return keys.Contains(Key(name)); }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKeyDown(string name) { return keysDown.Contains(Key(name)); }
-		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-		public static bool GetKeyUp(string name) { return keysUp.Contains(Key(name)); }
 
 		public static bool GetButton(string buttonName) { return HeldButtons().Contains(buttonName); }
 		public static bool GetButtonDown(string buttonName) { return buttonsDown.Contains(buttonName); }
-		public static bool GetButtonUp(string buttonName) { return buttonsUp.Contains(buttonName); }
 
 		public static bool GetMouseButton(int button) { return keys.Contains(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return keysDown.Contains(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return keysUp.Contains(KeyCode.Mouse0 + button); }
 
-		public static bool anyKey { get { return keys.Count > 0 || buttons.Count > 0; } }
 		public static bool anyKeyDown { get { return keysDown.Count > 0 || buttonsDown.Count > 0; } }
 
 		// A set value wins; "Horizontal" and "Vertical" otherwise follow the arrows and WASD. No smoothing.
@@ -209,7 +203,6 @@ namespace UnityEngine
 			if (axisName == "Vertical") return Pair(KeyCode.UpArrow, KeyCode.W) - Pair(KeyCode.DownArrow, KeyCode.S);
 			return 0;
 		}
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		static float Pair(KeyCode a, KeyCode b) { return keys.Contains(a) || keys.Contains(b) ? 1 : 0; }
 
 		public static int touchCount { get { return touchList.Count; } }

@@ -28,13 +28,9 @@ namespace UnityEngine.AI
 		}
 		public bool hasPath { get { return has; } }
 		public bool pathPending { get { return false; } }
-		public bool isOnNavMesh { get { return enabled && gameObject.activeInHierarchy; } }
 		public float remainingDistance { get { return has ? Vector3.Distance(transform.position, target) : 0f; } }
 		public Vector3 steeringTarget { get { return has ? target : transform.position; } }
 		public void ResetPath() { has = false; path.corners = new Vector3[0]; velocity = desiredVelocity = Vector3.zero; }
-		public void Stop() { isStopped = true; }
-		public void Resume() { isStopped = false; }
-		public bool Warp(Vector3 newPosition) { transform.position = nextPosition = newPosition; if (has) path.corners[0] = newPosition; return true; }
 
 		internal override void EngineUpdate()
 		{

@@ -33,8 +33,6 @@ namespace UnityEngine
 	{
 		public Vector3 relativeVelocity { get; internal set; }
 		public Collider collider { get; internal set; }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public ContactPoint[] contacts { get; internal set; }
 	}
@@ -79,13 +77,6 @@ namespace UnityEngine
 		{
 			Vector3 ab = b - a; float l = ab.sqrMagnitude;
 			return l < 1e-12f ? a : a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / l);
-		}
-
-		public Vector3 Closest(Vector3 p)
-		{
-			if (box) return ClampBox(p);
-			Vector3 s = OnSegment(p), d = p - s; float m = d.magnitude;
-			return m <= r ? p : s + d / m * r;
 		}
 
 		// Minimum of a convex function on [0,1].
@@ -193,7 +184,7 @@ namespace UnityEngine
 
 	public class Physics
 	{
-		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+		public const int DefaultRaycastLayers = -5, AllLayers = -1;
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
 		internal struct Pair : IEquatable<Pair>
@@ -225,8 +216,6 @@ namespace UnityEngine
 			if (collider1 == null || collider2 == null) return;
 			if (ignore) ignored.Add(new Pair(collider1, collider2)); else ignored.Remove(new Pair(collider1, collider2));
 		}
-		public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { ignoredLayers[layer1, layer2] = ignoredLayers[layer2, layer1] = ignore; }
 
 		/// <summary>Whether two colliders may touch at all (IgnoreCollision, the layer matrix, one rigidbody; a controller
 		/// and the colliders on its object and children, which move with it).</summary>
@@ -286,15 +275,7 @@ namespace UnityEngine
 		{
 			return Cast(origin, direction, maxDistance, layerMask, out hitInfo, null, null);
 		}
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Raycast(ray.origin, ray.direction, maxDistance, layerMask); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Cast(ray.origin, ray.direction, maxDistance, layerMask, out hitInfo, null, null); }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			var all = new List<RaycastHit>(); RaycastHit h;
-			Cast(origin, direction, maxDistance, layerMask, out h, all, null);
-			return all.ToArray();
-		}
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask); }
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) { return Raycast(start, end - start, (end - start).magnitude, layerMask); }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers) { return Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask); }
 

@@ -79,15 +79,7 @@ namespace UnityEngine
 
 	public class Mesh : Object
 	{
-		Vector3[] verts = new Vector3[0];
 		public Bounds bounds;
-		/// <summary>Setting the vertices recalculates the bounds.</summary>
-		public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); RecalculateBounds(); } }
-		public void RecalculateBounds()
-		{
-			bounds = new Bounds(verts.Length > 0 ? verts[0] : Vector3.zero, Vector3.zero);
-			foreach (var v in verts) bounds.Encapsulate(v);
-		}
 	}
 
 	public class Renderer : Component

@@ -18,10 +18,7 @@ namespace UnityEngine
 			set { constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation; }
 		}
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public Vector3 worldCenterOfMass { get { return transform.position + transform.rotation * centerOfMass; } }
-		public void MovePosition(Vector3 position) { this.position = position; }
-		public void MoveRotation(Quaternion rot) { rotation = rot; }
 		public Vector3 GetPointVelocity(Vector3 worldPoint) { return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass); }
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -29,7 +26,6 @@ namespace UnityEngine
 			float m = mode == ForceMode.Force || mode == ForceMode.Impulse ? Math.Max(mass, 1e-7f) : 1f;
 			if (mode == ForceMode.Force || mode == ForceMode.Acceleration) accel += force / m; else dv += force / m;
 		}
-		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.rotation * force, mode); }
 		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
 		{
 			float i = mode == ForceMode.Force || mode == ForceMode.Impulse ? Inertia() : 1f;

@@ -15,7 +15,7 @@ namespace UnityEngine
 
 	public sealed class SleepTimeout
 	{
-		public const int NeverSleep = -1, SystemSetting = -2;
+		public const int SystemSetting = -2;
 	}
 
 	public sealed class Screen
@@ -24,7 +24,7 @@ namespace UnityEngine
 		// Settable by the host and tests (default 1024x768, windowed).
 		public static int width = 1024, height = 768;
 		public static float dpi = 96;
-		public static bool fullScreen, lockCursor, showCursor = true;
+		public static bool fullScreen, lockCursor;
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		// The modes the display offers: what the host or a test sets, else only the current one.
@@ -32,7 +32,7 @@ namespace UnityEngine
 		// Back to the defaults (GUI.Reset, so Engine.Reset, calls it), with the quality level and device answers.
 		internal static void Reset()
 		{
-			width = 1024; height = 768; dpi = 96; fullScreen = lockCursor = false; showCursor = true;
+			width = 1024; height = 768; dpi = 96; fullScreen = lockCursor = false;
 			sleepTimeout = SleepTimeout.SystemSetting; modes = null; QualitySettings.SetQualityLevel(3);
 			SystemInfo.supportsGyroscope = SystemInfo.supportsAccelerometer = false;
 		}
@@ -68,7 +68,6 @@ namespace UnityEngine
 			}
 		}
 		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
-		public static string deviceName { get { return Environment.MachineName; } }
 		// Nothing is rendered: the graphics device is a null one, as in a player run without graphics.
 		public static string graphicsDeviceName { get { return "Null Device"; } }
 		public static string graphicsDeviceVendor { get { return "None"; } }

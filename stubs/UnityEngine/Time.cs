@@ -14,14 +14,11 @@ namespace UnityEngine
 		/// <summary>Scaled time at the start of this frame (in FixedUpdate: of this fixed step).</summary>
 		public static float time { get { return (float)(Engine.inFixed ? fixedT : t); } }
 		public static float deltaTime { get { return Engine.inFixed ? fixedDt : dt; } }
-		public static float fixedTime { get { return (float)fixedT; } }
 		public static float fixedDeltaTime { get { return fixedDt; } set { fixedDt = value; } }
 		public static float timeScale { get { return scale; } set { scale = value < 0 ? 0 : value; } }
 		/// <summary>0 while a level loads and in the first frame after it.</summary>
 		public static float timeSinceLevelLoad { get { return (float)(t - levelLoadT); } }
 		public static float realtimeSinceStartup { get { return (float)unscaled; } }
-		public static float unscaledTime { get { return (float)unscaled; } }
-		public static float unscaledDeltaTime { get { return Engine.frameTime; } }
 		public static int frameCount { get { return frames; } }
 	}
 }
