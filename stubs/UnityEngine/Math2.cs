@@ -161,5 +161,5 @@ namespace UnityEngine
 		public Vector3 origin { get { return o; } set { o = value; } }
 		public Vector3 direction { get { return d; } set { d = value.normalized; } }
 		public override string ToString() { return "Origin: " + o + ", Dir: " + d; }
-	
+	}
 }
