@@ -78,7 +78,7 @@ public class EnemyMassRespawn : MonoBehaviour
     private bool respawnDelay;
     private int day = 1;
     private int counter;
-    private int enemyIndex;
+    [HideInInspector]public int enemyIndex;
     private int randomNumber;
 
 
@@ -181,7 +181,9 @@ public class EnemyMassRespawn : MonoBehaviour
         // enableMinRange must stay below disableRange, or a character could be disabled and
         // re-enabled on alternate checks. Example: 250 against 200 becomes 150.
         enableMinRange   = enableMinRange < disableRange ? enableMinRange : disableRange * 0.75f;
-        SetRandom();
+        // The first wave may already be rolled by LevelStatus, which counts it.
+        if(numberOfEnemies == 0)
+            SetRandom();
         RunAgain();
     }
 

@@ -74,7 +74,7 @@ public class EnemyRespawn : MonoBehaviour {
 	bool respawnDelay;
 	int day = 1;
 	int counter;
-	int enemyIndex;
+	[HideInInspector] public int enemyIndex;
 	int randomNumber;
 	
 	public void OnEnable () {
@@ -137,7 +137,8 @@ public class EnemyRespawn : MonoBehaviour {
 			// The enable threshold must stay below the disable threshold, or units would switch on
 			// and off every check. With disableRange 200, an invalid value becomes 150.
 			if (!(enableMinRange < disableRange)) enableMinRange = disableRange * 0.75f;
-			SetRandom();
+			// The first wave may already be rolled by LevelStatus, which counts it.
+			if (numberOfEnemies == 0) SetRandom();
 			RunAgain();
 		}
  	}

@@ -195,6 +195,7 @@ public class LevelStatus : MonoBehaviour
 	//MISC.
 	//////////////////////////////
 	private bool unlocked;
+	private bool exitUnlocked;
 	private bool busy;
 	private bool isLoading;
 	[System.NonSerialized]
@@ -211,6 +212,24 @@ public class LevelStatus : MonoBehaviour
 		skySystem = FindObjectOfType(typeof(MobileSkySystem)) as MobileSkySystem;
 		underwaterScript = FindObjectOfType(typeof(UnderwaterEffects)) as UnderwaterEffects;
 		player = FindObjectOfType(typeof(Player)) as Player;
+		enemySpawns = FindObjectsOfType(typeof(EnemyRespawn)) as EnemyRespawn[];
+		enemyMassSpawns = FindObjectsOfType(typeof(EnemyMassRespawn)) as EnemyMassRespawn[];
+		pickups = FindObjectsOfType(typeof(Pickup)) as Pickup[];
+		
+		//Count the enemies and bosses of the spawners' first waves and the items of the pickups
+		foreach (var s in enemySpawns)
+		{
+			s.SetRandom();
+			CountSpawns(s.numberOfEnemies, s.randomEnemy[s.enemyIndex].enemyPrefab, s.IsBoss);
+		}
+		foreach (var s in enemyMassSpawns)
+		{
+			s.SetRandom();
+			CountSpawns(s.numberOfEnemies, s.randomEnemy[s.enemyIndex].enemyPrefab, s.IsBoss);
+		}
+		foreach (var p in pickups)
+			if (p.pickupType == PickupType.Item)
+				itemsInPickups++;
 		
 		//Get main camera
 		if(Camera.main != null)
@@ -328,6 +347,24 @@ public class LevelStatus : MonoBehaviour
 			// the last level would carry over.
 			aiZone = 1;
 			questsCompleted=false;
+		}
+	}
+	
+	/// <summary>
+	/// Counts a wave of spawned units as the spawner tells them: bosses, else enemies; friends count in neither.
+	/// Each unit is one of the group's prefabs, in turn.
+	/// </summary>
+	void CountSpawns(int number, GameObject[] prefabs, System.Func<GameObject, bool> isBoss)
+	{
+		for (var i = 0; i < number; i++)
+		{
+			var unit = prefabs[i % prefabs.Length];
+			var cd = unit.GetComponent<CharacterDamage>();
+			var dr = unit.GetComponent<DamageReceiver>();
+			if (isBoss(unit))
+				bossesInSpawns++;
+			else if (cd != null ? cd.isEnemy : dr != null && dr.isEnemy)
+				enemiesInSpawns++;
 		}
 	}
 	
@@ -731,11 +768,9 @@ public class LevelStatus : MonoBehaviour
 				player.InfoText("Money + "+score);
 			
 			// Reaching scoreNeeded unlocks the exit whatever other objectives are set. A
-			// scoreNeeded of 0 turns this route off.
-			if(scoreNeeded > 0 && GameStatus.levelScore >= scoreNeeded)
+			// scoreNeeded of 0 turns this route off. The unlock starts once.
+			if(scoreNeeded > 0 && GameStatus.levelScore >= scoreNeeded && !exitUnlocked)
 			{
-				// Nothing checks unlocked here, so every positive score at or over the threshold
-				// starts UnlockLevelExit again.
 				StartCoroutine(UnlockLevelExit());
 				unlocked = true;
 			}
@@ -766,6 +801,7 @@ public class LevelStatus : MonoBehaviour
 	/// </returns>
 	public virtual IEnumerator UnlockLevelExit()
 	{
+		exitUnlocked = true;
 		//Play exit gateway animation and sound or hide game object
 		if(exitGateway != null)
 		{

@@ -73,8 +73,10 @@ public class LevelFlowTests : EngineTest
 	[Fact]
 	public void ReachingTheScoreNeededUnlocksTheExitWhateverElseIsLeft()
 	{
+		CharacterDamage enemy = null;
 		Play(l =>
 		{
+			enemy = Character("Enemy", new Vector3(10, 0, 10), true, 100);
 			l.needToKillAllEnemies = true;
 			l.enemiesOnLevel = 5;
 			l.scoreNeeded = 100;
@@ -89,9 +91,42 @@ public class LevelFlowTests : EngineTest
 		Walk(new Vector3(3, 0, 0));
 		Assert.Equal(100, GameStatus.levelScore);
 		Assert.Equal("Level Completed", Info());
+		Engine.Run(0.5f);
+		Kill(enemy.gameObject);
 		Engine.Run(4f);
 		Assert.Equal("Score", Application.loadedLevelName);
 		Assert.Equal(100, GameStatus.totalScore);
+		Assert.Equal(0, GameStatus.totalEnemiesKilled);
+	}
+
+	[Fact]
+	public void WithNoTotalsSetTheLevelCountsItsSpawnersEnemiesAndBossesAndItsItemPickups()
+	{
+		Play(l =>
+		{
+			l.needToFindAllItems = true;
+			var soldier = Engine.BuildPrefab(() => Character("Soldier", Vector3.zero, true, 10).gameObject);
+			var boss = Engine.BuildPrefab(() => { var d = Character("Boss", Vector3.zero, false, 10); d.isBoss = true; return d.gameObject; });
+			var spawn = new GameObject("EnemyRespawn").AddComponent<EnemyRespawn>();
+			spawn.randomEnemy = new[] { new RandomEnemy { enemyPrefab = new[] { soldier, soldier, boss }, respawnPoint = new[] { new GameObject("SpawnPoint") } } };
+			foreach (var x in new[] { 3, -3 })
+			{
+				var item = new GameObject("Item").AddComponent<BoxCollider>();
+				item.isTrigger = true;
+				item.transform.position = new Vector3(x, 1, 0);
+				var pickup = item.gameObject.AddComponent<Pickup>();
+				pickup.pickupType = PickupType.Item;
+				pickup.amountMin = pickup.amountMax = 1;
+			}
+		});
+		Assert.Equal(2, GameStatus.enemiesOnLevel);
+		Assert.Equal(1, GameStatus.bossesOnLevel);
+		Assert.Equal(2, GameStatus.itemsOnLevel);
+		Walk(new Vector3(3, 0, 0));
+		Assert.NotEqual("Exit Unlocked", Info());
+		Walk(new Vector3(-3, 0, 0));
+		Assert.Equal(2, GameStatus.itemsFound);
+		Assert.Equal("Exit Unlocked", Info());
 	}
 
 	[Fact]
