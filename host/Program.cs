@@ -15,6 +15,8 @@ public static class Program
 	{
 		PlayerPrefs.path = Path.Combine(Directory.GetCurrentDirectory(), "playerprefs.txt");
 		Engine.log = s => Console.WriteLine("log: " + string.Join("\n     ", s.Split('\n').Take(3)).TrimEnd());
+		// The display offers a few common modes.
+		Screen.resolutions = new[] { new Resolution { width = 800, height = 600 }, new Resolution { width = 1024, height = 768 }, new Resolution { width = 1280, height = 960 } };
 		Scenes.RegisterAll(name => Console.WriteLine("scene: " + name));
 		Application.LoadLevel("StartMenu");
 		Step(1);

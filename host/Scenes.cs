@@ -24,8 +24,8 @@ public static class Scenes
 
 	static void Register(string name, Action build, Action<string> onLoad) => Engine.RegisterScene(name, () => { onLoad?.Invoke(name); build(); });
 
-	// Start scene: GameStatus (kept across loads by its own DontDestroyOnLoad), the main menu, the fade,
-	// and the LevelStatus whose level state the menu saves and reads the done levels through.
+	// Start scene: GameStatus (kept across loads by its own DontDestroyOnLoad) with its progress bar, the
+	// main menu, the fade, and the LevelStatus whose level state the menu saves and reads the done levels through.
 	public static void StartMenu()
 	{
 		MainCamera();
@@ -36,6 +36,7 @@ public static class Scenes
 				quests = new[] { new Quests { level = "Quest0" + (i + 1), questDescription = "Quest " + (i + 1), questTask = "Find the way" } } };
 		gs.mainMenu.phoneSkin = Skin();
 		gs.mainMenu.tabletSkin = Skin();
+		gs.mainMenu.progressBarPrefab = Engine.BuildPrefab(() => { var bar = new GameObject("ProgressBar"); bar.AddComponent<GUITexture>().texture = Tex(); return bar; });
 		Go("PauseMenu").AddComponent<PauseMenu>().isMainMenu = true;
 		Go("LevelLoadFade").AddComponent<LevelLoadFade>();
 		Go("LevelStatus").AddComponent<LevelStatus>();

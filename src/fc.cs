@@ -650,7 +650,7 @@ public partial class PauseMenu : MonoBehaviour
             else if (currentPage == Pages.Credits)
                 GUILayout.Box("Credits:");
             else if (showDialog)
-                title = dialogTitle;
+                GUILayout.Box(dialogTitle);
         }
         else
             GUILayout.Space(GUI.skin.window.padding.top);

@@ -117,6 +117,21 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
+	public void ChosenResolutionIsTheSizeFullscreenModeTakes()
+	{
+		Screen.resolutions = new[] { new Resolution { width = 1024, height = 768 }, new Resolution { width = 1280, height = 960 } };
+		Start();
+		Press("Options");
+		Press("Graphics");
+		Press("1280x960");
+		Press("Switch to fullscreen mode");
+		Assert.True(Screen.fullScreen);
+		Assert.Equal(1280, Screen.width);
+		Assert.Equal(960, Screen.height);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void SavingCameraEffectsInALevelSwitchesThePauseEffectCamera()
 	{
 		Start();
@@ -200,7 +215,7 @@ public class MenuTests : EngineTest
 		var target = new GameObject("Recruiter").AddComponent<Answer>();
 		Menu.Dialog("Recruit a Friend", new[] { "Hire him for 100?" }, "Recruit", target.gameObject);
 		Engine.Step(2);
-		Assert.True(Shown("Hire him for 100?") && Shown("Ok") && Shown("Cancel"));
+		Assert.True(Shown("Recruit a Friend") && Shown("Hire him for 100?") && Shown("Ok") && Shown("Cancel"));
 		Assert.True(Menu.hideGUI);
 		Press("Cancel");
 		Assert.Equal(0, target.got);
