@@ -52,7 +52,10 @@ public class FadeLight : MonoBehaviour
 	public virtual void OnDisable (  )
 	{
 		// Puts back the intensity, so the next time it is enabled the fade starts again from full.
-		l.intensity = originalIntensity;
+		if ( l != null )
+		{
+			l.intensity = originalIntensity;
+		}
 	}
 	
 	public virtual void Update (  )

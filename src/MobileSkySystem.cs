@@ -135,7 +135,9 @@ public class MobileSkySystem : MonoBehaviour {
 		time = newTime;
 		if(nightLightsRoot != null) 
 		{
-			switched = time < nightEnd || time > nightStart;
+			// switched is set to the state before the new time, so CheckNightLights switches the
+			// lamps to the new time.
+			switched = time >= nightEnd && time <= nightStart;
 			CheckNightLights();
 		}
 		if(soundsScript != null) soundsScript.SetupSounds();

@@ -37,6 +37,26 @@ public class MoversAndTimersTests : EngineTest
 	}
 
 	[Fact]
+	public void ScaleThisTimedGrowsAfterItsDelayHoldsAndShrinksBack()
+	{
+		scaleThisTimed s = null;
+		Engine.Build(() =>
+		{
+			s = Make<scaleThisTimed>("shockwave");
+			s.transform.localScale = new Vector3(1, 2, 1);
+			s.scale = 3; s.delayBeforeBegin = 0.5f; s.scaleUpTime = 1; s.remainScaled = 1; s.scaleDownTime = 1;
+		});
+		Engine.Run(0.4f);
+		Assert.Equal(2f, s.transform.localScale.y);
+		Engine.Run(0.6f);	// half way up
+		Assert.InRange(s.transform.localScale.y, 3.9f, 4.1f);
+		Engine.Run(1f);	// held
+		Assert.Equal(new Vector3(3, 6, 3), s.transform.localScale);
+		Engine.Run(2f);	// back down
+		Assert.Equal(new Vector3(1, 2, 1), s.transform.localScale);
+	}
+
+	[Fact]
 	public void ObjectRotatorTurnsOnlyItsEnabledAxesWhileACameraSeesIt()
 	{
 		ObjectRotator r = null;

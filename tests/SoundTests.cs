@@ -72,6 +72,25 @@ public class SoundTests : WorldTest
 		Assert.InRange(au.pitch, 1.5f, 2f);
 	}
 
+	// A radio switched off for a few frames plays again when switched back on.
+	[Fact]
+	public void RandomSoundPlaysAgainWhenItsObjectComesBack()
+	{
+		RandomSound s = null;
+		Engine.Build(() =>
+		{
+			s = new GameObject("Radio", typeof(AudioSource)).AddComponent<RandomSound>();
+			s.sounds = new[] { Clip("song", 60) };
+			s.playAudio = true;
+		});
+		Engine.Step();
+		s.gameObject.SetActive(false);
+		Engine.Step(3);
+		s.gameObject.SetActive(true);
+		Engine.Step(2);
+		Assert.True(s.GetComponent<AudioSource>().isPlaying);
+	}
+
 	[Fact]
 	public void ForcedAudioSourceRestartReplacesASourceThatLostItsRange()
 	{
@@ -109,7 +128,7 @@ public class SoundTests : WorldTest
 		Assert.Empty(Engine.exceptions);
 	}
 
-	static void Crate(Vector3 at)
+	static OnCollisionSound Crate(Vector3 at)
 	{
 		var crate = Box("Crate", at, Vector3.one, true);
 		crate.AddComponent<AudioSource>();
@@ -117,6 +136,26 @@ public class SoundTests : WorldTest
 		s.hitSound = new[] { Clip("hit", 0.5f) };
 		s.weakHitSound = new[] { Clip("weak", 0.5f) };
 		s.moveSound = new AudioClip[0];
+		return s;
+	}
+
+	// A crate pushed along the floor scrapes, and the scrape pauses once it comes to rest.
+	[Fact]
+	public void OnCollisionSoundScrapesWhileACrateSlidesAndPausesAtRest()
+	{
+		OnCollisionSound s = null;
+		Engine.Build(() =>
+		{
+			Box("Floor", new Vector3(0, -0.5f, 0), new Vector3(20, 1, 20));
+			s = Crate(new Vector3(0, 0.5f, 0));
+			s.moveSound = new[] { Clip("scrape", 5) };
+		});
+		Engine.Run(0.5f);
+		s.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
+		Engine.Step(3);
+		Assert.True(s.GetComponent<AudioSource>().isPlaying);
+		Engine.Run(2f);
+		Assert.False(s.GetComponent<AudioSource>().isPlaying);
 	}
 
 	[Fact]

@@ -315,6 +315,23 @@ public class BombTests : ActorsLevelTest
 		Assert.Empty(Object.FindObjectsOfType<DetonatorDamage>());
 	}
 
+	// A tripwire bomb with its beam: the player stepping into the beam sets it off.
+	[Fact]
+	public void PlayerWalkingIntoTheBeamSetsOffATripwireBomb()
+	{
+		Level(() => {
+			BombAt(new Vector3(10, 0.5f, 5));
+			Go("Beam", Vector3.zero, bomb.transform).AddComponent<LineRenderer>();
+			bomb.isTimedBomb = false; bomb.detonatorLength = 4; bomb.detonatorLayerMask = 1;
+		});
+		Engine.Run(1);
+		Assert.True(bomb != null);
+		player.transform.position = new Vector3(10, 0, 7);
+		Engine.Run(1);
+		Assert.True(bomb == null);
+		Assert.Empty(Engine.exceptions);
+	}
+
 	[Fact]
 	public void CheckVisibilityGivesLessDamageBehindAWall()
 	{

@@ -64,6 +64,21 @@ public class WorldTests : WorldTest
 		Assert.Empty(Engine.exceptions);
 	}
 
+	// Lamps left on in the level go off in the morning of Awake's SetTime, and follow each SetTime after.
+	[Fact]
+	public void NightLampsFollowSetTime()
+	{
+		GameObject lamps = null;
+		Level(() => GameObject.FindObjectOfType<MobileSkySystem>().nightLightsRoot = lamps = new GameObject("Lamps"));
+		var sky = LevelStatus.skySystem;
+		Assert.False(lamps.activeSelf);	// 0.4
+		sky.SetTime(0.9f);
+		Assert.True(lamps.activeSelf);
+		sky.SetTime(0.3f);
+		Engine.Step();
+		Assert.False(lamps.activeSelf);
+	}
+
 	// ---- 46 lights and fog ----
 
 	[Fact]
@@ -101,6 +116,15 @@ public class WorldTests : WorldTest
 		Assert.False(l.enabled);
 		l.gameObject.SetActive(false);	// back in the cache: full again for its next use
 		Assert.Equal(2f, l.intensity);
+	}
+
+	[Fact]
+	public void FadeLightWithoutALightRemovesItselfQuietly()
+	{
+		Engine.Build(() => Make<FadeLight>("Spark"));
+		Engine.Step();
+		Assert.Null(GameObject.FindObjectOfType<FadeLight>());
+		Assert.Empty(Engine.exceptions);
 	}
 
 	[Fact]

@@ -54,15 +54,13 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip == null) return; shots.Add(clip.length); Log(clip); }
 		public void Stop() { touched = true; playing = paused = false; time = 0f; shots.Clear(); }
 		public void Pause() { touched = true; if (playing) { playing = false; paused = true; } }
+		/// <summary>Its object went inactive: it stops at once, as on disable, and plays on awake again when it comes back.</summary>
+		internal void Off() { playing = paused = touched = false; time = 0f; shots.Clear(); }
 
 		/// <summary>Sources start on enable when playOnAwake (unless a script already played or stopped them that frame), and advance.</summary>
 		internal override void EngineUpdate()
 		{
-			if (lastFrame != Time.frameCount - 1 && lastFrame != Time.frameCount)
-			{
-				if (lastFrame >= 0) { playing = paused = false; time = 0f; shots.Clear(); }
-				if (playOnAwake && !touched && clip != null) Play();
-			}
+			if (lastFrame != Time.frameCount - 1 && lastFrame != Time.frameCount && playOnAwake && !touched && clip != null) Play();
 			lastFrame = Time.frameCount;
 			touched = false;
 			if (AudioListener.pause && !ignoreListenerPause) return;

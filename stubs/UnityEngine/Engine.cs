@@ -186,7 +186,9 @@ namespace UnityEngine
 		internal static void RefreshTree(Transform root)
 		{
 			foreach (var t in root.Descendants())
-				foreach (var c in t.gameObject.components.ToArray()) if (c is MonoBehaviour m) Refresh(m);
+				foreach (var c in t.gameObject.components.ToArray())
+					if (c is MonoBehaviour m) Refresh(m);
+					else if (c is AudioSource a && !t.gameObject.activeInHierarchy) a.Off();
 		}
 
 		static void RunStarts()

@@ -200,7 +200,8 @@ namespace UnityEngine
 		static readonly bool[,] ignoredLayers = new bool[32, 32];
 		static Dictionary<Pair, Collision[]> collisions = new Dictionary<Pair, Collision[]>();
 		static Dictionary<Pair, bool> triggers = new Dictionary<Pair, bool>();
-		/// <summary>Velocity of a mover's collider (key) relative to what it struck (value's key) in this step, before the contact took it.</summary>
+		/// <summary>Velocity of a mover's collider (key) relative to what it struck (value's key) in this step, before the contact took it:
+		/// the relativeVelocity of a contact that begins in this step (one that goes on from the last step reports the velocity after it).</summary>
 		internal static readonly Dictionary<Pair, KeyValuePair<Collider, Vector3>> impacts = new Dictionary<Pair, KeyValuePair<Collider, Vector3>>();
 
 		/// <summary>Forgets contacts, ignored pairs and layer settings (for Engine.Reset).</summary>
@@ -338,7 +339,7 @@ namespace UnityEngine
 					}
 					if (depth < -0.01f || !(rx != null && !rx.isKinematic || ry != null && !ry.isKinematic) || !x.DetectsCollisions() || !y.DetectsCollisions()) continue;
 					KeyValuePair<Collider, Vector3> im; Vector3 rel = VelocityOf(x) - VelocityOf(y);
-					if (impacts.TryGetValue(new Pair(x, y), out im)) rel = ReferenceEquals(im.Key, x) ? im.Value : -im.Value;
+					if (!collisions.ContainsKey(new Pair(x, y)) && impacts.TryGetValue(new Pair(x, y), out im)) rel = ReferenceEquals(im.Key, x) ? im.Value : -im.Value;
 					nowCollisions[new Pair(x, y)] = new[] {
 						new Collision { collider = y, relativeVelocity = rel, contacts = new[] { new ContactPoint { point = p, normal = n, thisCollider = x, otherCollider = y } } },
 						new Collision { collider = x, relativeVelocity = -rel, contacts = new[] { new ContactPoint { point = p, normal = -n, thisCollider = y, otherCollider = x } } } };

@@ -122,8 +122,8 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		/// <summary>The points set.</summary>
-		public Vector3[] positions = new Vector3[0];
+		/// <summary>The points set; two to begin with, as in the engine.</summary>
+		public Vector3[] positions = new Vector3[2];
 		public float startWidth = 1f, endWidth = 1f;
 		public void SetVertexCount(int count) { System.Array.Resize(ref positions, Mathf.Max(0, count)); }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
