@@ -38,6 +38,13 @@ public class Pickup : MonoBehaviour
 			StartCoroutine(CheckState());
 	}
 	
+	public void OnEnable()
+	{
+		// A used pickup handed out again from a Spawner's cache starts as Start sets it.
+		if (used && deleteAfterUse)
+			Start();
+	}
+	
 	public void ApplyPickup(Player player)					// Add pickup
 	{
 		switch (pickupType)

@@ -50,6 +50,13 @@ public class ReplacePlayer : MonoBehaviour
 			replacePlayer.tpsCam.startThirdPerson = currPlayer.tpsCam.startThirdPerson;
 			replacePlayer.tpsAnim.IsDead();
 			replacePlayer.levelStateMachine.ChangeCamera(replacePlayer.camTransform);
+			// The level's scripts go on with the new player, and its own tagged body (Awake found the
+			// first one of the two) is what it moves.
+			LevelStatus.player = replacePlayer;
+			foreach (Transform t in playerToReplace.GetComponentsInChildren<Transform>())
+				if (t.CompareTag("Player"))
+					replacePlayer.playerObject = t.gameObject;
+			replacePlayer.playerTransform = replacePlayer.playerObject.transform;
 		}
 	}
 

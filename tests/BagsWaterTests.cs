@@ -205,6 +205,14 @@ public class ReplacePlayerTests : EngineTest
 		// The new player keeps the yaw it took over (0), not its own (180).
 		Engine.Run(1);
 		Assert.InRange(Mathf.DeltaAngle(yaw, heavy.transform.eulerAngles.y), -1, 1);
+		// The level goes on with the new player, whose crouch lowers its own body.
+		Assert.Same(heavy, LevelStatus.player);
+		heavy.tpsAnim.crouchedPlayerObjectY = -0.4f;
+		Input.SetButton("Crouch", true);
+		Engine.Step();
+		Input.SetButton("Crouch", false);
+		Engine.Run(0.5f);
+		Assert.Equal(-0.4f, heavy.transform.Find("Body").localPosition.y, 2);
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -149,7 +149,7 @@ public class PickupTests : EngineTest
 		var loot = Loot();
 		Engine.Build(() =>
 		{
-			new GameObject("Spawner").AddComponent<Spawner>().caches = new[] { new ObjectCache { prefab = loot.gameObject, cacheSize = 2 } };
+			new GameObject("Spawner").AddComponent<Spawner>().caches = new[] { new ObjectCache { prefab = loot.gameObject, cacheSize = 1 } };
 			var barrel = new GameObject("Barrel").AddComponent<Droppable>();
 			barrel.transform.position = new Vector3(0, 0, 6);
 			barrel.isRagdoll = false;
@@ -177,6 +177,12 @@ public class PickupTests : EngineTest
 		WalkTo(item.transform.position);
 		Assert.Equal(70, player.playerHealth.hitPoints);
 		Assert.False(item.gameObject.activeSelf);		// handed back to the cache
+		GameObject.Find("Barrel").SendMessage("Detonate", new DamageInfo(100, Vector3.zero, DamageType.Explosion, true));
+		Engine.Step();
+		Assert.Same(item, Object.FindObjectOfType<DroppableMover>());	// the same one handed out again
+		for (int i = 0; i < 500 && item.busy; i++) Engine.Step();
+		WalkTo(item.transform.position);
+		Assert.Equal(90, player.playerHealth.hitPoints);
 	}
 
 	[Fact]
