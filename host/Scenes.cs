@@ -121,6 +121,7 @@ public static class Scenes
 		var aimTargets = cam.AddComponent<CameraAimTargets>();
 		aimTargets.angleFrom = root.transform;
 		aimTargets.distanceFrom = body.transform;
+		aimTargets.aimRaycastMask = Physics.DefaultRaycastLayers;	// past the triggers on Ignore Raycast
 
 		var weapons = Go("Weapons", root.transform, new Vector3(0.2f, 1.3f, 0.3f));
 		weapons.AddComponent<PlayerWeapons>();
@@ -145,6 +146,7 @@ public static class Scenes
 				reloadAnim = reload, crouchReloadAnim = reload, changeWeaponAnim = change, crouchChangeWeapon = change };
 		}
 		tps.tpsJumping.jumpingAnimation = jump;
+		tps.crouchedPlayerObjectY = 0;		// the Body stands at y 0 and stays there crouched
 		root.AddComponent<PlayerSpeech>();
 		return player;
 	}

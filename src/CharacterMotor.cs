@@ -71,7 +71,10 @@ public class CharacterMotor : MonoBehaviour {
 			jumping.jumping = false;
 			v = Vector3.MoveTowards(v, Vector3.up * (canControl ? inputMoveDirection.y * movement.maxClimbingSpeed : 0), movement.maxGroundAcceleration * dt);
 		} else {
-			Vector3 flat = Vector3.MoveTowards(new Vector3(v.x, 0, v.z), DesiredVelocity(), (grounded ? movement.maxGroundAcceleration : movement.maxAirAcceleration) * dt);
+			Vector3 flat = new Vector3(v.x, 0, v.z);
+			// On the ground the speed is taken along the ground, not as the horizontal part that a slope shortens
+			if (grounded && !jumping.jumping) flat = flat.normalized * (v - Vector3.Project(v, groundNormal)).magnitude;
+			flat = Vector3.MoveTowards(flat, DesiredVelocity(), (grounded ? movement.maxGroundAcceleration : movement.maxAirAcceleration) * dt);
 			if (grounded && !jumping.jumping) {
 				// Follow the slope of the ground, pressed down onto it so steps and slopes down keep contact
 				v = AlongGround(flat);

@@ -137,6 +137,8 @@ public class FPSCamera : MonoBehaviour {
 		if (!fpsAnim.moved) {
 			tr.localRotation = Quaternion.Euler(tr.localRotation.eulerAngles.x, Mathf.LerpAngle(tr.localRotation.eulerAngles.y, x, (!fpsAnim.aim ? Time.deltaTime * maxInertialSpeed * 0.75f : Time.deltaTime * maxInertialSpeed * 0.25f)), tr.localRotation.eulerAngles.z);
 		}
+		// The camera as its own head-bob object starts each frame from its rest pose, not from last frame's look
+		if (headBobObject == t) t.localRotation = initialLocalRot;
 		if (headBobEnabled) {
 			if (headBobObject == fpsAnim.playerObject) {
 				initialLocalPos.y = fpsAnim.playerObjectPos;

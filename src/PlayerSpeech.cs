@@ -419,7 +419,7 @@ public class PlayerSpeech : MonoBehaviour
 				}
 			}
 		}
-		if ((UnityEngine.Object)player.weapons[player.currentWeapon].weapon != null)
+		if ((UnityEngine.Object)player.weapons[player.currentWeapon].weapon != null && player.weapons[player.currentWeapon].weapon.sightTarget != null)
 		{
 			Transform sightTarget = player.weapons[player.currentWeapon].weapon.sightTarget;
 			Vector3 direction = sightTarget.TransformDirection(Vector3.forward);

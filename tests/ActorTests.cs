@@ -158,6 +158,20 @@ public class RespawnTests : EngineTest
 	}
 
 	[Fact]
+	public void EnemyRespawnInSightOfTheCameraShowsItsEffect()
+	{
+		Play();
+		var soldier = Soldier();
+		var flash = Engine.BuildPrefab(() => new GameObject("Flash"));
+		Engine.Build(() => {
+			var r = Go("EnemyRespawn", new Vector3(0, 0, 20)).AddComponent<EnemyRespawn>();
+			r.randomEnemy = new[] { new RandomEnemy { enemyPrefab = new[] { soldier }, respawnPoint = new[] { r.gameObject }, respawnEffect = flash } };
+		});
+		Engine.Run(2);
+		Assert.NotNull(GameObject.Find("Flash(Clone)"));			// the line to the camera passes the Respawn trigger
+	}
+
+	[Fact]
 	public void EnemyRespawnOutOfSpawnRangeWaitsForThePlayer()
 	{
 		Play();

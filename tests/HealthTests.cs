@@ -78,6 +78,28 @@ public class HealthTests : EngineTest
 	}
 
 	[Fact]
+	public void ComingBackFromTheDeadBodysRagdollCameraGivesThePlayersViewBack()
+	{
+		var p = Play(frames: 3);
+		p.playerHealth.deadReplacement = Engine.BuildPrefab(() => {
+			var dead = Go("DeadPlayer");
+			var cam = Go("RagdollCamera", dead.transform, new Vector3(0, 1.5f, -2));
+			var tps = cam.AddComponent<TPSCamera>();
+			tps.ragdollCamera = true;
+			tps.cameraR = cam.AddComponent<Camera>();
+			tps.fstTarget = tps.thdTarget = Go("Target", dead.transform, new Vector3(0, 1.5f, 0)).transform;
+			return dead;
+		}).transform;
+		Hit(p, 300);
+		Engine.Step(5);
+		Assert.Equal("RagdollCamera", LevelStatus.currCamera.name);
+		Engine.Run(13f);
+		Assert.False(p.isDead);
+		Assert.Same(p.camTransform, LevelStatus.currCamera);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void DeathOnTheLastLifeEndsTheGame()
 	{
 		var p = Play(frames: 3);

@@ -150,6 +150,40 @@ public class PlayerTests : EngineTest
 	}
 
 	[Fact]
+	public void UpASlopeTheRunKeepsItsSpeedAlongTheGround()
+	{
+		var slope = Quaternion.Euler(-30, 0, 0);
+		var p = FirstPersonLevel(() => {
+			var ramp = Go("Ramp", null, new Vector3(30, 0, 0));
+			ramp.transform.rotation = slope;
+			ramp.AddComponent<BoxCollider>().size = new Vector3(4, 1, 80);
+		});
+		p.transform.position = new Vector3(30, 0, 0) + slope * new Vector3(0, 0.5f, 2);
+		Input.SetKey(KeyCode.W, true);
+		Engine.Run(0.5f);
+		var at = p.transform.position;
+		Engine.Run(0.5f);
+		Assert.InRange(Vector3.Distance(at, p.transform.position), 2.9f, 3.1f);	// 6 m/s along the slope, as on the flat
+	}
+
+	[Fact]
+	public void WithNoHeadBobObjectTheViewKeepsTheLookAndBobsOnTheWalk()
+	{
+		var p = FirstPersonLevel();								// its FPSCamera has no headBobObject
+		Input.SetAxis("Mouse Y", 1);								// 10 degrees up at sensitivity 10
+		Engine.Step();
+		Input.SetAxis("Mouse Y", 0);
+		Engine.Run(1f);
+		Func<float> pitch = () => Mathf.DeltaAngle(0, p.fpsCam.transform.eulerAngles.x);
+		Assert.Equal(-10, pitch(), 2);
+		Input.SetKey(KeyCode.W, true);
+		float lo = 0, hi = -90;
+		for (int i = 0; i < 30; i++) { Engine.Step(); lo = Mathf.Min(lo, pitch()); hi = Mathf.Max(hi, pitch()); }
+		Assert.InRange(lo, -10.6f, -10.3f);						// headBobRotation.x 0.5 either way
+		Assert.InRange(hi, -9.7f, -9.4f);
+	}
+
+	[Fact]
 	public void OnALadderForwardClimbsWithoutGravity()
 	{
 		var p = FirstPersonLevel(() => {
@@ -215,6 +249,17 @@ public class ThirdPersonTests : EngineTest
 		var local = p.transform.InverseTransformPoint(p.tpsCam.transform.position);
 		Assert.InRange(local.z, -3f, -0.5f);
 		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void CrouchingLowersTheControllerAndLeavesTheBodyOnTheGround()
+	{
+		var p = Play(frames: 3);
+		Button("Crouch");
+		Engine.Run(0.5f);
+		Assert.True(p.tpsAnim.crouch);
+		Assert.Equal(0.9f, p.controller.height);
+		Assert.Equal(0, p.playerTransform.localPosition.y, 2);
 	}
 
 	[Fact]

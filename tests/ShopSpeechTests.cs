@@ -143,6 +143,25 @@ public class ShopSpeechTests : EngineTest
 	}
 
 	[Fact]
+	public void HoldingAGunWithNoSightThePlayerStillSpotsAnEnemy()
+	{
+		Level(p => p.GetComponent<PlayerSpeech>().enemyDetectionSound = new[] { Clip("contact", 1) });
+		player.weapons[1].weapon.sightTarget = null;				// a flare gun
+		player.ActivateWeapon(1, false, false);
+		Engine.Run(1);
+		Engine.Build(() =>
+		{
+			var enemy = new GameObject("Enemy");
+			enemy.tag = "Enemy";
+			enemy.transform.position = new Vector3(-6, 1, 4);
+			enemy.AddComponent<BoxCollider>();
+		});
+		Engine.Run(1);
+		Assert.Equal("contact", Saying(player));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void EventsSpeakOneLineAtATime()
 	{
 		Level(Lines);
