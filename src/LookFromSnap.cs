@@ -22,7 +22,7 @@ public class LookFromSnap : MonoBehaviour {
 	/// In the easing branch each call closes deltaTime × 6 of the remaining gap, e.g. 10% at 60
 	/// frames per second.
 	/// </summary>
-	void  LateUpdate (){
+	void  LateUpdate4 (){
 		if (snap)
 			lookFromTransform.position = snapToTransform.position;
 		else

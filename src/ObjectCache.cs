@@ -27,9 +27,6 @@ public class ObjectCache
 	public GameObject GetNextObjectInCache()
 	{
 		GameObject obj = objects[cacheIndex];
-		// One destroyed outside the Spawner is made anew.
-		if (obj == null)
-			obj = objects[cacheIndex] = Object.Instantiate(prefab) as GameObject;
 		cacheIndex = (cacheIndex + 1) % cacheSize;
 		// A handed-out object that is still in use is taken back: it restarts as a fresh spawn.
 		obj.SetActive(false);

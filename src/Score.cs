@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Runtime.CompilerServices;
 using Boo.Lang.Runtime;
 using System;
-using UnityScript.Lang;
 
 [Serializable]
 [AddComponentMenu("Shooter Engine/Level/Score")]
@@ -55,9 +54,9 @@ public class Score : MonoBehaviour
             GUILayout.BeginVertical(new GUILayoutOption[0]);
             // With one level or fewer, the game title is shown and the per-level block is skipped,
             // as it would repeat the totals.
-            GUILayout.Label((int)((System.Array)this.gameStatus.levels).Length <= 1 ? this.gameStatus.mainMenu.gameTitle : GameStatus.currentLevelName, (GUIStyle)this.gameStatus.mainMenu.titlesGuiStyle, new GUILayoutOption[0]);
+            GUILayout.Label((int)((Array)this.gameStatus.levels).Length <= 1 ? this.gameStatus.mainMenu.gameTitle : GameStatus.currentLevelName, (GUIStyle)this.gameStatus.mainMenu.titlesGuiStyle, new GUILayoutOption[0]);
             GUILayout.FlexibleSpace();
-            if ((int)((System.Array)this.gameStatus.levels).Length > 1)
+            if ((int)((Array)this.gameStatus.levels).Length > 1)
             {
                 GUILayout.Label("Level score:", (GUIStyle)this.gameStatus.mainMenu.textGuiStyle, new GUILayoutOption[0]);
                 GUILayout.Space((float)20);
@@ -74,7 +73,7 @@ public class Score : MonoBehaviour
                 GUILayout.Label(RuntimeServices.op_Addition("Level Score: ", (object)GameStatus.levelScore), (GUIStyle)this.gameStatus.mainMenu.textGuiStyle, new GUILayoutOption[0]);
                 GUILayout.Space((float)40);
             }
-            GUILayout.Label((int)((System.Array)this.gameStatus.levels).Length <= 1 ? "Game Statistics:" : "Totals:", (GUIStyle)this.gameStatus.mainMenu.textGuiStyle, new GUILayoutOption[0]);
+            GUILayout.Label((int)((Array)this.gameStatus.levels).Length <= 1 ? "Game Statistics:" : "Totals:", (GUIStyle)this.gameStatus.mainMenu.textGuiStyle, new GUILayoutOption[0]);
             GUILayout.Space((float)20);
             if ((int)GameStatus.totalBossesKilled > 0)
                 GUILayout.Label(RuntimeServices.op_Addition("Total Bosses Killed: ", (object)GameStatus.totalBossesKilled), (GUIStyle)this.gameStatus.mainMenu.textGuiStyle, new GUILayoutOption[0]);

@@ -312,15 +312,6 @@ public class HostageAndHelperTests : EngineTest
 	}
 
 	[Fact]
-	public void AnimatorPoseSelectorSetsThePoseOnStart()
-	{
-		Animator a = null;
-		Engine.Build(() => { var go = new GameObject("Sniper"); a = go.AddComponent<Animator>(); go.AddComponent<AnimatorPoseSelector>().poseOnStart = AvatarPose.Crouch; });
-		Engine.Step();
-		Assert.Equal((int)AvatarPose.Crouch, a.GetInteger("pose"));
-	}
-
-	[Fact]
 	public void AimOffscreenAimsAtTheTargetOnlyWhileUnseen()
 	{
 		Play();

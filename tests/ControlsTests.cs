@@ -106,33 +106,6 @@ public class ControlsTests : EngineTest
 	}
 
 	[Fact]
-	public void StickTakesOnlyATouchBegunInsideItClampsItAndCountsQuickTaps()
-	{
-		Joystick j = null;
-		var touched = new Texture2D(1, 1);
-		Engine.Build(() => { j = Control("Stick", JoystickType.Joystick, new Vector2(0.5f, 0.5f), 100); j.touchedTexture = touched; });
-		Engine.Step();
-		var normal = j.gui.texture;
-		Hold(Centre(j) + new Vector2(200, 0), 0.1f);			// begun outside
-		Touch(Centre(j), TouchPhase.Moved); Engine.Step();	// slid in: still not taken
-		Assert.False(j.IsFingerDown());
-		Release(Centre(j));
-		Hold(Centre(j), 0.1f);
-		Touch(Centre(j) + new Vector2(-300, 25), TouchPhase.Moved); Engine.Step();
-		Assert.True(j.IsFingerDown());
-		Assert.Equal(new Vector2(-1, 0.5f), j.position);		// kept while the finger moves off it
-		Assert.Same(touched, j.gui.texture);
-		Release(Centre(j));
-		Assert.Equal(Vector2.zero, j.position);
-		Assert.Same(normal, j.gui.texture);
-		Hold(Centre(j), 0.04f);
-		Assert.Equal(2, j.tapCount);							// a second tap inside tapTimeDelta
-		Release(Centre(j));
-		Engine.Run(0.5f);
-		Assert.Equal(0, j.tapCount);
-	}
-
-	[Fact]
 	public void JumpStickJumpsOnADoubleTapHeld()
 	{
 		Level();

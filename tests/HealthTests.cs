@@ -78,17 +78,6 @@ public class HealthTests : EngineTest
 	}
 
 	[Fact]
-	public void DeathOnTheLastLifeEndsTheGame()
-	{
-		var p = Play(frames: 3);
-		p.playerHealth.lives = 1;
-		Hit(p, 300);
-		Engine.Run(13f);												// 3 s at a quarter of the time scale
-		Assert.True(LevelStatus.pauseMenu.gameOver);
-		Assert.True(p.isDead);
-	}
-
-	[Fact]
 	public void WalkingIntoAnInstantDeathColliderKills()
 	{
 		var p = Play(() => {

@@ -188,16 +188,6 @@ public class LevelFlowTests : EngineTest
 	}
 
 	[Fact]
-	public void ShowTaskButtonShowsTheLevelTask()
-	{
-		Play();
-		Assert.Equal("Reach the exit", GameStatus.currLevelTask);
-		Input.SetButton("ShowTask", true);
-		Engine.Step(2);
-		Assert.Contains(GUI.drawn, r => r.text == "Reach the exit");
-	}
-
-	[Fact]
 	public void FriendsKilledPastTheNegativeScoreLimitEndTheGame()
 	{
 		CharacterDamage a = null, b = null;

@@ -119,14 +119,16 @@ public class MenuTests : EngineTest
 	[Fact]
 	public void SavingCameraEffectsInALevelSwitchesThePauseEffectCamera()
 	{
-		Start();
+		Start(gs => gs.mainMenu.pauseFilterEffect = "rotateThis");
 		NewGame();
+		var effect = LevelStatus.currCamera.gameObject.AddComponent<rotateThis>();
 		Key("escape");
 		Press("Options");
 		Press("Graphics");
 		Press("Enable camera effects");
+		Assert.False(effect.enabled);
 		Press("Save/Back");
-		Assert.Equal(1, PlayerPrefs.GetInt("enableEffects"));
+		Assert.True(effect.enabled);
 		Assert.True(Shown("Continue"));
 		Assert.Empty(Engine.exceptions);
 		GameStatus.enableEffects = false;

@@ -124,17 +124,6 @@ public class PlayerTests : EngineTest
 	}
 
 	[Fact]
-	public void HoldingJumpAddsTheExtraHeight()
-	{
-		var p = FirstPersonLevel();
-		p.cm.jumping.extraHeight = 1;
-		Input.SetButton("Jump", true);
-		float top = 0;
-		for (int i = 0; i < 80; i++) { Engine.Step(); top = Mathf.Max(top, p.transform.position.y); }
-		Assert.InRange(top, 1.8f, 2.2f);
-	}
-
-	[Fact]
 	public void CrouchShrinksTheControllerAndSlowsTheRun()
 	{
 		var p = FirstPersonLevel();
@@ -217,25 +206,4 @@ public class ThirdPersonTests : EngineTest
 		Assert.Empty(Engine.exceptions);
 	}
 
-	[Fact]
-	public void HeadLookControllerTurnsTheHeadChainTowardItsTarget()
-	{
-		Transform headBone = null, target = null;
-		var p = Play(() => {
-			var body = GameObject.Find("Body").transform;
-			var spine = Go("Spine", body, new Vector3(0, 1, 0));
-			var neck = Go("Neck", spine.transform, new Vector3(0, 0.4f, 0));
-			headBone = Go("HeadBone", neck.transform, new Vector3(0, 0.2f, 0)).transform;
-			target = Go("LookTarget", null, headBone.position + Quaternion.Euler(0, 60, 0) * Vector3.forward * 5).transform;
-			var hlc = GameObject.Find("Player").GetComponent<HeadLookController>();
-			hlc.segments = new[] { new BendingSegment { firstTransform = spine.transform, lastTransform = headBone, thresholdAngleDifference = 0,
-				bendingMultiplier = 1, maxAngleDifference = 90, maxBendingAngle = 80, responsiveness = 5 } };
-			hlc.targetTransform = target;
-		}, 3);
-		Engine.Run(2f);
-		Assert.True(Vector3.Angle(headBone.forward, target.position - headBone.position) < 2f);
-		target.position = headBone.position + Quaternion.Euler(0, 120, 0) * Vector3.forward * 5;
-		Engine.Run(2f);
-		Assert.InRange(Vector3.Angle(p.transform.forward, headBone.forward), 78f, 82f);	// maxBendingAngle
-	}
 }

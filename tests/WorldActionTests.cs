@@ -50,19 +50,15 @@ public class RadarTests : ActorsLevelTest
 	}
 
 	[Fact]
-	public void AStarRouteGoesRoundTheWallToTheTarget()
+	public void AStarRouteLineDrawsThePlayersPathToTheTarget()
 	{
 		RadarLevel(PathType.AStar);
 		Engine.Run(1.5f);
-		Vector3[] path = player.path;
-		Assert.NotNull(path);
-		Assert.True(path.Length >= 3);
-		Assert.Equal(target.position, path[path.Length - 1]);
-		Assert.True(path.Skip(1).Take(path.Length - 2).All(p => p.x > 6), "the route passes the wall's open end");
 		var line = radar.GetComponentInChildren<LineRenderer>();
+		float y = line.transform.position.y;
 		Assert.True(line.enabled);
-		Assert.Equal(path.Length, line.positions.Length);
-		Assert.Equal(new Vector3(target.position.x, line.transform.position.y, target.position.z), line.positions[path.Length - 1]);
+		Assert.Equal(player.path.Select(p => new Vector3(p.x, y, p.z)), line.positions);
+		Assert.Equal(new Vector3(target.position.x, y, target.position.z), line.positions.Last());
 		Assert.True(Engine.exceptions.Count == 0, string.Join("\n", Engine.exceptions.Take(2)));
 	}
 

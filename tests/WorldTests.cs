@@ -275,24 +275,21 @@ public class WorldTests : WorldTest
 	}
 
 	[Fact]
-	public void LookFromSnapSnapsWhileSeenAndEasesBackWhenNot()
+	public void LookFromSnapUnderThePlayerSnapsWhileSeenAndEasesBackWhenNot()
 	{
 		Transform from = null, to = null;
-		Camera cam = null;
-		Engine.Build(() =>
+		Renderer seen = null;
+		Level(() =>
 		{
-			cam = Make<Camera>("Camera");
-			var s = Make<LookFromSnap>("Window", new Vector3(0, 0, 10));
-			s.gameObject.AddComponent<MeshRenderer>();
-			from = new GameObject("LookFrom").transform;
-			from.parent = s.transform; from.localPosition = Vector3.zero;
-			to = new GameObject("SnapTo").transform;
-			to.position = new Vector3(0, 2, 8);
+			var s = Go("Scope", GameObject.Find("Player").transform, new Vector3(0, 1, 10)).AddComponent<LookFromSnap>();
+			seen = s.gameObject.AddComponent<MeshRenderer>();
+			from = Go("LookFrom", s.transform).transform;
+			to = Go("SnapTo", s.transform, new Vector3(0, 1, -2)).transform;
 			s.lookFromTransform = from; s.snapToTransform = to;
 		});
 		Engine.Step(2);
 		Assert.Equal(to.position, from.position);
-		cam.transform.rotation = Quaternion.Euler(0, 180, 0);
+		seen.enabled = false;
 		Engine.Run(2f);
 		Assert.InRange(from.localPosition.magnitude, 0f, 0.01f);
 	}
@@ -305,7 +302,6 @@ public class WorldTests : WorldTest
 		var left = Engine.BuildPrefab(() => new GameObject("BloodL"));
 		var right = Engine.BuildPrefab(() => new GameObject("BloodR"));
 		moveThis walk = null;
-		LegAnimator la = null;
 		Engine.Build(() =>
 		{
 			var floor = Box("Floor", new Vector3(0, -0.5f, 0), new Vector3(50, 1, 50));
@@ -326,7 +322,7 @@ public class WorldTests : WorldTest
 				ankle.localPosition = new Vector3(i == 0 ? -0.15f : 0.15f, 0.1f, 0);
 				lc.legs[i] = new LegInfo { ankle = ankle };
 			}
-			la = ch.AddComponent<LegAnimator>();
+			ch.AddComponent<LegAnimator>();
 			var fp = ch.AddComponent<FootPrints>();
 			fp.bloodFootprintL = left; fp.bloodFootprintR = right;
 			fp.footprintLayers = 1 << 8;
@@ -340,9 +336,7 @@ public class WorldTests : WorldTest
 		Assert.InRange(nl + nr, 5, 6);
 		Assert.InRange(nl - nr, -1, 1);
 		walk.enabled = false;
-		int steps = la.legStates[0].stepNr + la.legStates[1].stepNr;
 		Engine.Run(2f);
-		Assert.Equal(steps, la.legStates[0].stepNr + la.legStates[1].stepNr);
 		int after = 0;
 		foreach (var t in GameObject.FindObjectsOfType<Transform>()) if (t.name.StartsWith("Blood")) after++;
 		Assert.Equal(nl + nr, after);

@@ -28,7 +28,6 @@ namespace UnityEngine
 		public Rect pixelRect
 		{
 			get { float w = Screen.width, h = Screen.height; return new Rect(viewRect.x * w, viewRect.y * h, viewRect.width * w, viewRect.height * h); }
-			set { float w = Screen.width, h = Screen.height; rect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h); }
 		}
 		public float pixelWidth { get { return pixelRect.width; } }
 		public float pixelHeight { get { return pixelRect.height; } }

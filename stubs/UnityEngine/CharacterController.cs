@@ -6,14 +6,11 @@ namespace UnityEngine
 {
 	public class ControllerColliderHit
 	{
-		public CharacterController controller { get; internal set; }
 		public Collider collider { get; internal set; }
 		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
 		public Vector3 moveDirection { get; internal set; }
-		public float moveLength { get; internal set; }
 	}
 
 	public class CharacterController : Collider
@@ -86,7 +83,7 @@ namespace UnityEngine
 				collisionFlags |= n.y > 0.1f ? CollisionFlags.Below : n.y < -0.1f ? CollisionFlags.Above : CollisionFlags.Sides;
 				stood |= down && n.y >= walkable;
 				if (!hits.Exists(h => ReferenceEquals(h.collider, o.Key)))
-					hits.Add(new ControllerColliderHit { controller = this, collider = o.Key, point = p, normal = n, moveDirection = motion.normalized, moveLength = motion.magnitude });
+					hits.Add(new ControllerColliderHit { collider = o.Key, normal = n, moveDirection = motion.normalized });
 				if (depth <= 0) continue;
 				Vector3 flat = new Vector3(n.x, 0, n.z);
 				if (down && n.y >= walkable) transform.position += Vector3.up * (depth / n.y);

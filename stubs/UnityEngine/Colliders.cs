@@ -89,22 +89,6 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Stands as the box of its mesh's bounds.</summary>
-	public class MeshCollider : Collider
-	{
-		public Mesh sharedMesh;
-		internal override void Key(out Vector3 a, out Vector3 b)
-		{
-			a = sharedMesh == null ? new Vector3(float.NaN, 0, 0) : sharedMesh.bounds.center; b = sharedMesh == null ? Vector3.zero : sharedMesh.bounds.extents;
-		}
-		internal override Shape Make(Transform t)
-		{
-			if (sharedMesh == null) return null;
-			Bounds b = sharedMesh.bounds;
-			return Shape.Box(t.TransformPoint(b.center), t.rotation, Vector3.Scale(b.extents, t.lossyScale));
-		}
-	}
-
 	public struct JointSpring { public float spring, damper; }
 	public struct WheelFrictionCurve { public float stiffness; }
 	public struct WheelHit

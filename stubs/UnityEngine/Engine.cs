@@ -121,7 +121,6 @@ namespace UnityEngine
 				GUI.BeginFrame();
 				try { foreach (var b in scripts.ToArray()) if (Ready(b)) { GUI.BeginOnGUI(); Call(b, "OnGUI"); } }
 				finally { GUI.EndFrame(); }
-				RunCoroutines(3);
 				for (int pass = 0; pass < 10; pass++)
 				{
 					var due = destroyQueue.FindAll(d => d.Value <= Time.t + 1e-7);
@@ -409,7 +408,6 @@ namespace UnityEngine
 				c.frame = Time.frameCount + 1;
 				if (y is WaitForSeconds s) { c.wait = 1; c.until = Time.t + s.seconds; }
 				else if (y is WaitForFixedUpdate) c.wait = 2;
-				else if (y is WaitForEndOfFrame) c.wait = 3;
 				else c.wait = 0;
 				return;
 			}
@@ -425,7 +423,7 @@ namespace UnityEngine
 
 		static bool Waited(object on) { return on is Coroutine w ? w.done : ((AsyncOperation)on).isDone; }
 
-		/// <summary>Resumes the coroutines waiting in this phase: 0 frame (null, seconds, others), 2 fixed update, 3 end of frame.</summary>
+		/// <summary>Resumes the coroutines waiting in this phase: 0 frame (null, seconds, others), 2 fixed update.</summary>
 		static void RunCoroutines(int phase)
 		{
 			foreach (var c in coroutines.ToArray())
@@ -537,14 +535,14 @@ namespace UnityEngine
 		// ---- Serialization rules (what a scene or a clone carries) ----
 
 		static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
-		/// <summary>Public or [SerializeField] instance fields of a serializable type, not [NonSerialized], readonly or static.</summary>
+		/// <summary>Public instance fields of a serializable type, not [NonSerialized], readonly or static.</summary>
 		static FieldInfo[] SerializedFields(Type type)
 		{
 			if (fieldCache.TryGetValue(type, out var found)) return found;
 			var list = new List<FieldInfo>();
 			for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && Serializable(f.FieldType, true))
+					if (f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && Serializable(f.FieldType, true))
 						list.Add(f);
 			return fieldCache[type] = list.ToArray();
 		}

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public class YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	/// <summary>A running coroutine: what it waits for and who started it.</summary>
 	public sealed class Coroutine : YieldInstruction
@@ -15,7 +14,7 @@ namespace UnityEngine
 		internal MonoBehaviour owner;
 		internal string method;
 		internal bool done;
-		internal int wait;         // 0 next frame (from frame), 1 seconds (until), 2 fixed update, 3 end of frame, 4 another coroutine or operation
+		internal int wait;         // 0 next frame (from frame), 1 seconds (until), 2 fixed update, 4 another coroutine or operation
 		internal int frame;
 		internal double until;
 		internal object on;        // Coroutine or AsyncOperation waited for

@@ -25,7 +25,6 @@ namespace UnityEngine
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
 		public Collider thisCollider { get; internal set; }
-		public Collider otherCollider { get; internal set; }
 	}
 
 	/// <summary>A contact as seen from the receiver: collider, rigidbody etc. are the other side's.</summary>
@@ -340,8 +339,8 @@ namespace UnityEngine
 					KeyValuePair<Collider, Vector3> im; Vector3 rel = VelocityOf(x) - VelocityOf(y);
 					if (impacts.TryGetValue(new Pair(x, y), out im)) rel = ReferenceEquals(im.Key, x) ? im.Value : -im.Value;
 					nowCollisions[new Pair(x, y)] = new[] {
-						new Collision { collider = y, relativeVelocity = rel, contacts = new[] { new ContactPoint { point = p, normal = n, thisCollider = x, otherCollider = y } } },
-						new Collision { collider = x, relativeVelocity = -rel, contacts = new[] { new ContactPoint { point = p, normal = -n, thisCollider = y, otherCollider = x } } } };
+						new Collision { collider = y, relativeVelocity = rel, contacts = new[] { new ContactPoint { point = p, normal = n, thisCollider = x } } },
+						new Collision { collider = x, relativeVelocity = -rel, contacts = new[] { new ContactPoint { point = p, normal = -n, thisCollider = y } } } };
 				}
 			}
 			var oldTriggers = triggers; var oldCollisions = collisions;

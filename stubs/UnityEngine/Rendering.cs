@@ -77,11 +77,6 @@ namespace UnityEngine
 		public void Apply() { }
 	}
 
-	public class Mesh : Object
-	{
-		public Bounds bounds;
-	}
-
 	public class Renderer : Component
 	{
 		Material[] mats = new Material[0];

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Screen, Resolution, SleepTimeout, QualitySettings, SystemInfo (read
+// Stand-in for the Unity engine (UnityEngine): Screen, Resolution, QualitySettings, SystemInfo (read
 // from this machine where it can tell) and Handheld. The screen is what the host or a test sets; nothing is shown.
 // Not the real engine.
 using System;
@@ -13,11 +13,6 @@ namespace UnityEngine
 		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
 	}
 
-	public sealed class SleepTimeout
-	{
-		public const int SystemSetting = -2;
-	}
-
 	public sealed class Screen
 	{
 		static Resolution[] modes;
@@ -25,7 +20,7 @@ namespace UnityEngine
 		public static int width = 1024, height = 768;
 		public static float dpi = 96;
 		public static bool fullScreen, lockCursor;
-		public static int sleepTimeout = SleepTimeout.SystemSetting;
+		public static int sleepTimeout = -2;	// the system setting
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		// The modes the display offers: what the host or a test sets, else only the current one.
 		public static Resolution[] resolutions { get { return modes ?? new[] { currentResolution }; } set { modes = value; } }
@@ -33,7 +28,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			width = 1024; height = 768; dpi = 96; fullScreen = lockCursor = false;
-			sleepTimeout = SleepTimeout.SystemSetting; modes = null; QualitySettings.SetQualityLevel(3);
+			sleepTimeout = -2; modes = null; QualitySettings.SetQualityLevel(3);
 			SystemInfo.supportsGyroscope = SystemInfo.supportsAccelerometer = false;
 		}
 		public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, 0); }

@@ -14,7 +14,7 @@ namespace UnityEngine
 		/// <summary>Scaled time at the start of this frame (in FixedUpdate: of this fixed step).</summary>
 		public static float time { get { return (float)(Engine.inFixed ? fixedT : t); } }
 		public static float deltaTime { get { return Engine.inFixed ? fixedDt : dt; } }
-		public static float fixedDeltaTime { get { return fixedDt; } set { fixedDt = value; } }
+		public static float fixedDeltaTime { get { return fixedDt; } }
 		public static float timeScale { get { return scale; } set { scale = value < 0 ? 0 : value; } }
 		/// <summary>0 while a level loads and in the first frame after it.</summary>
 		public static float timeSinceLevelLoad { get { return (float)(t - levelLoadT); } }

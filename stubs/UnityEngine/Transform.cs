@@ -1,12 +1,11 @@
 // Stand-in for the Unity engine (UnityEngine): Transform (hierarchy, local and world pose through the parents, directions). Not the real engine.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public enum Space { World = 0, Self = 1 }
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		Transform par;
 		internal readonly List<Transform> children = new List<Transform>();
@@ -39,7 +38,6 @@ namespace UnityEngine
 		internal void Unlink() { if (par != null) par.children.RemoveAll(c => ReferenceEquals(c, this)); par = null; }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 		public Transform root { get { var t = this; while (t.par != null) t = t.par; return t; } }
 		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.par) if (t == p) return true; return false; }
 		public void DetachChildren() { foreach (var c in new List<Transform>(children)) c.SetParent(null, true); }
@@ -72,9 +70,9 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return par == null ? localScale : Vector3.Scale(par.lossyScale, localScale); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		// Conversions
 		public Vector3 TransformPoint(Vector3 p)
