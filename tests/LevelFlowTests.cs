@@ -36,6 +36,18 @@ public class LevelFlowTests : EngineTest
 		return d;
 	}
 
+	// An Item pickup of one, gone once taken.
+	static void Item(Vector3 at)
+	{
+		var item = new GameObject("Item").AddComponent<BoxCollider>();
+		item.isTrigger = true;
+		item.transform.position = at;
+		var pickup = item.gameObject.AddComponent<Pickup>();
+		pickup.pickupType = PickupType.Item;
+		pickup.amountMin = pickup.amountMax = 1;
+		pickup.deleteAfterUse = true;
+	}
+
 	static string Info() => LevelStatus.player.playerGUI.infoTextGUI.text;
 	static void Walk(Vector3 to) { LevelStatus.player.transform.position = to; Engine.Step(3); }
 
@@ -109,15 +121,8 @@ public class LevelFlowTests : EngineTest
 			var boss = Engine.BuildPrefab(() => { var d = Character("Boss", Vector3.zero, false, 10); d.isBoss = true; return d.gameObject; });
 			var spawn = new GameObject("EnemyRespawn").AddComponent<EnemyRespawn>();
 			spawn.randomEnemy = new[] { new RandomEnemy { enemyPrefab = new[] { soldier, soldier, boss }, respawnPoint = new[] { new GameObject("SpawnPoint") } } };
-			foreach (var x in new[] { 3, -3 })
-			{
-				var item = new GameObject("Item").AddComponent<BoxCollider>();
-				item.isTrigger = true;
-				item.transform.position = new Vector3(x, 1, 0);
-				var pickup = item.gameObject.AddComponent<Pickup>();
-				pickup.pickupType = PickupType.Item;
-				pickup.amountMin = pickup.amountMax = 1;
-			}
+			Item(new Vector3(3, 1, 0));
+			Item(new Vector3(-3, 1, 0));
 		});
 		Assert.Equal(2, GameStatus.enemiesOnLevel);
 		Assert.Equal(1, GameStatus.bossesOnLevel);
@@ -201,13 +206,7 @@ public class LevelFlowTests : EngineTest
 			l.gate.gateObject = gate = new GameObject("Gate");
 			l.gate.gateCamera = gateCam = Cam("GateCam");
 			l.gate.gateTime = 1;
-			var item = new GameObject("Medkit").AddComponent<BoxCollider>();
-			item.isTrigger = true;
-			item.transform.position = new Vector3(3, 1, 0);
-			var pickup = item.gameObject.AddComponent<Pickup>();
-			pickup.pickupType = PickupType.Item;
-			pickup.amountMin = pickup.amountMax = 1;
-			pickup.deleteAfterUse = true;
+			Item(new Vector3(3, 1, 0));
 		});
 		Assert.True(gate.activeSelf);
 		Assert.False(gateCam.gameObject.activeSelf);

@@ -55,7 +55,7 @@ namespace UnityEngine
 		public void Stop() { touched = true; playing = paused = false; time = 0f; shots.Clear(); }
 		public void Pause() { touched = true; if (playing) { playing = false; paused = true; } }
 		/// <summary>Its object went inactive: it stops at once, as on disable, and plays on awake again when it comes back.</summary>
-		internal void Off() { playing = paused = touched = false; time = 0f; shots.Clear(); }
+		internal void Off() { Stop(); touched = false; }
 
 		/// <summary>Sources start on enable when playOnAwake (unless a script already played or stopped them that frame), and advance.</summary>
 		internal override void EngineUpdate()
