@@ -219,11 +219,13 @@ public class LevelStatus : MonoBehaviour
 		//Count the enemies and bosses of the spawners' first waves and the items of the pickups
 		foreach (var s in enemySpawns)
 		{
+			if (!Spawns(System.Array.ConvertAll(s.randomEnemy, g => g.enemyPrefab), s.prefabRecognition == PrefabRecognition.Auto)) continue;
 			s.SetRandom();
 			CountSpawns(s.numberOfEnemies, s.randomEnemy[s.enemyIndex].enemyPrefab, s.IsBoss);
 		}
 		foreach (var s in enemyMassSpawns)
 		{
+			if (!Spawns(System.Array.ConvertAll(s.randomEnemy, g => g.enemyPrefab), s.prefabRecognition == Recognition.Auto)) continue;
 			s.SetRandom();
 			CountSpawns(s.numberOfEnemies, s.randomEnemy[s.enemyIndex].enemyPrefab, s.IsBoss);
 		}
@@ -348,6 +350,27 @@ public class LevelStatus : MonoBehaviour
 			aiZone = 1;
 			questsCompleted=false;
 		}
+	}
+	
+	/// <summary>
+	/// Whether a spawner spawns its groups: its own Start rejects no groups, an empty group or slot and, when it
+	/// recognises its prefabs itself, prefabs of more than one kind (enemies, friends, neither).
+	/// </summary>
+	bool Spawns(GameObject[][] groups, bool auto)
+	{
+		var kinds = new HashSet<int>();
+		foreach (var prefabs in groups)
+		{
+			if (prefabs.Length == 0) return false;
+			foreach (var unit in prefabs)
+			{
+				if (unit == null) return false;
+				var cd = unit.GetComponent<CharacterDamage>();
+				var dr = unit.GetComponent<DamageReceiver>();
+				kinds.Add(cd != null ? (cd.isEnemy || cd.isBoss ? 1 : -1) : dr != null ? (dr.isEnemy || dr.isBoss ? 1 : -1) : 0);
+			}
+		}
+		return kinds.Count != 0 && (!auto || kinds.Count == 1);
 	}
 	
 	/// <summary>

@@ -114,6 +114,7 @@ public class LevelFlowTests : EngineTest
 	[Fact]
 	public void WithNoTotalsSetTheLevelCountsItsSpawnersEnemiesAndBossesAndItsItemPickups()
 	{
+		EnemyRespawn rejected = null;
 		Play(l =>
 		{
 			l.needToFindAllItems = true;
@@ -121,9 +122,14 @@ public class LevelFlowTests : EngineTest
 			var boss = Engine.BuildPrefab(() => { var d = Character("Boss", Vector3.zero, false, 10); d.isBoss = true; return d.gameObject; });
 			var spawn = new GameObject("EnemyRespawn").AddComponent<EnemyRespawn>();
 			spawn.randomEnemy = new[] { new RandomEnemy { enemyPrefab = new[] { soldier, soldier, boss }, respawnPoint = new[] { new GameObject("SpawnPoint") } } };
+			// A guard post with an empty prefab slot: its own Start rejects it, so it counts for nothing.
+			rejected = new GameObject("EnemyRespawn").AddComponent<EnemyRespawn>();
+			rejected.randomEnemy = new[] { new RandomEnemy { enemyPrefab = new[] { soldier, null }, respawnPoint = new[] { new GameObject("SpawnPoint") } } };
 			Item(new Vector3(3, 1, 0));
 			Item(new Vector3(-3, 1, 0));
 		});
+		Assert.Empty(Engine.exceptions);
+		Assert.False(rejected.enabled);
 		Assert.Equal(2, GameStatus.enemiesOnLevel);
 		Assert.Equal(1, GameStatus.bossesOnLevel);
 		Assert.Equal(2, GameStatus.itemsOnLevel);
