@@ -74,12 +74,13 @@ public class AimWeapons: MonoBehaviour {
 			// rest pose.
 			aimed = !PlayerSpeech.autoAim ? CameraAimTargets.aimed : false;
 		}
-		else if (targetType == Target.CustomTarget) {
+		else if (targetType == Target.CustomTarget && customTargetSettings.customTarget != null) {
 			target =  customTargetSettings.customTarget.position;
 			Vector3 forward = customTargetSettings.angleFrom.TransformDirection(Vector3.forward);
 			Vector3 toTarget = target - customTargetSettings.angleFrom.position;
 			aimed = Vector3.Angle(forward, toTarget) < customTargetSettings.maxAimAngle && Vector3.Distance(customTargetSettings.distanceFrom.position, target) > customTargetSettings.minAimDistance;
 		}
+		else if (targetType == Target.CustomTarget) aimed = false;
 		else if (targetType == Target.EnemyWeapon) tr.BroadcastMessage("LateUpdate5", SendMessageOptions.DontRequireReceiver);
 
 		if (targetType != Target.EnemyWeapon) Aim();
