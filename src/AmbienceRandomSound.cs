@@ -49,6 +49,12 @@ au.pitch = 1;
 StartCoroutine(PlayAudio());
 }
 
+void OnDisable () {
+
+StopAllCoroutines();
+if(backMusic != null) backMusic.pause = false;
+}
+
 IEnumerator PlayAudio()
 {
 	yield return new WaitForSeconds(fromStartDelay);
