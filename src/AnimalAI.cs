@@ -312,6 +312,7 @@ public class AnimalAI : MonoBehaviour {
 		// Idle checks wasDetected, so clearing it on disable keeps a re-enabled animal from
 		// skipping its idle.
 		wasDetected = false;
+		StopAllCoroutines();
 	}
 
 	//start searching for the player
