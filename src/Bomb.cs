@@ -78,7 +78,7 @@ public class Bomb : MonoBehaviour
 	public virtual void Update()
 	{
 		// The busy flag keeps a second press from starting another coroutine while one is running.
-		if(Input.GetButtonDown("Action") || LevelStatus.player.action)
+		if(Input.GetButtonDown("Action") || (LevelStatus.player != null && LevelStatus.player.action))
 			if(!busy)
 				StartCoroutine(Deactivate());
 				
