@@ -73,6 +73,8 @@ public class DamageReceiver : MonoBehaviour
 		{
 			hitPoints = maximumHitPoints;
 			isDead = false;
+			broken = false;
+			crewSpawned = false;
 		}
                 // t is set in Start, so this skips the first enable, before aus is filled.
                 if (t != null)
