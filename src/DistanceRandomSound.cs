@@ -48,12 +48,12 @@ public class DistanceRandomSound : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The near/far clip follows the camera distance every frame. Swapping the clip on a playing
-	/// source restarts nothing until the next Play.
+	/// The near/far clip follows the camera distance every frame. The clip is only swapped while
+	/// the source is not playing, so a playing sound runs to its end.
 	/// </summary>
 	public virtual void Update ()
 	{
-		if(LevelStatus.currCamera != null)
+		if(LevelStatus.currCamera != null && !au.isPlaying)
 		{
 			if(Vector3.Distance(LevelStatus.currCamera.position, t.position) < distanceThreshold)
 				au.clip = nearSounds[randomNum];

@@ -52,6 +52,8 @@ public class SoundTests : WorldTest
 		Assert.InRange(au.pitch, 0.9f, 1.1f);
 		LevelStatus.currCamera.position = new Vector3(100, 0, 0);
 		Engine.Step();
+		Assert.Equal("near", au.clip.name);
+		Engine.Run(2.5f);
 		Assert.Equal("far", au.clip.name);
 	}
 
