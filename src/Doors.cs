@@ -113,6 +113,13 @@ public class Doors : MonoBehaviour
 		}
 		// Stops any swing in progress, so a new swing starts from the current angle.
 		StopAllCoroutines ( );
+		// A leaf that is not yet fully open still moves the rest of the way, even for a player.
+		bool otherMark = openedByOther;
+		Transform leaf = ( ( doorL != null ) ? doorL : doorR );
+		if ( ( leaf != null ) && ( Mathf.Abs ( Mathf.DeltaAngle ( leaf.localEulerAngles.z, ( ( leaf != doorL ) ? ( origRotR.z - rotateAngle ) : ( origRotL.z + rotateAngle ) ) ) ) >= 0.01f ) )
+		{
+			openedByOther = false;
+		}
 		if ( doorL != null )
 		{
 			StartCoroutine_Auto ( RotateDoors ( doorL, ( origRotL.z + rotateAngle ), isPlayer ) );
@@ -121,6 +128,7 @@ public class Doors : MonoBehaviour
 		{
 			StartCoroutine_Auto ( RotateDoors ( doorR, ( origRotR.z - rotateAngle ), isPlayer ) );
 		}
+		openedByOther = otherMark;
 	}
 	
 	public virtual void CloseDoors ( bool isPlayer  )
