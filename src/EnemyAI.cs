@@ -596,13 +596,13 @@ public class EnemyAI : MonoBehaviour
 				// An ally tagged Enemy blocking the line always stops the burst, whatever the
 				// random roll gives.
 				if (hit.transform.CompareTag("Enemy")) return false; // do not shoot if there's enemy in the way (stupidity check)
-				if (hit.transform != target && randomValue < 0.5f) return true; // shoot if you can (depending on the view)
+				if (hit.transform != target) return randomValue < 0.5f; // shoot if you can (depending on the view)
 			}
 
 			if (Physics.Raycast(weaponTransform.position, weaponDirection, out hit, attackRange, lookFromLayerMask.value))
 			{ // check weapon sight position
 				if (hit.transform.CompareTag("Enemy")) return false;
-				if (hit.transform != target && randomValue < 0.5f) return true;
+				if (hit.transform != target) return randomValue < 0.5f;
 			}
 		}
 
