@@ -518,7 +518,7 @@ public class EnemyMassRespawn : MonoBehaviour
                             doRespawn       = false;
                             //Do we need respawn enemies frequently at the start?
                             if(respawnedEnemies < randomEnemy[enemyIndex].startRateEnemies)
-                                yield return new WaitForSeconds(randomEnemy[enemyIndex].respawnRate * (randomEnemy[enemyIndex].startRateEnemies - respawnedEnemies));
+                                yield return new WaitForSeconds(randomEnemy[enemyIndex].respawnRate / (randomEnemy[enemyIndex].startRateEnemies - respawnedEnemies));
                             else
                                 yield return new WaitForSeconds(randomEnemy[enemyIndex].respawnRate);
                             //Now let's respawn the next enemy again
@@ -747,7 +747,7 @@ public class EnemyMassRespawn : MonoBehaviour
                 {
                     // Restarting is skipped entirely while any recruit is tracked, so recruited
                     // allies are not destroyed.
-                    if(IsRecruit(arr[i]))
+                    if(arr[i] != null && IsRecruit(arr[i]))
                         return;
                 }
             }
