@@ -209,7 +209,11 @@ public class EnemyRespawn : MonoBehaviour {
 											else if (counter < 0) LevelStatus.friendAliveCount++;
 									}
 								}
-								else arr[i].SetActive(true);
+								else {
+									arr[i].SetActive(true);
+									if (counter > 0) LevelStatus.enemyAliveCount++;
+									else if (counter < 0) LevelStatus.friendAliveCount++;
+								}
 				// Far units are destroyed once the time window has closed, so time-bound groups
 				// don't linger. Recruits are kept.
 				if (dist > disableRange && !timeToRespawn && !IsRecruit(arr[i])) Spawner.Destroy(arr[i]);
@@ -533,7 +537,7 @@ public class EnemyRespawn : MonoBehaviour {
    		if (t != null) {
 			if (arr.Count > 0)
 				for(var i = 0; i < arr.Count; i ++)
-					if (IsRecruit(arr[i]))
+					if (arr[i] != null && IsRecruit(arr[i]))
 						return;
 			OnDisable();
 			RunAgain();

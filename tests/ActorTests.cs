@@ -157,6 +157,30 @@ public class RespawnTests : EngineTest
 		Assert.Empty(Engine.exceptions);
 	}
 
+	// A unit without damage scripts, hidden far from the camera and shown again, counts again.
+	[Fact]
+	public void EnemyRespawnCountsAUnitShownAgainAfterItWasHidden()
+	{
+		Play();
+		var car = Engine.BuildPrefab(() => new GameObject("Car"));
+		Engine.Build(() => {
+			var r = Go("EnemyRespawn", new Vector3(0, 0, 20)).AddComponent<EnemyRespawn>();
+			r.prefabRecognition = PrefabRecognition.Enemy; r.disableRange = 40;
+			r.randomEnemy = new[] { new RandomEnemy { enemyPrefab = new[] { car }, respawnPoint = new[] { r.gameObject } } };
+		});
+		int alive = LevelStatus.enemyAliveCount;
+		Engine.Run(2);
+		var spawned = ActorTests.Named("Car(Clone)")[0];
+		spawned.position = new Vector3(0, 0, 60);
+		Engine.Run(2);
+		Assert.False(spawned.gameObject.activeSelf);
+		Assert.Equal(alive, LevelStatus.enemyAliveCount);
+		spawned.position = new Vector3(0, 0, 20);
+		Engine.Run(2);
+		Assert.True(spawned.gameObject.activeSelf);
+		Assert.Equal(alive + 1, LevelStatus.enemyAliveCount);
+	}
+
 	[Fact]
 	public void EnemyRespawnInSightOfTheCameraShowsItsEffect()
 	{
