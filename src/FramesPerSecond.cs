@@ -38,8 +38,11 @@ public class FramesPerSecond : MonoBehaviour
 			timeleft -= Time.deltaTime;
 			// Adds timeScale/deltaTime per frame and averages over the interval, so a 0.02 s frame
 			// at normal speed counts as 50.
-			accum += Time.timeScale / Time.deltaTime;
-			++frames;
+			if(Time.deltaTime > 0.0f)
+			{
+				accum += Time.timeScale / Time.deltaTime;
+				++frames;
+			}
 			
 			if(timeleft <= 0.0f)
 			{
