@@ -1538,20 +1538,20 @@ public class FriendlyAI : MonoBehaviour
     /// <summary>
     /// Plays a random line after the delay. The companion's own clip plays locally and the transmit
     /// clip with the same index plays on the player's root source; playing is cleared after the
-    /// clip's length. It returns at once when sound is empty, and the line is dropped if another is
+    /// clip's length. It returns at once when both arrays are empty, and the line is dropped if another is
     /// playing or the companion is dead when the delay ends.
     /// </summary>
     public virtual IEnumerator MaySpeak(AudioClip[] sound, AudioClip[] transmitted, float delay)
     {
 
-        if (sound.Length == 0)
+        if (sound.Length == 0 && transmitted.Length == 0)
             yield break;
 
         yield return new WaitForSeconds(delay);
 
         if (!playing && !aiAnim.cd.isDead) {
             playing = true;
-            // sound is known to be non-empty here, so the index is drawn from 0 to sound.Length-1.
+            // The index is drawn from sound when it has clips, otherwise from transmitted.
             int num = Random.Range(0, (sound.Length) != 0 ? sound.Length : transmitted.Length);
             if (sound.Length != 0 && sound[num] != null) {
                 GetComponent<AudioSource>().clip = sound[num];
@@ -1562,7 +1562,7 @@ public class FriendlyAI : MonoBehaviour
                 LevelStatus.player.playerTransform.root.GetComponent<AudioSource>().PlayOneShot(transmitted[num], vol);
             if (sound.Length != 0 && sound[num] != null)
                 yield return new WaitForSeconds(sound[num].length);
-            else if (transmitted[num] != null)
+            else if (transmitted.Length != 0 && transmitted[num] != null)
                 yield return new WaitForSeconds(transmitted[num].length);
             playing = false;
         }
@@ -1570,12 +1570,12 @@ public class FriendlyAI : MonoBehaviour
 
     /// <summary>
     /// Same gate and timing as MaySpeak, but for one given pair of clips. Returns at once when
-    /// sound is null.
+    /// both clips are null.
     /// </summary>
     public virtual IEnumerator IndexedSpeak(AudioClip sound, AudioClip transmitted, float delay)
     {
 
-        if (sound == null)
+        if (sound == null && transmitted == null)
             yield break;
 
         yield return new WaitForSeconds(delay);
