@@ -72,6 +72,7 @@ public class GoSleep : MonoBehaviour
     {
         if (touchObject == null) return; //Return if save touch object has not been set.
         if (!touchObject.activeSelf) return; //Return if save touch object is not active.
+        if (busy) return;
 
         Ray touch = new Ray();
         RaycastHit touchHit = new RaycastHit();
@@ -218,6 +219,7 @@ public class GoSleep : MonoBehaviour
     {
         // With no texture assigned, a 1x1 texture of fadeColor is made; it is destroyed at the
         // end, so the next sleep builds it again.
+        bool madeTexture = fadeTexture == null;
         if (fadeTexture == null)
         {
             fadeTexture = new Texture2D(1, 1);
@@ -274,6 +276,6 @@ public class GoSleep : MonoBehaviour
 
         yield return null;
         Destroy(fade); //Destroy Fade gameobject.
-        Destroy(fadeTexture);
+        if (madeTexture) Destroy(fadeTexture);
     }
 }
