@@ -81,7 +81,7 @@ public class LevelLoadFade : MonoBehaviour
 		// (1.33) gives 1920x1440, centred and cropped at top and bottom.
 		if (num2 >= num)
 		{
-			component.pixelInset = new Rect(0f - width2 * 0.5f, 0f - height2 * 0.5f, width2, width2 / num);
+			component.pixelInset = new Rect(0f - width2 * 0.5f, 0f - width2 / num * 0.5f, width2, width2 / num);
 		}
 		else
 		{
