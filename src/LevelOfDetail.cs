@@ -33,12 +33,12 @@ void  OnEnable (){
 void  Start (){
 	if (thisTransform == null) {
 		thisTransform = transform;
+	}
 		if (thisRenderer == null)
 			thisRenderer = gameObject.GetComponent<Renderer>();
 		// A collider is only picked up when the object has no Rigidbody.
 		if (thisCollider == null && GetComponent<Rigidbody>() == null)
 			thisCollider = gameObject.GetComponent<Collider>();
-		}
 
 	StartChecking();
 }
@@ -60,10 +60,10 @@ void  StartChecking (){
 }
 
 IEnumerator  CheckOnEnable (){
-	if (LevelStatus.currCamera == null)
+	while (LevelStatus.currCamera == null)
 		yield return LevelStatus.currCamera != null;
 
-	if (Application.isLoadingLevel)
+	while (Application.isLoadingLevel)
 		yield return !Application.isLoadingLevel;
 
 	CheckLOD();
