@@ -161,7 +161,7 @@ public class Pickup : MonoBehaviour
 					player.InfoText("Can't carry one more "+player.inventory[index].inventoryName);
 				else
 				{
-					if (player.inventory.Length>=index)
+					if (player.inventory.Length>index)
 					{
 						player.InfoText(player.inventory[index].inventoryName+" found");
 						player.inventory[index].amount+=amount;		// Add bag to stack
@@ -177,7 +177,7 @@ public class Pickup : MonoBehaviour
 					player.InfoText("Can't carry one more "+player.inventory[index].inventoryName);
 				else
 				{
-					if (player.inventory.Length>=index)
+					if (player.inventory.Length>index)
 					{
 						player.InfoText(player.inventory[index].inventoryName+" found");
 						player.inventory[index].amount+=amount;		// Add bag to stack
@@ -194,7 +194,7 @@ public class Pickup : MonoBehaviour
 				StartCoroutine(PickupActions());
 			break;
 			case PickupType.Drugs:								// Player found a drugs
-				if (player.inventory.Length>=index)
+				if (player.inventory.Length>index)
 				{
 					player.InfoText(player.inventory[index].inventoryName+" found");
 					player.inventory[index].amount+=amount;		// Add drugs to stack
