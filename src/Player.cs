@@ -739,19 +739,19 @@ public class Player : MonoBehaviour
 		{
 			playerGUI.weaponGUI.texture = weapons[currentWeapon].weaponTexture;
 		}
-		if (playerGUI.inventoryGUI != null)
+		if (playerGUI.inventoryGUI != null && Extensions.get_length(inventory) > 0)
 		{
 			playerGUI.inventoryGUI.texture = inventory[currentInventory].amount <= 0 ? null : inventory[currentInventory].inventoryTexture;
 		}
-		if (playerGUI.invNameGUI != null)
+		if (playerGUI.invNameGUI != null && Extensions.get_length(inventory) > 0)
 		{
 			playerGUI.invNameGUI.text = inventory[currentInventory].amount <= 0 ? string.Empty : inventory[currentInventory].inventoryName;
 		}
-		if (playerGUI.invAmountGUI != null)
+		if (playerGUI.invAmountGUI != null && Extensions.get_length(inventory) > 0)
 		{
 			playerGUI.invAmountGUI.text = inventory[currentInventory].amount <= 0 ? string.Empty : inventory[currentInventory].amount.ToString();
 		}
-		if (playerGUI.invPointsGUI != null)
+		if (playerGUI.invPointsGUI != null && Extensions.get_length(inventory) > 0)
 		{
 			playerGUI.invPointsGUI.text = inventory[currentInventory].amount <= 0 ? string.Empty : inventory[currentInventory].points.ToString();
 		}
