@@ -79,9 +79,9 @@ public class Portal : MonoBehaviour
 		
 		if (pathsToActivate.Length != 0)  // Activate swarm paths
 			for (int j=0;j<pathsToActivate.Length;j++){
-				// Paths are found by name at teleport time; GameObject.Find skips inactive
-				// objects, so deactivated paths are not found again.
-				var path = GameObject.Find(pathsToActivate[j]);
+				// Paths are found by name at teleport time; inactive scene objects are searched
+				// too, so deactivated paths can be found again.
+				var path = FindPath(pathsToActivate[j]);
 				if (path != null) path.SetActive(true);
 			}
 		if (pathsToDeactivate.Length != 0)
@@ -107,5 +107,16 @@ public class Portal : MonoBehaviour
 		// does not repeat it.
 		if (completeQuest && LevelStatus.gameStatus.levels[GameStatus.currLevelIndex].quests[GameStatus.currQuestIndex].questState == QuestState.Activated)
 			StartCoroutine (LevelStatus.gameStatus.QuestCompleted());
+	}
+
+	private static GameObject FindPath(string pathName)
+	{
+		GameObject found = GameObject.Find(pathName);
+		if (found != null)
+			return found;
+		foreach (GameObject go in Resources.FindObjectsOfTypeAll<GameObject>())
+			if (go.name == pathName && go.scene.IsValid())
+				return go;
+		return null;
 	}
 }

@@ -357,11 +357,13 @@ public class LevelFlowTests : EngineTest
 			toShow = new GameObject("Cave");
 			toShow.SetActive(false);
 			toHide = new GameObject("Forest");
+			new GameObject("SwarmPath").SetActive(false);
 			var portal = Trigger<Portal>("Portal", new Vector3(3, 1, 0));
 			portal.teleportPos = new[] { target };
 			portal.levelToLoad = "Extra";
 			portal.objectsToActivate = new[] { toShow };
 			portal.objectsToDeactivate = new[] { toHide };
+			portal.pathsToActivate = new[] { "SwarmPath" };
 			portal.setTime = true;
 			portal.teleportTime = 0.8f;
 			portal.caves = portal.inHouse = true;
@@ -374,6 +376,7 @@ public class LevelFlowTests : EngineTest
 		Assert.Equal("Extra", GameStatus.addLevel);
 		Assert.True(toShow.activeSelf);
 		Assert.False(toHide.activeSelf);
+		Assert.NotNull(GameObject.Find("SwarmPath"));
 		Assert.True(LevelStatus.skySystem.caves);
 		Assert.True(LevelStatus.skySystem.soundsScript.inHouse);
 		Assert.InRange(LevelStatus.skySystem.time, 0.79f, 0.82f);

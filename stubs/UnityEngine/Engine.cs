@@ -17,7 +17,7 @@ namespace UnityEngine
 		public const float frameTime = 0.02f;
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
-		static readonly List<GameObject> prefabs = new List<GameObject>();
+		internal static readonly List<GameObject> prefabs = new List<GameObject>();
 		static readonly List<MonoBehaviour> scripts = new List<MonoBehaviour>();
 		static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
 		static readonly List<MonoBehaviour> buildList = new List<MonoBehaviour>(), builtNew = new List<MonoBehaviour>();

@@ -25,6 +25,8 @@ namespace UnityEngine
 		public bool activeSelf { get { return selfActive; } }
 		public bool activeInHierarchy { get { return selfActive && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); } }
 		public bool CompareTag(string tag) { return this.tag == tag; }
+		/// <summary>The scene the object lies in; not valid for an asset (prefab).</summary>
+		public SceneManagement.Scene scene { get { return new SceneManagement.Scene(!isPrefab); } }
 
 		public void SetActive(bool value)
 		{
@@ -123,5 +125,15 @@ namespace UnityEngine
 			foreach (var g in Engine.objects) if (!g.destroyed && g.tag == tag && g.activeInHierarchy) found.Add(g);
 			return found.ToArray();
 		}
+	}
+}
+
+namespace UnityEngine.SceneManagement
+{
+	public struct Scene
+	{
+		readonly bool valid;
+		internal Scene(bool valid) { this.valid = valid; }
+		public bool IsValid() { return valid; }
 	}
 }

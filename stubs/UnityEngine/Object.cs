@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Object (identity, null-equality of destroyed objects, Instantiate, Destroy, Find). Not the real engine.
+// Stand-in for the Unity engine (UnityEngine): Object (identity, null-equality of destroyed objects, Instantiate, Destroy, Find) and Resources. Not the real engine.
 using System;
 using System.Collections.Generic;
 
@@ -55,5 +55,17 @@ namespace UnityEngine
 		}
 
 		internal Object ShallowCopy() { var o = (Object)MemberwiseClone(); o.id = ++lastId; o.dontDestroy = false; return o; }
+	}
+
+	public static class Resources
+	{
+		/// <summary>Live game objects of the type, inactive ones and assets (prefabs) too.</summary>
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object
+		{
+			var found = new List<T>();
+			foreach (var list in new[] { Engine.objects, Engine.prefabs })
+				foreach (var g in list) if (!g.destroyed && g is T t) found.Add(t);
+			return found.ToArray();
+		}
 	}
 }
