@@ -795,7 +795,7 @@ public class Shop : MonoBehaviour
 			for (i = 0; i < LevelStatus.player.weapons.Length; i++)
 			{
 				// try find weapon to start from
-				if (LevelStatus.player.weapons[i].hasWeapon || LevelStatus.player.weapons[i].weapon == null)
+				if (LevelStatus.player.weapons[i].hasWeapon)
 					if (i != bagsWeaponIndex)
 						LevelStatus.player.currentWeapon = i;
 			}
