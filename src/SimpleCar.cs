@@ -351,10 +351,10 @@ public class SimpleCar : MonoBehaviour
         }
 
         //Don't let car turn if it flipped 
-        if (Mathf.Abs(t.localRotation.eulerAngles.z) > 45)
+        if (Mathf.Abs(Mathf.DeltaAngle(0, t.localRotation.eulerAngles.z)) > 45)
         {
-            // eulerAngles.z lies in 0..360, so a roll of 50 degrees, or of 350 the other way, is
-            // above 45 and is zeroed.
+            // eulerAngles.z lies in 0..360, so it is wrapped to -180..180; a roll of 50 degrees
+            // either way is above 45 and is zeroed.
             t.localRotation = Quaternion.Euler(t.localRotation.eulerAngles.x, t.localRotation.eulerAngles.y, 0);
         }
     }
