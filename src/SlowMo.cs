@@ -37,7 +37,8 @@ if (Time.deltaTime == 0 || Time.timeScale == 0)
 if (Time.timeScale > .95f && Time.timeScale < 1.05f && timeMultiplier == 1) {
 	Time.timeScale = 1;
 	foreach(var i in sources)
-		i.pitch = 1;
+		if (!i.CompareTag(excludeTag))
+			i.pitch = 1;
 
 	adjusted = false;
 	}
