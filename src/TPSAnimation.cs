@@ -1327,13 +1327,13 @@ public class TPSAnimation : MonoBehaviour
 			// both cases.
 			if (reloadTime <= 0f || currWeapon != player.currentWeapon)
 			{
-				if (a["reload" + player.currentWeapon] != null && a.IsPlaying("reload" + player.currentWeapon))
+				if (a["reload" + currWeapon] != null && a.IsPlaying("reload" + currWeapon))
 				{
-					a.Stop("reload" + player.currentWeapon);
+					a.Stop("reload" + currWeapon);
 				}
-				else if (a["creload" + player.currentWeapon] != null)
+				else if (a["creload" + currWeapon] != null)
 				{
-					a.Stop("creload" + player.currentWeapon);
+					a.Stop("creload" + currWeapon);
 				}
 				gunIsEmpty = false;
 				reloading = false;
@@ -1416,7 +1416,7 @@ public class TPSAnimation : MonoBehaviour
 		}
 		else
 		{
-			yield return new WaitForSeconds(deactivateTime - a["cchangeWeapon" + player.currentWeapon].length);
+			yield return new WaitForSeconds(deactivateTime - a[(crouch ? "cchangeWeapon" : "changeWeapon") + player.currentWeapon].length);
 		}
 		a.Stop("deactivateUpperBody");
 		BroadcastMessage("SelectCurrentWeapon", player.currentWeapon, SendMessageOptions.DontRequireReceiver);
