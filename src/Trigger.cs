@@ -54,6 +54,8 @@ public class Trigger : MonoBehaviour
 
     private float endTime = 0f;
 
+    private int cameraStartFrame = -1;
+
     private Radar radar;
 
     private EnemyRespawn enemyRespawn;
@@ -257,7 +259,7 @@ public class Trigger : MonoBehaviour
         // While an animated camera is running (timeout > 0), Enter, the Action button, or a touch
         // made more than 2 s after the camera started sets timeout to 0. This ends the camera wait
         // loop in Action early.
-        if (!(timeout <= 0f) && ((Input.GetKeyDown("return") || Input.GetButtonDown("Action")) || (Input.touchCount > 0 && !(Time.time <= endTime))))
+        if (!(timeout <= 0f) && Time.frameCount != cameraStartFrame && ((Input.GetKeyDown("return") || Input.GetButtonDown("Action")) || (Input.touchCount > 0 && !(Time.time <= endTime))))
         {
             timeout = 0f;
         }
@@ -321,6 +323,7 @@ public class Trigger : MonoBehaviour
         }
         // Stops the CheckRespawn polling. OnEnable starts it again.
         CancelInvoke();
+        busy = false;
     }
 
     /// <summary>
@@ -743,6 +746,7 @@ public class Trigger : MonoBehaviour
                 timeout = (aa != null && aa.clip != null) ? aa.clip.length : audioNewVolume;
                 // The 2 s window keeps the touch that started the camera from skipping it at once.
                 endTime = Time.time + 2f;
+                cameraStartFrame = Time.frameCount;
                 while (timeout > 0f)
                 {
                     timeout -= Time.deltaTime;

@@ -190,6 +190,27 @@ public class DoorsTests : ActorsLevelTest
 		Assert.Equal(120f, door.doorL.localEulerAngles.z, 1);
 	}
 
+	// The press that starts an animated camera does not also skip it.
+	[Fact]
+	public void ActionKeyTriggerShowsItsAnimatedCameraForItsTime()
+	{
+		GameObject cam = null;
+		Level(() => {
+			cam = Go("CutsceneCamera", new Vector3(0, 5, 0));
+			cam.AddComponent<Camera>();
+			var trigger = Go("Switch", new Vector3(5, 1, 1.5f)).AddComponent<Trigger>();
+			trigger.triggerType = TriggerType.ActionKey; trigger.actionType = ActionType.AnimatedCamera; trigger.actionObject = cam;
+			trigger.audioNewVolume = 2; trigger.actionKeyDistance = 2;
+		});
+		player.transform.position = new Vector3(5, 0, 0);
+		Engine.Step();
+		Button("Action");
+		Engine.Run(1);
+		Assert.Equal(cam.transform, LevelStatus.currCamera);
+		Engine.Run(1.5f);
+		Assert.NotEqual(cam.transform, LevelStatus.currCamera);
+	}
+
 	[Fact]
 	public void KeyOpensTheDoorOnlyWithTheKey()
 	{
