@@ -362,13 +362,13 @@ public class UniversalBullet : MonoBehaviour
 					Kill();
 			}
 		}
-		// Without a Rigidbody, oldPos takes the position before this step's move. Tracing from p0:
-		// a step to p1 casts p0 to p1, then the next step to p2 casts p0 to p2.
+		// Without a Rigidbody, oldPos takes the position after this step's move. Tracing from p0:
+		// a step to p1 casts p0 to p1, then the next step to p2 casts p1 to p2.
 		if (rb != null)
 			oldPos = rb.position;
 		else
 		{
-			oldPos = t.position;
+			oldPos = newPos;
 			t.position = newPos;
 		}
 	}

@@ -41,6 +41,21 @@ public class WeaponTests : EngineTest
 		Assert.Empty(Engine.exceptions);
 	}
 
+	// A bullet passes a glass pane, hitting it once, and hits what stands behind it.
+	[Fact]
+	public void ABulletThroughGlassHitsThePaneOnceAndWhatIsBehind()
+	{
+		DamageReceiver pane = null, target = null;
+		var bullet = BulletPrefab();
+		var p = Play(() => { target = Target(new Vector3(0, 1.5f, 4)); pane = Target(new Vector3(0, 1.5f, 2)); pane.gameObject.tag = "Glass"; }, 3);
+		var gun = p.weapons[1].weapon;
+		gun.bullet[0] = bullet;
+		gun.burstMode = BurstMode.Single;
+		Fire(0.5f);
+		Assert.Equal(80, pane.hitPoints);
+		Assert.Equal(80, target.hitPoints);
+	}
+
 	[Fact]
 	public void SingleModeFiresOnceAPressAndBurstModeThrice()
 	{
