@@ -128,6 +128,7 @@ public class VehicleAI : MonoBehaviour
 
 	public virtual void OnEnable()
 	{
+		StopAllCoroutines ();
 		disable = false;
 		danger = false;
 		playing = false;
@@ -270,7 +271,7 @@ public class VehicleAI : MonoBehaviour
 
 			else if ( friendly && !wasReceived )
 			{
-				if ( playerDetected || CanSeeTarget( LevelStatus.player.playerTransform, playerLostDistance ) )
+				if ( LevelStatus.player != null && ( playerDetected || CanSeeTarget( LevelStatus.player.playerTransform, playerLostDistance ) ) )
 				{
 					playerDetected = true;
 
@@ -459,6 +460,7 @@ public class VehicleAI : MonoBehaviour
 					FindPath( LevelStatus.player.playerTransform.root.position );
 					if( distance > maxDistanceToPlayer ) reached = false;
 				}
+				else speed = 0;
 			}
 			
 
