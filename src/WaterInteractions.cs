@@ -598,6 +598,9 @@ public class WaterInteractions : MonoBehaviour{
 		
 		// Skipped when Start never ran and no emitter arrays exist.
 		if( movementEmitters == null && standingEmitters == null ) return;
+		
+		emitMovement = false;
+		emitStand = false;
 			
 		for( int o = 0; o < movementEmitters.Length; o++ )
 				if( movementEmitters[o] != null ) movementEmitters[o].emit =  false;
