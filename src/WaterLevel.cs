@@ -50,7 +50,7 @@ public class WaterLevel : MonoBehaviour {
 			// height and the smooth time is downTime (30).
 			float Y = Mathf.SmoothDamp(waterSurfToMove.position.y, reached ? currWaterLevel : maxWaterLevel, ref bVelocity, reached ? downTime : (waterSurfToMove.position.y >= speedWaterLevel ? speedTime : upTime));
 			waterSurfToMove.position = new Vector3(waterSurfToMove.position.x, Y, waterSurfToMove.position.z);
-			underwaterSurf.position = waterSurfToMove.position;
+			underwaterSurf.position = new Vector3(underwaterSurf.position.x, Y, underwaterSurf.position.z);
 			LevelStatus.underwaterScript.waterLevel = Y;
 			
 			// When the quest turns Done, the velocity is zeroed so the fall starts from rest
