@@ -836,10 +836,14 @@ public partial class PauseMenu : MonoBehaviour
         // drawn with it, and any drag on the slider is thrown away.
         scrollFloat = GameStatus.listenerVolume;
         GameStatus.listenerVolume = GUILayout.HorizontalSlider(!scroll ? GameStatus.listenerVolume : scrollFloat, 0f, 1f);
+        if (scroll)
+            GameStatus.listenerVolume = scrollFloat;
 		AudioListener.volume = GameStatus.listenerVolume;
         GUILayout.Label("Music volume: " + GameStatus.musicVolume.ToString("f1"));
         scrollFloat = GameStatus.musicVolume;
         GameStatus.musicVolume = GUILayout.HorizontalSlider(!scroll ? GameStatus.musicVolume : scrollFloat, 0f, 1f);
+        if (scroll)
+            GameStatus.musicVolume = scrollFloat;
 	}
 
 	public virtual void Qualities()
@@ -976,9 +980,13 @@ public partial class PauseMenu : MonoBehaviour
         GUILayout.Label("Camera Sensitivity X: " + GameStatus.mouseSensitivityX.ToString("f1"));
         scrollFloat = GameStatus.mouseSensitivityX;
         GameStatus.mouseSensitivityX = GUILayout.HorizontalSlider(!scroll ? GameStatus.mouseSensitivityX : scrollFloat, 15f, 40f);
+        if (scroll)
+            GameStatus.mouseSensitivityX = scrollFloat;
         GUILayout.Label("Camera Sensitivity Y: " + GameStatus.mouseSensitivityY.ToString("f1"));
         scrollFloat = GameStatus.mouseSensitivityY;
         GameStatus.mouseSensitivityY = GUILayout.HorizontalSlider(!scroll ? GameStatus.mouseSensitivityY : scrollFloat, 7.5f, 20f);
+        if (scroll)
+            GameStatus.mouseSensitivityY = scrollFloat;
         if (GameStatus.gyroSupported)
         {
             GameStatus.headsetMode = GUILayout.Toggle(GameStatus.headsetMode, "VR Headset Mode");
