@@ -109,10 +109,10 @@ void Update () {
     translationSpeedY += Time.deltaTime * forceY;
     translationSpeedZ += Time.deltaTime * forceZ;
     
-    // dampeningTime is never reset, so Lerp's factor reaches 1 after one second. Lerp(a, a*d, t)
-    // equals a*(1+(d-1)t), so with dampening 0.5 and t 0.5 the speed becomes 0.75 of itself. From
-    // then on, each frame multiplies the speed by dampening outright.
-    dampeningTime += Time.deltaTime;
+    // dampeningTime is this frame's share of a second, so over each second the speed is scaled by
+    // roughly dampening. Lerp(a, a*d, t) equals a*(1+(d-1)t), so with dampening 0.5 and t 0.5 the
+    // speed becomes 0.75 of itself.
+    dampeningTime = Time.deltaTime;
     
     dampeningTargetAtNextSecond = translationSpeedX * dampening;
     translationSpeedX = Mathf.Lerp(translationSpeedX, dampeningTargetAtNextSecond, dampeningTime);

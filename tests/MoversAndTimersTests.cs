@@ -34,6 +34,10 @@ public class MoversAndTimersTests : EngineTest
 		// Gravity builds a fall speed of 4/s over the second: about 2 units down; force x 2 gives about 1 unit sideways.
 		Assert.InRange(m.transform.position.y, -2.1f, -1.9f);
 		Assert.InRange(m.transform.position.x, 0.9f, 1.1f);
+		// Dampening 0.5 scales the speed by about 0.6 a second, whatever the time run.
+		Engine.Build(() => { m = Make<moveThisAdvanced>("smoke"); m.translationSpeedY = 2; m.gravity = 0; m.dampening = 0.5f; });
+		Engine.Run(2f);
+		Assert.InRange(m.translationSpeedY, 0.6f, 0.9f);
 	}
 
 	[Fact]
