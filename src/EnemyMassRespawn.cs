@@ -280,8 +280,8 @@ public class EnemyMassRespawn : MonoBehaviour
                                 (dist2 < (!(streetTrafficMode && outOfView) ? disableRange : enableMinRange)) &&
                                 (aiZone == 0 || aiZone == LevelStatus.aiZone) && (!disableInCaves || !LevelStatus.skySystem.caves || IsRecruit(arr[i])))
                             {
-                                // Prefabs without damage scripts are not counted, so they are
-                                // reactivated without the cap checks.
+                                // Prefabs without damage scripts are reactivated without the cap
+                                // checks; the counts still rise, undoing the hide.
                                 if(cData != null || drData != null)
                                 {
                                     if(spawnCondition)
@@ -298,7 +298,13 @@ public class EnemyMassRespawn : MonoBehaviour
                                     }
                                 }
                                 else
+                                {
                                     arr[i].SetActive(true);
+                                    if(counter > 0)
+                                        LevelStatus.enemyAliveCount++;
+                                    else if(counter < 0)
+                                        LevelStatus.friendAliveCount++;
+                                }
                             }
                         }
 
