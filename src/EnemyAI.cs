@@ -126,6 +126,7 @@ public class EnemyAI : MonoBehaviour
 	public virtual void OnDisable() // if enemy was despawned
 	{
 		wasDetected = false;
+		StopAllCoroutines();
 	}
 
 	public virtual IEnumerator FindPlayer() // main AI

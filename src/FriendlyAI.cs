@@ -346,6 +346,7 @@ public class FriendlyAI : MonoBehaviour
     {
 
         wasDetected = false;
+        StopAllCoroutines();
 
     }
 
