@@ -135,7 +135,7 @@ public class WeaponTests : EngineTest
 			var trigger = fist.AddComponent<SphereCollider>();
 			trigger.isTrigger = true;
 			trigger.radius = 0.3f;
-			var strike = fist.AddComponent<ls>();
+			var strike = fist.AddComponent<MeleeStrike>();
 			strike.continuous = true;
 			strike.damageLayers = -1;
 			target = Target(new Vector3(0, 1, 0.9f));

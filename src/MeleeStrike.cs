@@ -11,7 +11,7 @@ using UnityEngine;
 
 [Serializable]
 [AddComponentMenu("Shooter Engine/Weapon/Strike")]
-public class ls : MonoBehaviour
+public class MeleeStrike : MonoBehaviour
 {
 	public bool isCharacter;
 	public AudioClip[] sounds;
@@ -27,7 +27,7 @@ public class ls : MonoBehaviour
 	private Player player;
 	private AnimalAI animalAI;
 	private float strikeTimer;
-	public ls()
+	public MeleeStrike()
 	{
 		isCharacter = true;
 		damage = 10f;
