@@ -495,7 +495,7 @@ public class EnemyMassRespawn : MonoBehaviour
                                 // blocks the line from the point to the camera. The point is
                                 // raised one unit so the ground does not block it. If there is no
                                 // player, -1 tests against all layers.
-                                if(!Physics.Linecast(o1.transform.position + Vector3.up, LevelStatus.currCamera.position, LevelStatus.player != null ? ((Component)LevelStatus.player.camTransform).GetComponent<CameraAimTargets>().aimRaycastMask.value : -1))
+                                if(!Physics.Linecast(o1.transform.position + Vector3.up, LevelStatus.currCamera.position, LevelStatus.player != null ? LevelStatus.player.camTransform.GetComponent<CameraAimTargets>().aimRaycastMask.value : -1))
                                 {
                                     //If  we didn't spawn this enemy from an invisible respawn point
                                     bool check                      = true;

@@ -125,7 +125,7 @@ public class MeleeStrike : MonoBehaviour
 					au.clip = sounds[UnityEngine.Random.Range(0, sounds.Length)];
 					au.Play();
 				}
-				if ((bool)(UnityEngine.Object)col.attachedRigidbody)
+				if (col.attachedRigidbody)
 					col.attachedRigidbody.AddForce(forward * force, UnityEngine.ForceMode.Impulse);
 				// With strikeInterval 1, the next strike opens 0.75 to 1.25 seconds later.
 				strikeTimer = Time.time + UnityEngine.Random.Range(0.75f, 1.25f) * strikeInterval;

@@ -184,9 +184,9 @@ public class UniversalBullet : MonoBehaviour
 				// explosions are spawned 0.5 units off the surface.
 				Quaternion quaternion = Quaternion.FromToRotation(Vector3.up, hitInfo.normal);
 				Vector3 vector2 = hitInfo.point + hitInfo.normal * 0.5f;
-				if (((Component)hitInfo.transform).tag == "Glass" || ((Component)hitInfo.transform).tag == "Water")
+				if (hitInfo.transform.tag == "Glass" || hitInfo.transform.tag == "Water")
 				{
-					if (((Component)hitInfo.transform).tag == "Glass")
+					if (hitInfo.transform.tag == "Glass")
 					{
 						if (bulletGlassImpact.Length != 0)
 							Spawner.Spawn(bulletGlassImpact[UnityEngine.Random.Range(0, bulletGlassImpact.Length)], hitInfo.point, quaternion);
@@ -210,7 +210,7 @@ public class UniversalBullet : MonoBehaviour
 					// Water passes whenever shootThroughGlass holds and the counter allows it.
 					// Glass is also stopped when explodeOnGlass is set and an explosion prefab
 					// exists.
-					if (shootThroughGlass && glassCounter <= glassWalls && (!explodeOnGlass || !explosion || ((Component)hitInfo.transform).tag != "Glass"))
+					if (shootThroughGlass && glassCounter <= glassWalls && (!explodeOnGlass || !explosion || hitInfo.transform.tag != "Glass"))
 					{
 						// vector / num is the unit travel direction, so the bullet resumes just
 						// past the surface: partialExtent beyond it with a Rigidbody, 0.1 units
@@ -245,7 +245,7 @@ public class UniversalBullet : MonoBehaviour
 					Quaternion quaternion2 = Quaternion.FromToRotation(Vector3.forward, vector);
 					if ((bool)explosion)
 						Spawner.Spawn(explosion, vector2, quaternion);
-					if (((Component)hitInfo.transform).tag == "Thing")
+					if (hitInfo.transform.tag == "Thing")
 					{
 						if (bulletThingImpact.Length != 0)
 							Spawner.Spawn(bulletThingImpact[UnityEngine.Random.Range(0, bulletThingImpact.Length)], hitInfo.point, quaternion);
@@ -257,7 +257,7 @@ public class UniversalBullet : MonoBehaviour
 						if (bulletThingSound.Length != 0)
 							LevelStatus.PlayAudioClip(bulletThingSound[UnityEngine.Random.Range(0, bulletThingSound.Length)], audioMinDistance, UnityEngine.Random.Range(pitchMin, pitchMax), hitInfo.point, audioVolume);
 					}
-					if (((Component)hitInfo.transform).tag == "Dirt")
+					if (hitInfo.transform.tag == "Dirt")
 					{
 						if (bulletDirtImpact.Length != 0)
 							Spawner.Spawn(bulletDirtImpact[UnityEngine.Random.Range(0, bulletDirtImpact.Length)], hitInfo.point, quaternion);
@@ -269,7 +269,7 @@ public class UniversalBullet : MonoBehaviour
 						if (bulletDirtSound.Length != 0)
 							LevelStatus.PlayAudioClip(bulletDirtSound[UnityEngine.Random.Range(0, bulletDirtSound.Length)], audioMinDistance, UnityEngine.Random.Range(pitchMin, pitchMax), hitInfo.point, audioVolume);
 					}
-					if (((Component)hitInfo.transform).tag == "Concrete")
+					if (hitInfo.transform.tag == "Concrete")
 					{
 						if (bulletConcreteImpact.Length != 0)
 							Spawner.Spawn(bulletConcreteImpact[UnityEngine.Random.Range(0, bulletConcreteImpact.Length)], hitInfo.point, quaternion);
@@ -281,7 +281,7 @@ public class UniversalBullet : MonoBehaviour
 						if (bulletConcreteSound.Length != 0)
 							LevelStatus.PlayAudioClip(bulletConcreteSound[UnityEngine.Random.Range(0, bulletConcreteSound.Length)], audioMinDistance, UnityEngine.Random.Range(pitchMin, pitchMax), hitInfo.point, audioVolume);
 					}
-					if (((Component)hitInfo.transform).tag == "Metal")
+					if (hitInfo.transform.tag == "Metal")
 					{
 						if (bulletMetalImpact.Length != 0)
 							Spawner.Spawn(bulletMetalImpact[UnityEngine.Random.Range(0, bulletMetalImpact.Length)], hitInfo.point, quaternion);
@@ -320,7 +320,7 @@ public class UniversalBullet : MonoBehaviour
 							Kill();
 						}
 					}
-					if (((Component)hitInfo.transform).tag == "Wood")
+					if (hitInfo.transform.tag == "Wood")
 					{
 						if (bulletWoodImpact.Length != 0)
 							Spawner.Spawn(bulletWoodImpact[UnityEngine.Random.Range(0, bulletWoodImpact.Length)], hitInfo.point, quaternion);
@@ -332,7 +332,7 @@ public class UniversalBullet : MonoBehaviour
 						if (bulletWoodSound.Length != 0)
 							LevelStatus.PlayAudioClip(bulletWoodSound[UnityEngine.Random.Range(0, bulletWoodSound.Length)], audioMinDistance, UnityEngine.Random.Range(pitchMin, pitchMax), hitInfo.point, audioVolume);
 					}
-					if (((Component)hitInfo.transform).tag == "Flesh" || ((Component)hitInfo.transform).tag == "Player" || ((Component)hitInfo.transform).tag == "Friend" || ((Component)hitInfo.transform).tag == "Enemy")
+					if (hitInfo.transform.tag == "Flesh" || hitInfo.transform.tag == "Player" || hitInfo.transform.tag == "Friend" || hitInfo.transform.tag == "Enemy")
 					{
 						if (bulletFleshImpact.Length != 0)
 							Spawner.Spawn(bulletFleshImpact[UnityEngine.Random.Range(0, bulletFleshImpact.Length)], hitInfo.point, quaternion2);
@@ -353,12 +353,12 @@ public class UniversalBullet : MonoBehaviour
 					// Damage is also sent on glass, water and ricochet hits. The impulse goes
 					// along the bullet's facing, not its travel vector.
 					hitInfo.transform.SendMessageUpwards("ApplyDamage", new DamageInfo(damage, vector, DamageType.Bullet, false), SendMessageOptions.DontRequireReceiver);
-					if ((bool)(UnityEngine.Object)hitInfo.rigidbody)
+					if (hitInfo.rigidbody)
 						hitInfo.rigidbody.AddForce(t.forward * impactForce, UnityEngine.ForceMode.Impulse);
 				}
 				// Glass, water and metal already chose whether to kill the bullet above; every
 				// other tag ends it here. A repeat Kill returns early.
-				if (((Component)hitInfo.transform).tag != "Glass" && ((Component)hitInfo.transform).tag != "Water" && ((Component)hitInfo.transform).tag != "Metal")
+				if (hitInfo.transform.tag != "Glass" && hitInfo.transform.tag != "Water" && hitInfo.transform.tag != "Metal")
 					Kill();
 			}
 		}
