@@ -4,7 +4,7 @@ using Xunit;
 using static LevelKit;
 
 // Job 15 (the unarmed corrections, the legs' start), job 18 (next/previous weapon, auto-select,
-// auto-aim, crosshair, laser sight), job 20 (next/previous item), issue 8's HeadLook, and an
+// auto-aim, crosshair, laser sight), job 20 (next/previous item), the HeadLook, and an
 // enemy's weapon aimed while its HeadLookController bends the spine: in the host's Level01.
 public class AimingTests : EngineTest
 {
@@ -67,7 +67,7 @@ public class AimingTests : EngineTest
 		Assert.True(legs[0].stepNr >= 1 && legs[1].stepNr >= 1);
 	}
 
-	// ---- issue 8: HeadLook, its share set by TPSAnimation ----
+	// ---- HeadLook, its share set by TPSAnimation ----
 
 	[Fact]
 	public void HeadLookTurnsTheHeadByItsShareOnlyInTheFirstPersonView()

@@ -147,7 +147,7 @@ public class EnemyTests : EngineTest
 		Assert.False(ai.GetComponent<AIAnimation>().busy);
 	}
 
-	// Issue 13: with usePathfinding = AStar the path component (PathSeeker) leads the enemy round a
+	// With usePathfinding = AStar the path component (PathSeeker) leads the enemy round a
 	// wall to the player it was sent.
 	[Fact]
 	public void AStarEnemyWalksRoundTheWallToThePlayer()

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static LevelKit;
 
-// Job 16 (health, damage and death, with Respawn of issue 12) and job 20 (inventory) in the
+// Job 16 (health, damage and death, with Respawn) and job 20 (inventory) in the
 // third-person level.
 public class HealthTests : EngineTest
 {

@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 using static LevelKit;
 
-// Jobs 14 and 15 (first- and third-person play, the view switch) with the CharacterMotor (issue 7)
-// and the head and arm followers (issue 8).
+// Jobs 14 and 15 (first- and third-person play, the view switch) with the CharacterMotor
+// and the head and arm followers.
 public class PlayerTests : EngineTest
 {
 	// A first-person level: the start menu's GameStatus, then a floor, a wall 6 m ahead and a player

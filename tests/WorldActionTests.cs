@@ -17,7 +17,7 @@ public abstract class ActorsLevelTest : EngineTest
 	protected void Level(System.Action extra = null) => player = LevelKit.Play(extra);
 }
 
-// Job 32 and the AStar route of issue 13.
+// Job 32 and the radar's AStar route.
 public class RadarTests : ActorsLevelTest
 {
 	Radar radar;
