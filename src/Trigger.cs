@@ -74,23 +74,22 @@ public class Trigger : MonoBehaviour
         {
             t = transform;
         }
-        TriggerType triggerType2 = triggerType;
-        if (triggerType2 == TriggerType.ActionKey)
+        if (triggerType == TriggerType.ActionKey)
         {
             target = LevelStatus.player.playerTransform;
         }
-        else if (triggerType2 == TriggerType.FromStart)
+        else if (triggerType == TriggerType.FromStart)
         {
             // FromStart fires once after fromStartDelay seconds, measured in scaled time, so it
             // does not advance while paused.
             yield return new WaitForSeconds(fromStartDelay);
             StartCoroutine(Action());
         }
-        else if (triggerType2 == TriggerType.OnDamage)
+        else if (triggerType == TriggerType.OnDamage)
         {
             StartCoroutine(OnDamage());
         }
-        else if (triggerType2 == TriggerType.AllSpawnEnemiesKilled)
+        else if (triggerType == TriggerType.AllSpawnEnemiesKilled)
         {
             if (actionObject != null)
             {
@@ -101,7 +100,7 @@ public class Trigger : MonoBehaviour
                 enemyMassRespawn = actionObject.GetComponent<EnemyMassRespawn>();
             }
         }
-        else if (triggerType2 == TriggerType.OnStartQuestNumber)
+        else if (triggerType == TriggerType.OnStartQuestNumber)
         {
             // Fires at startup only, when the current quest index is already at or past
             // foundItemNumber. Later quest progress is not watched.
@@ -110,7 +109,7 @@ public class Trigger : MonoBehaviour
                 StartCoroutine(Action());
             }
         }
-        else if (triggerType2 == TriggerType.OnNextDayStarted)
+        else if (triggerType == TriggerType.OnNextDayStarted)
         {
             // getDamageFrom holds the last seen day for this trigger type. Update fires when the
             // day value changes.
@@ -120,9 +119,7 @@ public class Trigger : MonoBehaviour
 
     public virtual void Update()
     {
-        bool obj = true;
-        TriggerType triggerType2 = triggerType;
-        if (triggerType2 == TriggerType.ActionKey)
+        if (triggerType == TriggerType.ActionKey)
         {
             // The action key and the player's action flag are equivalent. The action runs only if
             // the player is in range and visible.
@@ -134,51 +131,51 @@ public class Trigger : MonoBehaviour
                 }
             }
         }
-        else if (triggerType2 == TriggerType.PlayerHasFirstKey)
+        else if (triggerType == TriggerType.PlayerHasFirstKey)
         {
             // The key conditions start Action every frame while they hold. With oneTimeUse off,
             // the action can repeat once each run finishes.
-            if (LevelStatus.player.hasFirstKey == obj)
+            if (LevelStatus.player.hasFirstKey)
             {
                 StartCoroutine(Action());
             }
         }
-        else if (triggerType2 == TriggerType.PlayerUsedFirstKey)
+        else if (triggerType == TriggerType.PlayerUsedFirstKey)
         {
-            if (LevelStatus.player.firstKeyUsed == obj)
+            if (LevelStatus.player.firstKeyUsed)
             {
                 StartCoroutine(Action());
             }
         }
-        else if (triggerType2 == TriggerType.PlayerHasSecondKey)
+        else if (triggerType == TriggerType.PlayerHasSecondKey)
         {
-            if (LevelStatus.player.hasSecondKey == obj)
+            if (LevelStatus.player.hasSecondKey)
             {
                 StartCoroutine(Action());
             }
         }
-        else if (triggerType2 == TriggerType.PlayerUsedSecondKey)
+        else if (triggerType == TriggerType.PlayerUsedSecondKey)
         {
-            if (LevelStatus.player.secondKeyUsed == obj)
+            if (LevelStatus.player.secondKeyUsed)
             {
                 StartCoroutine(Action());
             }
         }
-        else if (triggerType2 == TriggerType.PlayerHasThirdKey)
+        else if (triggerType == TriggerType.PlayerHasThirdKey)
         {
-            if (LevelStatus.player.hasThirdKey == obj)
+            if (LevelStatus.player.hasThirdKey)
             {
                 StartCoroutine(Action());
             }
         }
-        else if (triggerType2 == TriggerType.PlayerUsedThirdKey)
+        else if (triggerType == TriggerType.PlayerUsedThirdKey)
         {
-            if (LevelStatus.player.thirdKeyUsed == obj)
+            if (LevelStatus.player.thirdKeyUsed)
             {
                 StartCoroutine(Action());
             }
         }
-        else if (triggerType2 == TriggerType.ItemFound)
+        else if (triggerType == TriggerType.ItemFound)
         {
             // Fires while the found-item count equals foundItemNumber exactly, not when it is
             // exceeded.
@@ -187,7 +184,7 @@ public class Trigger : MonoBehaviour
                 StartCoroutine(Action());
             }
         }
-        else if (triggerType2 == TriggerType.PlayerDetectedEnemy)
+        else if (triggerType == TriggerType.PlayerDetectedEnemy)
         {
             // Edge detection: fires once when detection begins and re-arms when detection ends,
             // unless the trigger is already used.
@@ -201,7 +198,7 @@ public class Trigger : MonoBehaviour
                 triggered = false;
             }
         }
-        else if (triggerType2 == TriggerType.OnQuestActivate)
+        else if (triggerType == TriggerType.OnQuestActivate)
         {
             // foundItemNumber is read here as a quest index. The action fires once, when that
             // quest is current and activated.
@@ -211,7 +208,7 @@ public class Trigger : MonoBehaviour
                 StartCoroutine(Action());
             }
         }
-        else if (triggerType2 == TriggerType.OnQuestComplete)
+        else if (triggerType == TriggerType.OnQuestComplete)
         {
             // Also requires the quest's number to match the completed-quest counter, so the action
             // fires for the quest that was just completed.
@@ -221,7 +218,7 @@ public class Trigger : MonoBehaviour
                 StartCoroutine(Action());
             }
         }
-        else if (triggerType2 == TriggerType.OnPlayerDeath)
+        else if (triggerType == TriggerType.OnPlayerDeath)
         {
             if (!triggered && LevelStatus.player.isDead)
             {
@@ -233,7 +230,7 @@ public class Trigger : MonoBehaviour
                 triggered = false;
             }
         }
-        else if (triggerType2 == TriggerType.OnGamePaused)
+        else if (triggerType == TriggerType.OnGamePaused)
         {
             // A time scale of exactly 0 counts as paused. The trigger re-arms when time resumes.
             if (!triggered && Time.timeScale == 0f)
@@ -246,7 +243,7 @@ public class Trigger : MonoBehaviour
                 triggered = false;
             }
         }
-        else if (triggerType2 == TriggerType.OnNextDayStarted)
+        else if (triggerType == TriggerType.OnNextDayStarted)
         {
             // Fires each time the day value changes and stores the new day first, so one change
             // fires one action.
@@ -303,8 +300,7 @@ public class Trigger : MonoBehaviour
             enemiesKilled = false;
             // The first check is delayed by a random 0 to 1 s so many triggers enabled together do
             // not all poll in the same frame.
-            float obj = UnityEngine.Random.Range(0f, 1f);
-            InvokeRepeating("CheckRespawn", obj, 1f);
+            InvokeRepeating("CheckRespawn", UnityEngine.Random.Range(0f, 1f), 1f);
         }
         // Records the current day on enable so that re-enabling does not count as a new day.
         if (triggerType == TriggerType.OnNextDayStarted && LevelStatus.skySystem != null)
@@ -485,8 +481,7 @@ public class Trigger : MonoBehaviour
             actionObject = GameObject.Find(infoText);
         }
         var i = 0;
-        var actionType2 = actionType;
-        if (actionType2 == ActionType.PlayAudio)
+        if (actionType == ActionType.PlayAudio)
         {
             AudioSource au = null;
             if (actionObject != null)
@@ -534,7 +529,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.StopAudio)
+        else if (actionType == ActionType.StopAudio)
         {
             if (actionObject != null)
             {
@@ -548,7 +543,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.AudioPlayStopTrigger)
+        else if (actionType == ActionType.AudioPlayStopTrigger)
         {
             if (actionObject != null)
             {
@@ -566,7 +561,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.AudioPlayPauseTrigger)
+        else if (actionType == ActionType.AudioPlayPauseTrigger)
         {
             if (actionObject != null)
             {
@@ -584,7 +579,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.AudioChangeVolTrigger)
+        else if (actionType == ActionType.AudioChangeVolTrigger)
         {
             if (actionObject != null)
             {
@@ -608,7 +603,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.PlayAnimation)
+        else if (actionType == ActionType.PlayAnimation)
         {
             if (actionObject != null)
             {
@@ -622,7 +617,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.StopAnimation)
+        else if (actionType == ActionType.StopAnimation)
         {
             if (actionObject != null)
             {
@@ -636,7 +631,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.AnimationPlayStopTrigger)
+        else if (actionType == ActionType.AnimationPlayStopTrigger)
         {
             if (actionObject != null)
             {
@@ -654,7 +649,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.SetActive)
+        else if (actionType == ActionType.SetActive)
         {
             if (actionObject != null)
             {
@@ -662,7 +657,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.SetInactive)
+        else if (actionType == ActionType.SetInactive)
         {
             if (actionObject != null)
             {
@@ -670,7 +665,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.ActiveInactiveTrigger)
+        else if (actionType == ActionType.ActiveInactiveTrigger)
         {
             if (actionObject != null)
             {
@@ -686,7 +681,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.BroadcastMsgDetonate)
+        else if (actionType == ActionType.BroadcastMsgDetonate)
         {
             if (actionObject != null)
             {
@@ -694,36 +689,36 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.DestroyObject)
+        else if (actionType == ActionType.DestroyObject)
         {
             Check();
             // With no actionObject, the trigger destroys its own GameObject.
             Spawner.Destroy(!(actionObject != null) ? gameObject : actionObject);
             used = true;
         }
-        else if (actionType2 == ActionType.InfoText)
+        else if (actionType == ActionType.InfoText)
         {
             LevelStatus.player.InfoText(infoText);
         }
-        else if (actionType2 == ActionType.GameOver)
+        else if (actionType == ActionType.GameOver)
         {
             LevelStatus.player.InfoText(infoText);
             // GameOver shows infoText first, so the message appears with the game-over screen.
             StartCoroutine(LevelStatus.pauseMenu.GameOver(true));
         }
-        else if (actionType2 == ActionType.PlayIntroMovie)
+        else if (actionType == ActionType.PlayIntroMovie)
         {
             LevelStatus.player.levelStateMachine.PlayIntroMovie();
         }
-        else if (actionType2 == ActionType.PlayIntroCamera)
+        else if (actionType == ActionType.PlayIntroCamera)
         {
             StartCoroutine(LevelStatus.player.levelStateMachine.PlayIntroCamera());
         }
-        else if (actionType2 == ActionType.OpenLevelStatusGate)
+        else if (actionType == ActionType.OpenLevelStatusGate)
         {
             StartCoroutine(LevelStatus.player.levelStateMachine.OpenGate());
         }
-        else if (actionType2 == ActionType.AnimatedCamera)
+        else if (actionType == ActionType.AnimatedCamera)
         {
             Check();
             if (actionObject != null)
@@ -765,18 +760,18 @@ public class Trigger : MonoBehaviour
                 }
             }
         }
-        else if (actionType2 == ActionType.LevelCompleted)
+        else if (actionType == ActionType.LevelCompleted)
         {
             LevelStatus.player.LevelCompleted();
             used = true;
         }
-        else if (actionType2 == ActionType.SetNewRadarTarget)
+        else if (actionType == ActionType.SetNewRadarTarget)
         {
             // Looks up the Radar every time. A null actionObject clears the radar target.
             radar = (Radar) UnityEngine.Object.FindObjectOfType(typeof(Radar));
             radar.target = !(actionObject != null) ? null : actionObject.transform;
         }
-        else if (actionType2 == ActionType.ActivateQuest)
+        else if (actionType == ActionType.ActivateQuest)
         {
             // A quest is activated only when no other quest is active. Otherwise the trigger stays
             // usable and can try again. audioNewVolume, rounded, is the quest number.
@@ -786,7 +781,7 @@ public class Trigger : MonoBehaviour
                 used = true;
             }
         }
-        else if (actionType2 == ActionType.CompleteQuest)
+        else if (actionType == ActionType.CompleteQuest)
         {
             // audioNewVolume, rounded, must equal the current quest index. The quest must be
             // activated or already completed. Otherwise nothing happens and the trigger stays
@@ -805,31 +800,31 @@ public class Trigger : MonoBehaviour
                 }
             }
         }
-        else if (actionType2 == ActionType.PlayerHungerOn)
+        else if (actionType == ActionType.PlayerHungerOn)
         {
             LevelStatus.player.playerHealth.hungerDamage = true;
             used = true;
         }
-        else if (actionType2 == ActionType.PlayerHungerOff)
+        else if (actionType == ActionType.PlayerHungerOff)
         {
             LevelStatus.player.playerHealth.hungerDamage = false;
             used = true;
         }
-        else if (actionType2 == ActionType.SetRecruitNumber)
+        else if (actionType == ActionType.SetRecruitNumber)
         {
             // audioNewVolume is read as an integer count here and in the next actions; for example
             // 2.6 becomes 3.
             LevelStatus.player.recruitFriend.recruits = Mathf.RoundToInt(audioNewVolume);
         }
-        else if (actionType2 == ActionType.SetMaxLevelFriends)
+        else if (actionType == ActionType.SetMaxLevelFriends)
         {
             LevelStatus.maxFriends = Mathf.RoundToInt(audioNewVolume);
         }
-        else if (actionType2 == ActionType.SetMaxLevelEnemies)
+        else if (actionType == ActionType.SetMaxLevelEnemies)
         {
             LevelStatus.maxEnemies = Mathf.RoundToInt(audioNewVolume);
         }
-        else if (actionType2 == ActionType.BroadcastMessage)
+        else if (actionType == ActionType.BroadcastMessage)
         {
             if (actionObject != null)
             {
@@ -837,7 +832,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.AddLevelScore)
+        else if (actionType == ActionType.AddLevelScore)
         {
             if (infoText != string.Empty)
             {
@@ -847,20 +842,20 @@ public class Trigger : MonoBehaviour
             // another way.
             LevelStatus.player.levelStateMachine.LevelScore(Mathf.RoundToInt(audioNewVolume), infoText == string.Empty);
         }
-        else if (actionType2 == ActionType.QuestCompletedMusic)
+        else if (actionType == ActionType.QuestCompletedMusic)
         {
             StartCoroutine(LevelStatus.gameStatus.QuestCompletedMusic());
         }
-        else if (actionType2 == ActionType.NewLevelTask)
+        else if (actionType == ActionType.NewLevelTask)
         {
             StartCoroutine(LevelStatus.buttonController.SetNewTask(infoText, true, actionDelay));
         }
-        else if (actionType2 == ActionType.SetDefaultTask)
+        else if (actionType == ActionType.SetDefaultTask)
         {
             // Shows the active quest's task, or the level task when no quest is active.
             StartCoroutine(LevelStatus.buttonController.SetNewTask(!LevelStatus.gameStatus.IsAnyQuestActive() ? LevelStatus.gameStatus.levels[GameStatus.currLevelIndex].levelTask : LevelStatus.gameStatus.levels[GameStatus.currLevelIndex].quests[GameStatus.currQuestIndex].questTask, false, 0f));
         }
-        else if (actionType2 == ActionType.CavesOn)
+        else if (actionType == ActionType.CavesOn)
         {
             LevelStatus.skySystem.caves = true;
             LevelStatus.skySystem.soundsScript.SetInHouseEffect();
@@ -869,7 +864,7 @@ public class Trigger : MonoBehaviour
                 actionObject.SetActive(false);
             }
         }
-        else if (actionType2 == ActionType.CavesOff)
+        else if (actionType == ActionType.CavesOff)
         {
             LevelStatus.skySystem.caves = false;
             LevelStatus.skySystem.soundsScript.SetInHouseEffect();
@@ -878,7 +873,7 @@ public class Trigger : MonoBehaviour
                 actionObject.SetActive(true);
             }
         }
-        else if (actionType2 == ActionType.InHouseOn)
+        else if (actionType == ActionType.InHouseOn)
         {
             // With an object assigned, only that object is told it is inside. The global in-house
             // sound state changes only without an object.
@@ -892,7 +887,7 @@ public class Trigger : MonoBehaviour
                 LevelStatus.skySystem.soundsScript.SetInHouseEffect();
             }
         }
-        else if (actionType2 == ActionType.InHouseOff)
+        else if (actionType == ActionType.InHouseOff)
         {
             // InHouseOff always clears the global in-house state and also notifies the object if
             // one is set.
@@ -903,11 +898,11 @@ public class Trigger : MonoBehaviour
                 actionObject.SendMessage("SetOutside", true, SendMessageOptions.DontRequireReceiver);
             }
         }
-        else if (actionType2 == ActionType.SetAIZone)
+        else if (actionType == ActionType.SetAIZone)
         {
             LevelStatus.aiZone = Mathf.RoundToInt(audioNewVolume);
         }
-        else if (actionType2 == ActionType.SetPlayerAsEnemyForRespawn)
+        else if (actionType == ActionType.SetPlayerAsEnemyForRespawn)
         {
             Check();
             if (actionObject != null)
@@ -953,7 +948,7 @@ public class Trigger : MonoBehaviour
                 }
             }
         }
-        else if (actionType2 == ActionType.OpenDoors)
+        else if (actionType == ActionType.OpenDoors)
         {
             if (actionObject != null)
             {
@@ -963,7 +958,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.CloseDoors)
+        else if (actionType == ActionType.CloseDoors)
         {
             if (actionObject != null)
             {
@@ -971,7 +966,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.DoorsUseTrigger)
+        else if (actionType == ActionType.DoorsUseTrigger)
         {
             if (actionObject != null)
             {
@@ -982,7 +977,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.RestartRespawn)
+        else if (actionType == ActionType.RestartRespawn)
         {
             if (actionObject != null)
             {
@@ -990,7 +985,7 @@ public class Trigger : MonoBehaviour
             }
             Check();
         }
-        else if (actionType2 == ActionType.SetTime)
+        else if (actionType == ActionType.SetTime)
         {
             // audioNewVolume is clamped to the 0..1 range as a time of day; for example 1.4
             // becomes 1.
