@@ -213,7 +213,6 @@ public class EnemyMassRespawn : MonoBehaviour
     public void CheckEnemies()
     {
         {
-            bool go             = true;
             float dist          = Vector3.Distance(t.position, LevelStatus.player.playerTransform.position);
             if(respawnType == SpawnIf.SpecificTime)
             {
@@ -360,27 +359,27 @@ public class EnemyMassRespawn : MonoBehaviour
                         StartCoroutine(Respawn());
                         break;
                     case SpawnIf.PlayerHasFirstKey:
-                        if(LevelStatus.player.hasFirstKey == go)
+                        if(LevelStatus.player.hasFirstKey)
                             StartCoroutine(Respawn());
                         break;
                     case SpawnIf.PlayerUsedFirstKey:
-                        if(LevelStatus.player.firstKeyUsed == go)
+                        if(LevelStatus.player.firstKeyUsed)
                             StartCoroutine(Respawn());
                         break;
                     case SpawnIf.PlayerHasSecondKey:
-                        if(LevelStatus.player.hasSecondKey == go)
+                        if(LevelStatus.player.hasSecondKey)
                             StartCoroutine(Respawn());
                         break;
                     case SpawnIf.PlayerUsedSecondKey:
-                        if(LevelStatus.player.secondKeyUsed == go)
+                        if(LevelStatus.player.secondKeyUsed)
                             StartCoroutine(Respawn());
                         break;
                     case SpawnIf.PlayerHasThirdKey:
-                        if(LevelStatus.player.hasThirdKey == go)
+                        if(LevelStatus.player.hasThirdKey)
                             StartCoroutine(Respawn());
                         break;
                     case SpawnIf.PlayerUsedThirdKey:
-                        if(LevelStatus.player.thirdKeyUsed == go)
+                        if(LevelStatus.player.thirdKeyUsed)
                             StartCoroutine(Respawn());
                         break;
                     case SpawnIf.ItemFound:

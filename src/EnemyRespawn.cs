@@ -162,7 +162,6 @@ public class EnemyRespawn : MonoBehaviour {
 	}	
 
 	public void CheckEnemies () {
-		var go = true;
 		float d = Vector3.Distance(t.position, LevelStatus.player.playerTransform.position);
 		// When timeFrom >= timeTo the window wraps past the end of the day, so the time must be
 		// after timeFrom or before timeTo. Both bounds are exclusive.
@@ -249,28 +248,27 @@ public class EnemyRespawn : MonoBehaviour {
    					StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.PlayerHasFirstKey:
-    				// go is always true, so each key case just requires that flag to be set.
-    				if (LevelStatus.player.hasFirstKey == go)
+    				if (LevelStatus.player.hasFirstKey)
    						StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.PlayerUsedFirstKey:
-    				if (LevelStatus.player.firstKeyUsed == go)
+    				if (LevelStatus.player.firstKeyUsed)
 	   					StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.PlayerHasSecondKey:
-    				if (LevelStatus.player.hasSecondKey == go)
+    				if (LevelStatus.player.hasSecondKey)
    						StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.PlayerUsedSecondKey:
-    				if (LevelStatus.player.secondKeyUsed == go)
+    				if (LevelStatus.player.secondKeyUsed)
 	   					StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.PlayerHasThirdKey:
-    				if (LevelStatus.player.hasThirdKey == go)
+    				if (LevelStatus.player.hasThirdKey)
    						StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.PlayerUsedThirdKey:
-    				if (LevelStatus.player.thirdKeyUsed == go)
+    				if (LevelStatus.player.thirdKeyUsed)
 	   					StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.ItemFound:
