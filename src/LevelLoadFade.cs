@@ -62,30 +62,30 @@ public class LevelLoadFade : MonoBehaviour
 		GUITexture component;
 		component = (GUITexture)gameObject.AddComponent(typeof(GUITexture));
 		component.texture = fadeTexture;
-		float num;
+		float textureAspect;
 		Rect pixelInset;
-		float num2;
+		float screenAspect;
 		pixelInset = component.pixelInset;
 		pixelInset.width = fadeTexture.width;
 		component.pixelInset = pixelInset;
 		pixelInset = component.pixelInset;
 		pixelInset.height = fadeTexture.height;
 		component.pixelInset = pixelInset;
-		num = component.pixelInset.width / component.pixelInset.height;
-		float width2;
-		width2 = Screen.width;
-		float height2;
-		height2 = Screen.height;
-		num2 = width2 / height2;
+		textureAspect = component.pixelInset.width / component.pixelInset.height;
+		float screenWidth;
+		screenWidth = Screen.width;
+		float screenHeight;
+		screenHeight = Screen.height;
+		screenAspect = screenWidth / screenHeight;
 		// Fills the screen while keeping the texture's aspect: 1920x1080 (1.78) with a 4:3 texture
 		// (1.33) gives 1920x1440, centred and cropped at top and bottom.
-		if (num2 >= num)
+		if (screenAspect >= textureAspect)
 		{
-			component.pixelInset = new Rect(0f - width2 * 0.5f, 0f - width2 / num * 0.5f, width2, width2 / num);
+			component.pixelInset = new Rect(0f - screenWidth * 0.5f, 0f - screenWidth / textureAspect * 0.5f, screenWidth, screenWidth / textureAspect);
 		}
 		else
 		{
-			component.pixelInset = new Rect(0f - height2 * num * 0.5f, 0f - height2 * 0.5f, height2 * num, height2);
+			component.pixelInset = new Rect(0f - screenHeight * textureAspect * 0.5f, 0f - screenHeight * 0.5f, screenHeight * textureAspect, screenHeight);
 		}
 		loadFadeLevel = level;
 		loadFadeLength = fadeLength;

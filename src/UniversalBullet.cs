@@ -151,51 +151,50 @@ public class UniversalBullet : MonoBehaviour
 
 	public virtual void BulletUpdate()
 	{
-		bool ai = true;
 		if (hasHit)
 		{
 			return;
 		}
-		Vector3 vector = Vector3.zero;
-		float num = 0f;
+		Vector3 step = Vector3.zero;
+		float stepLength = 0f;
 		if (rb == null)
 		{
 			// For example, at speed 500 and a 0.02 s frame, the bullet advances 10 units this
 			// step.
 			newPos += velocity * Time.deltaTime;
-			vector = newPos - oldPos;
-			num = vector.magnitude;
+			step = newPos - oldPos;
+			stepLength = step.magnitude;
 		}
 		// With a Rigidbody, comparing squared lengths against sqrMinimumExtent skips the cast
 		// until the bullet has moved farther than its smallest extent.
-		if (!(rb != null) ? num > 0f : ((oldPos - rb.position).sqrMagnitude > sqrMinimumExtent))
+		if (!(rb != null) ? stepLength > 0f : ((oldPos - rb.position).sqrMagnitude > sqrMinimumExtent))
 		{
 			if (rb != null)
 			{
-				vector = rb.position - oldPos;
-				num = vector.magnitude;
+				step = rb.position - oldPos;
+				stepLength = step.magnitude;
 			}
 			RaycastHit hitInfo = default(RaycastHit);
 			// The ray is exactly as long as the step, so only colliders in bulletLayerMask inside
 			// that segment count.
-			if (Physics.Raycast(oldPos, vector, out hitInfo, num, bulletLayerMask.value))
+			if (Physics.Raycast(oldPos, step, out hitInfo, stepLength, bulletLayerMask.value))
 			{
 				// Hole and impact prefabs get their up axis turned to the surface normal;
 				// explosions are spawned 0.5 units off the surface.
-				Quaternion quaternion = Quaternion.FromToRotation(Vector3.up, hitInfo.normal);
-				Vector3 vector2 = hitInfo.point + hitInfo.normal * 0.5f;
+				Quaternion surfaceRotation = Quaternion.FromToRotation(Vector3.up, hitInfo.normal);
+				Vector3 explosionPos = hitInfo.point + hitInfo.normal * 0.5f;
 				if (hitInfo.transform.tag == "Glass" || hitInfo.transform.tag == "Water")
 				{
 					if (hitInfo.transform.tag == "Glass")
 					{
 						if (bulletGlassImpact.Length != 0)
-							Spawner.Spawn(bulletGlassImpact[UnityEngine.Random.Range(0, bulletGlassImpact.Length)], hitInfo.point, quaternion);
+							Spawner.Spawn(bulletGlassImpact[UnityEngine.Random.Range(0, bulletGlassImpact.Length)], hitInfo.point, surfaceRotation);
 						if (bulletGlassHole.Length != 0)
 						{
-							GameObject gameObject = Spawner.Spawn(bulletGlassHole[UnityEngine.Random.Range(0, bulletGlassHole.Length)], hitInfo.point, quaternion);
+							GameObject hole = Spawner.Spawn(bulletGlassHole[UnityEngine.Random.Range(0, bulletGlassHole.Length)], hitInfo.point, surfaceRotation);
 							// Holes are parented to the hit transform, so they follow it when it
 							// moves.
-							gameObject.transform.parent = hitInfo.transform;
+							hole.transform.parent = hitInfo.transform;
 						}
 						if (bulletGlassSound.Length != 0)
 							LevelStatus.PlayAudioClip(bulletGlassSound[UnityEngine.Random.Range(0, bulletGlassSound.Length)], audioMinDistance, UnityEngine.Random.Range(pitchMin, pitchMax), hitInfo.point, audioVolume);
@@ -203,7 +202,7 @@ public class UniversalBullet : MonoBehaviour
 					else
 					{
 						if (bulletWaterImpact.Length != 0)
-							Spawner.Spawn(bulletWaterImpact[UnityEngine.Random.Range(0, bulletWaterImpact.Length)], hitInfo.point, quaternion);
+							Spawner.Spawn(bulletWaterImpact[UnityEngine.Random.Range(0, bulletWaterImpact.Length)], hitInfo.point, surfaceRotation);
 						if (bulletWaterSound.Length != 0)
 							LevelStatus.PlayAudioClip(bulletWaterSound[UnityEngine.Random.Range(0, bulletWaterSound.Length)], audioMinDistance, UnityEngine.Random.Range(pitchMin, pitchMax), hitInfo.point, audioVolume);
 					}
@@ -212,13 +211,13 @@ public class UniversalBullet : MonoBehaviour
 					// exists.
 					if (shootThroughGlass && glassCounter <= glassWalls && (!explodeOnGlass || !explosion || hitInfo.transform.tag != "Glass"))
 					{
-						// vector / num is the unit travel direction, so the bullet resumes just
+						// step / stepLength is the unit travel direction, so the bullet resumes just
 						// past the surface: partialExtent beyond it with a Rigidbody, 0.1 units
 						// without.
 						if (rb != null)
-							rb.position = hitInfo.point + vector / num * partialExtent;
+							rb.position = hitInfo.point + step / stepLength * partialExtent;
 						else
-							newPos = hitInfo.point + vector / num * 0.1f;
+							newPos = hitInfo.point + step / stepLength * 0.1f;
 						glassCounter++;
 					}
 					else
@@ -226,33 +225,33 @@ public class UniversalBullet : MonoBehaviour
 						// Otherwise the bullet is held on the near side of the surface, explodes
 						// if a prefab is set, and is killed.
 						if (rb != null)
-							rb.position = hitInfo.point - vector / num * partialExtent;
+							rb.position = hitInfo.point - step / stepLength * partialExtent;
 						else
 							newPos = hitInfo.point;
 						if ((bool)explosion)
-							Spawner.Spawn(explosion, vector2, quaternion);
+							Spawner.Spawn(explosion, explosionPos, surfaceRotation);
 						Kill();
 					}
 				}
 				else
 				{
 					if (rb != null)
-						rb.position = hitInfo.point - vector / num * partialExtent;
+						rb.position = hitInfo.point - step / stepLength * partialExtent;
 					else
 						newPos = hitInfo.point;
 					// Flesh effects face along the travel direction instead of along the surface
 					// normal.
-					Quaternion quaternion2 = Quaternion.FromToRotation(Vector3.forward, vector);
+					Quaternion fleshRotation = Quaternion.FromToRotation(Vector3.forward, step);
 					if ((bool)explosion)
-						Spawner.Spawn(explosion, vector2, quaternion);
+						Spawner.Spawn(explosion, explosionPos, surfaceRotation);
 					if (hitInfo.transform.tag == "Thing")
 					{
 						if (bulletThingImpact.Length != 0)
-							Spawner.Spawn(bulletThingImpact[UnityEngine.Random.Range(0, bulletThingImpact.Length)], hitInfo.point, quaternion);
+							Spawner.Spawn(bulletThingImpact[UnityEngine.Random.Range(0, bulletThingImpact.Length)], hitInfo.point, surfaceRotation);
 						if (bulletThingHole.Length != 0)
 						{
-							GameObject gameObject2 = Spawner.Spawn(bulletThingHole[UnityEngine.Random.Range(0, bulletThingHole.Length)], hitInfo.point, quaternion);
-							gameObject2.transform.parent = hitInfo.transform;
+							GameObject hole = Spawner.Spawn(bulletThingHole[UnityEngine.Random.Range(0, bulletThingHole.Length)], hitInfo.point, surfaceRotation);
+							hole.transform.parent = hitInfo.transform;
 						}
 						if (bulletThingSound.Length != 0)
 							LevelStatus.PlayAudioClip(bulletThingSound[UnityEngine.Random.Range(0, bulletThingSound.Length)], audioMinDistance, UnityEngine.Random.Range(pitchMin, pitchMax), hitInfo.point, audioVolume);
@@ -260,11 +259,11 @@ public class UniversalBullet : MonoBehaviour
 					if (hitInfo.transform.tag == "Dirt")
 					{
 						if (bulletDirtImpact.Length != 0)
-							Spawner.Spawn(bulletDirtImpact[UnityEngine.Random.Range(0, bulletDirtImpact.Length)], hitInfo.point, quaternion);
+							Spawner.Spawn(bulletDirtImpact[UnityEngine.Random.Range(0, bulletDirtImpact.Length)], hitInfo.point, surfaceRotation);
 						if (bulletDirtHole.Length != 0)
 						{
-							GameObject gameObject3 = Spawner.Spawn(bulletDirtHole[UnityEngine.Random.Range(0, bulletDirtHole.Length)], hitInfo.point, quaternion);
-							gameObject3.transform.parent = hitInfo.transform;
+							GameObject hole = Spawner.Spawn(bulletDirtHole[UnityEngine.Random.Range(0, bulletDirtHole.Length)], hitInfo.point, surfaceRotation);
+							hole.transform.parent = hitInfo.transform;
 						}
 						if (bulletDirtSound.Length != 0)
 							LevelStatus.PlayAudioClip(bulletDirtSound[UnityEngine.Random.Range(0, bulletDirtSound.Length)], audioMinDistance, UnityEngine.Random.Range(pitchMin, pitchMax), hitInfo.point, audioVolume);
@@ -272,11 +271,11 @@ public class UniversalBullet : MonoBehaviour
 					if (hitInfo.transform.tag == "Concrete")
 					{
 						if (bulletConcreteImpact.Length != 0)
-							Spawner.Spawn(bulletConcreteImpact[UnityEngine.Random.Range(0, bulletConcreteImpact.Length)], hitInfo.point, quaternion);
+							Spawner.Spawn(bulletConcreteImpact[UnityEngine.Random.Range(0, bulletConcreteImpact.Length)], hitInfo.point, surfaceRotation);
 						if (bulletConcreteHole.Length != 0)
 						{
-							GameObject gameObject4 = Spawner.Spawn(bulletConcreteHole[UnityEngine.Random.Range(0, bulletConcreteHole.Length)], hitInfo.point, quaternion);
-							gameObject4.transform.parent = hitInfo.transform;
+							GameObject hole = Spawner.Spawn(bulletConcreteHole[UnityEngine.Random.Range(0, bulletConcreteHole.Length)], hitInfo.point, surfaceRotation);
+							hole.transform.parent = hitInfo.transform;
 						}
 						if (bulletConcreteSound.Length != 0)
 							LevelStatus.PlayAudioClip(bulletConcreteSound[UnityEngine.Random.Range(0, bulletConcreteSound.Length)], audioMinDistance, UnityEngine.Random.Range(pitchMin, pitchMax), hitInfo.point, audioVolume);
@@ -284,11 +283,11 @@ public class UniversalBullet : MonoBehaviour
 					if (hitInfo.transform.tag == "Metal")
 					{
 						if (bulletMetalImpact.Length != 0)
-							Spawner.Spawn(bulletMetalImpact[UnityEngine.Random.Range(0, bulletMetalImpact.Length)], hitInfo.point, quaternion);
+							Spawner.Spawn(bulletMetalImpact[UnityEngine.Random.Range(0, bulletMetalImpact.Length)], hitInfo.point, surfaceRotation);
 						if (bulletMetalHole.Length != 0)
 						{
-							GameObject gameObject5 = Spawner.Spawn(bulletMetalHole[UnityEngine.Random.Range(0, bulletMetalHole.Length)], hitInfo.point, quaternion);
-							gameObject5.transform.parent = hitInfo.transform;
+							GameObject hole = Spawner.Spawn(bulletMetalHole[UnityEngine.Random.Range(0, bulletMetalHole.Length)], hitInfo.point, surfaceRotation);
+							hole.transform.parent = hitInfo.transform;
 						}
 						if (bulletMetalSound.Length != 0)
 							LevelStatus.PlayAudioClip(bulletMetalSound[UnityEngine.Random.Range(0, bulletMetalSound.Length)], audioMinDistance, UnityEngine.Random.Range(pitchMin, pitchMax), hitInfo.point, audioVolume);
@@ -296,7 +295,7 @@ public class UniversalBullet : MonoBehaviour
 						// into-surface direction), a 50% roll and a counter of 3 or less, so at
 						// most 4 ricochets happen. A head-on hit measures 0 degrees and always
 						// kills.
-						if (ricochets && ricoshetCounter <= 3 && !(Vector3.Angle((!(rb != null)) ? vector : rb.velocity, -hitInfo.normal) <= 45f) && !(UnityEngine.Random.value >= 0.5f))
+						if (ricochets && ricoshetCounter <= 3 && !(Vector3.Angle((!(rb != null)) ? step : rb.velocity, -hitInfo.normal) <= 45f) && !(UnityEngine.Random.value >= 0.5f))
 						{
 							if (rb != null)
 							{
@@ -323,11 +322,11 @@ public class UniversalBullet : MonoBehaviour
 					if (hitInfo.transform.tag == "Wood")
 					{
 						if (bulletWoodImpact.Length != 0)
-							Spawner.Spawn(bulletWoodImpact[UnityEngine.Random.Range(0, bulletWoodImpact.Length)], hitInfo.point, quaternion);
+							Spawner.Spawn(bulletWoodImpact[UnityEngine.Random.Range(0, bulletWoodImpact.Length)], hitInfo.point, surfaceRotation);
 						if (bulletWoodHole.Length != 0)
 						{
-							GameObject gameObject6 = Spawner.Spawn(bulletWoodHole[UnityEngine.Random.Range(0, bulletWoodHole.Length)], hitInfo.point, quaternion);
-							gameObject6.transform.parent = hitInfo.transform;
+							GameObject hole = Spawner.Spawn(bulletWoodHole[UnityEngine.Random.Range(0, bulletWoodHole.Length)], hitInfo.point, surfaceRotation);
+							hole.transform.parent = hitInfo.transform;
 						}
 						if (bulletWoodSound.Length != 0)
 							LevelStatus.PlayAudioClip(bulletWoodSound[UnityEngine.Random.Range(0, bulletWoodSound.Length)], audioMinDistance, UnityEngine.Random.Range(pitchMin, pitchMax), hitInfo.point, audioVolume);
@@ -335,13 +334,12 @@ public class UniversalBullet : MonoBehaviour
 					if (hitInfo.transform.tag == "Flesh" || hitInfo.transform.tag == "Player" || hitInfo.transform.tag == "Friend" || hitInfo.transform.tag == "Enemy")
 					{
 						if (bulletFleshImpact.Length != 0)
-							Spawner.Spawn(bulletFleshImpact[UnityEngine.Random.Range(0, bulletFleshImpact.Length)], hitInfo.point, quaternion2);
-						// ai is always true, so splats spawn only while
-						// GameStatus.projectorsAllowed is true, and each one raises
-						// GameStatus.projectors.
-						if (bulletFleshSplat.Length != 0 && GameStatus.projectorsAllowed == ai)
+							Spawner.Spawn(bulletFleshImpact[UnityEngine.Random.Range(0, bulletFleshImpact.Length)], hitInfo.point, fleshRotation);
+						// Splats spawn only while GameStatus.projectorsAllowed is true, and each one
+						// raises GameStatus.projectors.
+						if (bulletFleshSplat.Length != 0 && GameStatus.projectorsAllowed)
 						{
-							Spawner.Spawn(bulletFleshSplat[UnityEngine.Random.Range(0, bulletFleshSplat.Length)], hitInfo.point, quaternion2);
+							Spawner.Spawn(bulletFleshSplat[UnityEngine.Random.Range(0, bulletFleshSplat.Length)], hitInfo.point, fleshRotation);
 							GameStatus.projectors++;
 						}
 						if (bulletFleshSound.Length != 0)
@@ -352,7 +350,7 @@ public class UniversalBullet : MonoBehaviour
 				{
 					// Damage is also sent on glass, water and ricochet hits. The impulse goes
 					// along the bullet's facing, not its travel vector.
-					hitInfo.transform.SendMessageUpwards("ApplyDamage", new DamageInfo(damage, vector, DamageType.Bullet, false), SendMessageOptions.DontRequireReceiver);
+					hitInfo.transform.SendMessageUpwards("ApplyDamage", new DamageInfo(damage, step, DamageType.Bullet, false), SendMessageOptions.DontRequireReceiver);
 					if (hitInfo.rigidbody)
 						hitInfo.rigidbody.AddForce(t.forward * impactForce, UnityEngine.ForceMode.Impulse);
 				}
