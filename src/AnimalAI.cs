@@ -237,7 +237,7 @@ public class AnimalAI : MonoBehaviour {
 			animalIdle.doWaiting = true;
 		}
 
-		//use front animations for all directions that are missing
+		//directions work only as a full set: with back, left or right missing, the front animations are cleared too
 		if (animalDamage.impactBack.Length == 0 || animalDamage.impactLeft.Length == 0 || animalDamage.impactRight.Length == 0)
 			animalDamage.impactFront = new AnimationClip[0];
 		if (animalDamage.impactHeavyBack.Length == 0 || animalDamage.impactHeavyLeft.Length == 0 || animalDamage.impactHeavyRight.Length == 0)
