@@ -220,7 +220,7 @@ public class GoSleep : MonoBehaviour
         // With no texture assigned, a 1x1 texture of fadeColor is made; it is destroyed at the
         // end, so the next sleep builds it again.
         bool madeTexture = fadeTexture == null;
-        if (fadeTexture == null)
+        if (madeTexture)
         {
             fadeTexture = new Texture2D(1, 1);
             fadeTexture.SetPixel(0, 0, fadeColor);
