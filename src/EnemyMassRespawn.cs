@@ -213,7 +213,6 @@ public class EnemyMassRespawn : MonoBehaviour
     public void CheckEnemies()
     {
         {
-            bool go             = true;
             float dist          = Vector3.Distance(t.position, LevelStatus.player.playerTransform.position);
             if(respawnType == SpawnIf.SpecificTime)
             {
@@ -280,8 +279,8 @@ public class EnemyMassRespawn : MonoBehaviour
                                 (dist2 < (!(streetTrafficMode && outOfView) ? disableRange : enableMinRange)) &&
                                 (aiZone == 0 || aiZone == LevelStatus.aiZone) && (!disableInCaves || !LevelStatus.skySystem.caves || IsRecruit(arr[i])))
                             {
-                                // Prefabs without damage scripts are not counted, so they are
-                                // reactivated without the cap checks.
+                                // Prefabs without damage scripts are reactivated without the cap
+                                // checks; the counts still rise, undoing the hide.
                                 if(cData != null || drData != null)
                                 {
                                     if(spawnCondition)
@@ -298,7 +297,13 @@ public class EnemyMassRespawn : MonoBehaviour
                                     }
                                 }
                                 else
+                                {
                                     arr[i].SetActive(true);
+                                    if(counter > 0)
+                                        LevelStatus.enemyAliveCount++;
+                                    else if(counter < 0)
+                                        LevelStatus.friendAliveCount++;
+                                }
                             }
                         }
 
@@ -354,27 +359,27 @@ public class EnemyMassRespawn : MonoBehaviour
                         StartCoroutine(Respawn());
                         break;
                     case SpawnIf.PlayerHasFirstKey:
-                        if(LevelStatus.player.hasFirstKey == go)
+                        if(LevelStatus.player.hasFirstKey)
                             StartCoroutine(Respawn());
                         break;
                     case SpawnIf.PlayerUsedFirstKey:
-                        if(LevelStatus.player.firstKeyUsed == go)
+                        if(LevelStatus.player.firstKeyUsed)
                             StartCoroutine(Respawn());
                         break;
                     case SpawnIf.PlayerHasSecondKey:
-                        if(LevelStatus.player.hasSecondKey == go)
+                        if(LevelStatus.player.hasSecondKey)
                             StartCoroutine(Respawn());
                         break;
                     case SpawnIf.PlayerUsedSecondKey:
-                        if(LevelStatus.player.secondKeyUsed == go)
+                        if(LevelStatus.player.secondKeyUsed)
                             StartCoroutine(Respawn());
                         break;
                     case SpawnIf.PlayerHasThirdKey:
-                        if(LevelStatus.player.hasThirdKey == go)
+                        if(LevelStatus.player.hasThirdKey)
                             StartCoroutine(Respawn());
                         break;
                     case SpawnIf.PlayerUsedThirdKey:
-                        if(LevelStatus.player.thirdKeyUsed == go)
+                        if(LevelStatus.player.thirdKeyUsed)
                             StartCoroutine(Respawn());
                         break;
                     case SpawnIf.ItemFound:
@@ -489,7 +494,7 @@ public class EnemyMassRespawn : MonoBehaviour
                                 // blocks the line from the point to the camera. The point is
                                 // raised one unit so the ground does not block it. If there is no
                                 // player, -1 tests against all layers.
-                                if(!Physics.Linecast(o1.transform.position + Vector3.up, LevelStatus.currCamera.position, LevelStatus.player != null ? ((Component)LevelStatus.player.camTransform).GetComponent<CameraAimTargets>().aimRaycastMask.value : -1))
+                                if(!Physics.Linecast(o1.transform.position + Vector3.up, LevelStatus.currCamera.position, LevelStatus.player != null ? LevelStatus.player.camTransform.GetComponent<CameraAimTargets>().aimRaycastMask.value : -1))
                                 {
                                     //If  we didn't spawn this enemy from an invisible respawn point
                                     bool check                      = true;
@@ -518,7 +523,7 @@ public class EnemyMassRespawn : MonoBehaviour
                             doRespawn       = false;
                             //Do we need respawn enemies frequently at the start?
                             if(respawnedEnemies < randomEnemy[enemyIndex].startRateEnemies)
-                                yield return new WaitForSeconds(randomEnemy[enemyIndex].respawnRate * (randomEnemy[enemyIndex].startRateEnemies - respawnedEnemies));
+                                yield return new WaitForSeconds(randomEnemy[enemyIndex].respawnRate / (randomEnemy[enemyIndex].startRateEnemies - respawnedEnemies));
                             else
                                 yield return new WaitForSeconds(randomEnemy[enemyIndex].respawnRate);
                             //Now let's respawn the next enemy again
@@ -747,7 +752,7 @@ public class EnemyMassRespawn : MonoBehaviour
                 {
                     // Restarting is skipped entirely while any recruit is tracked, so recruited
                     // allies are not destroyed.
-                    if(IsRecruit(arr[i]))
+                    if(arr[i] != null && IsRecruit(arr[i]))
                         return;
                 }
             }

@@ -162,7 +162,6 @@ public class EnemyRespawn : MonoBehaviour {
 	}	
 
 	public void CheckEnemies () {
-		var go = true;
 		float d = Vector3.Distance(t.position, LevelStatus.player.playerTransform.position);
 		// When timeFrom >= timeTo the window wraps past the end of the day, so the time must be
 		// after timeFrom or before timeTo. Both bounds are exclusive.
@@ -209,7 +208,11 @@ public class EnemyRespawn : MonoBehaviour {
 											else if (counter < 0) LevelStatus.friendAliveCount++;
 									}
 								}
-								else arr[i].SetActive(true);
+								else {
+									arr[i].SetActive(true);
+									if (counter > 0) LevelStatus.enemyAliveCount++;
+									else if (counter < 0) LevelStatus.friendAliveCount++;
+								}
 				// Far units are destroyed once the time window has closed, so time-bound groups
 				// don't linger. Recruits are kept.
 				if (dist > disableRange && !timeToRespawn && !IsRecruit(arr[i])) Spawner.Destroy(arr[i]);
@@ -245,28 +248,27 @@ public class EnemyRespawn : MonoBehaviour {
    					StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.PlayerHasFirstKey:
-    				// go is always true, so each key case just requires that flag to be set.
-    				if (LevelStatus.player.hasFirstKey == go)
+    				if (LevelStatus.player.hasFirstKey)
    						StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.PlayerUsedFirstKey:
-    				if (LevelStatus.player.firstKeyUsed == go)
+    				if (LevelStatus.player.firstKeyUsed)
 	   					StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.PlayerHasSecondKey:
-    				if (LevelStatus.player.hasSecondKey == go)
+    				if (LevelStatus.player.hasSecondKey)
    						StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.PlayerUsedSecondKey:
-    				if (LevelStatus.player.secondKeyUsed == go)
+    				if (LevelStatus.player.secondKeyUsed)
 	   					StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.PlayerHasThirdKey:
-    				if (LevelStatus.player.hasThirdKey == go)
+    				if (LevelStatus.player.hasThirdKey)
    						StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.PlayerUsedThirdKey:
-    				if (LevelStatus.player.thirdKeyUsed == go)
+    				if (LevelStatus.player.thirdKeyUsed)
 	   					StartCoroutine(Respawn()); 
     			break;
     			case RespawnIf.ItemFound:
@@ -533,7 +535,7 @@ public class EnemyRespawn : MonoBehaviour {
    		if (t != null) {
 			if (arr.Count > 0)
 				for(var i = 0; i < arr.Count; i ++)
-					if (IsRecruit(arr[i]))
+					if (arr[i] != null && IsRecruit(arr[i]))
 						return;
 			OnDisable();
 			RunAgain();
